@@ -1,0 +1,16 @@
+using Newtonsoft.Json.Linq;
+using log4net;
+using DaldaNex.Helper;
+using DaldaNex.Networking.Http;
+
+namespace DaldaNex.BaseClass
+{
+/// <summary>
+    /// 工单类型
+    /// </summary>
+    public class QestionUpgradeType
+    {
+        public string Name;
+        public string Value;
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using SQLite;
+
+namespace SQLite
+{
+    /// <summary>
+    /// Carries the SQLite result code together with the message.
+    /// </summary>
+    public class SQLiteException : Exception
+    {
+        public SQLite3.Result Result { get; private set; }
+        protected SQLiteException(SQLite3.Result r, string message) : base(message)
+        {
+            Result = r;
+        }
+
+        /// <summary>
+        /// Factory used in place of the protected constructor.
+        /// </summary>
+        public static SQLiteException New(SQLite3.Result r, string message)
+        {
+            return new SQLiteException(r, message);
+        }
+    }
+}
