@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using DaldaNex.Resources.Strings;
 using System.Collections.Generic;
 using log4net;
-using WebKitBrowser;
-using DaldaNex.LocalMessage;
 using DaldaNex.BaseClass;
 using DaldaNex.DataModel;
 

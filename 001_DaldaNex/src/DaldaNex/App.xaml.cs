@@ -4,8 +4,6 @@ using System.Windows;
 using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using DaldaNex.Common;
-using DaldaNex.Common.Json;
 
 
 namespace DaldaNex

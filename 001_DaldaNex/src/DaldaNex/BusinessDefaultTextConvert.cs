@@ -1,5 +1,4 @@
 using DaldaNex.DataModel;
-using JsonLinq;
 using System;
 using System.Windows.Controls;
 using System.Windows.Data;

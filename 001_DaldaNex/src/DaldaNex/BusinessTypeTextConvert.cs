@@ -1,6 +1,5 @@
 using DaldaNex.DataModel;
 using DaldaNex.Helper;
-using JsonLinq;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using DaldaNex.Helper;
-using pelraRa.Helper;
+using DaldaNex.Helper;
 
 namespace DaldaNex
 {

@@ -1,4 +1,4 @@
-using pelraRa.Helper;
+using DaldaNex.Helper;
 using DaldaNex.Helper;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,7 +1,5 @@
 using agsXMPP.protocol.client;
 using DaldaNex.Helper;
-using DaldaNex.Update;
-using DaldaNex.Views.ExpFindExpert.TextBoxRich;
 using log4net;
 using Newtonsoft.Json;
 using System;
@@ -246,7 +244,7 @@ namespace DaldaNex
         /// </summary>
         public async Task AddMessageRecord(string id, string content)
         {
-            if (!global::Global.XMPPClient.IsConnected)
+            if (!Global.XMPPClient.IsConnected)
             {
                 return;
             }
@@ -274,7 +272,7 @@ namespace DaldaNex
             string account = md.SendAccount;
             md.MessageContent = content;
             md.IsChatroom = this.IsChatroom;
-            await global::Global.SQLiteClient.UpdateMessageRecord(account, md, false, true);
+            await Global.SQLiteClient.UpdateMessageRecord(account, md, false, true);
             // For group chats the sender account is the room, otherwise it is the current user.
             // This matches the rule used when sending a new message.
             md.SendAccount = (this.IsChatroom ? this.CurrentAccount : ConfigManager.CurrentUserName);
@@ -289,8 +287,8 @@ namespace DaldaNex
             }
             else
             {
-                message.From = new agsXMPP.Jid(ConfigManager.CurrentUserName + "@" + global::Global.XMPPClient.IM_Server);
-                message.To = new agsXMPP.Jid(this.CurrentAccount + "@" + global::Global.XMPPClient.IM_Server);
+                message.From = new agsXMPP.Jid(ConfigManager.CurrentUserName + "@" + Global.XMPPClient.IM_Server);
+                message.To = new agsXMPP.Jid(this.CurrentAccount + "@" + Global.XMPPClient.IM_Server);
             }
             message.Body = content;
             // A custom extension element marks the sending device type with the value "2". Every
@@ -303,7 +301,7 @@ namespace DaldaNex
             {
                 message.Type = MessageType.groupchat;
             }
-            global::Global.XMPPClient.SendMessage(message);
+            Global.XMPPClient.SendMessage(message);
         }
 
         public async Task SendTextMessage(string text)
@@ -317,12 +315,12 @@ namespace DaldaNex
                 string id = this.GenerateUUid();
                 Message message = new Message();
                 message.Id = id;
-                message.From = new agsXMPP.Jid(ConfigManager.CurrentUserName + "@" + global::Global.XMPPClient.IM_Server);
+                message.From = new agsXMPP.Jid(ConfigManager.CurrentUserName + "@" + Global.XMPPClient.IM_Server);
                 if (this.IsChatroom)
                 {
                     message.From = new agsXMPP.Jid(this.CurrentAccount + "/" + ConfigManager.CurrentUserName + "_" + ConfigManager.ResourceKey);
                 }
-                message.To = new agsXMPP.Jid(this.CurrentAccount + "@" + global::Global.XMPPClient.IM_Server);
+                message.To = new agsXMPP.Jid(this.CurrentAccount + "@" + Global.XMPPClient.IM_Server);
                 if (this.IsChatroom)
                 {
                     message.To = new agsXMPP.Jid(this.CurrentAccount);
@@ -365,7 +363,7 @@ namespace DaldaNex
                 // message row, and only then is the message shown and sent. This means the local
                 // state already has the message before any server receipt can refer to its ID. The
                 // result of this call is not awaited.
-                global::Global.SQLiteClient.UpdateMessageCenterRecord(sMessageCenterRecord, false);
+                Global.SQLiteClient.UpdateMessageCenterRecord(sMessageCenterRecord, false);
                 bool flag = PagesHelper.ExpFindExpertItemsView != null;
                 if (flag)
                 {
@@ -373,14 +371,14 @@ namespace DaldaNex
                 }
 
                 // This path awaits the message insert, while SendMsg_Click below does not.
-                await global::Global.SQLiteClient.AddMessageRecord(this.CurrentAccount, md);
+                await Global.SQLiteClient.AddMessageRecord(this.CurrentAccount, md);
                 this.InsertMessage(md, false, -1, true);
-                global::Global.XMPPClient.SendMessage(message);
+                Global.XMPPClient.SendMessage(message);
                 this.scrolltoEnd();
             }
             catch (Exception ex)
             {
-                global::Global.Log.Error("send message failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("send message failed,the reason is:" + ex.Message.ToString());
             }
         }
 
@@ -413,12 +411,12 @@ namespace DaldaNex
                     string id = this.GenerateUUid();
                     Message message = new Message();
                     message.Id = id;
-                    message.From = new agsXMPP.Jid(ConfigManager.CurrentUserName + "@" + global::Global.XMPPClient.IM_Server);
+                    message.From = new agsXMPP.Jid(ConfigManager.CurrentUserName + "@" + Global.XMPPClient.IM_Server);
                     if (this.IsChatroom)
                     {
                         message.From = new agsXMPP.Jid(this.CurrentAccount + "/" + ConfigManager.CurrentUserName + "_" + ConfigManager.ResourceKey);
                     }
-                    message.To = new agsXMPP.Jid(this.CurrentAccount + "@" + global::Global.XMPPClient.IM_Server);
+                    message.To = new agsXMPP.Jid(this.CurrentAccount + "@" + Global.XMPPClient.IM_Server);
                     if (this.IsChatroom)
                     {
                         message.To = new agsXMPP.Jid(this.CurrentAccount);
@@ -456,7 +454,7 @@ namespace DaldaNex
                     {
                         sMessageCenterRecord.AccountType = 1;
                     }
-                    global::Global.SQLiteClient.UpdateMessageCenterRecord(sMessageCenterRecord, false);
+                    Global.SQLiteClient.UpdateMessageCenterRecord(sMessageCenterRecord, false);
                     bool flag3 = PagesHelper.ExpFindExpertItemsView != null;
                     if (flag3)
                     {
@@ -465,15 +463,15 @@ namespace DaldaNex
 
                     // This call is not awaited, so the message row may still be being written when
                     // the XMPP message goes out.
-                    global::Global.SQLiteClient.AddMessageRecord(this.CurrentAccount, md);
+                    Global.SQLiteClient.AddMessageRecord(this.CurrentAccount, md);
                     this.InsertMessage(md, false, -1, true);
-                    global::Global.XMPPClient.SendMessage(message);
+                    Global.XMPPClient.SendMessage(message);
                     this.scrolltoEnd();
                 }
             }
             catch (Exception ex)
             {
-                global::Global.Log.Error("send message failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("send message failed,the reason is:" + ex.Message.ToString());
             }
         }
     }

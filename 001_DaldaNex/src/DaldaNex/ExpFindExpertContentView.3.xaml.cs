@@ -9,18 +9,9 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using DaldaNex.BaseClass;
-using DaldaNex.GlobalVariables;
 using DaldaNex.Helper;
-using DaldaNex.MyDialog;
-using DaldaNex.View.ChatView;
 using agsXMPP;
 using agsXMPP.protocol.client;
-using agsXMPP.protocol.Base;
-using agsXMPP.protocol.iq.disco;
-using agsXMPP.protocol.iq.roster;
-using agsXMPP.protocol.iq.vcard;
-using agsXMPP.protocol.muc;
-using agsXMPP.protocol.stream;
 using agsXMPP.Xml.Dom;
 
 namespace DaldaNex

@@ -10,24 +10,14 @@ using System.Windows.Documents;
 using Microsoft.Win32;
 
 using agsXMPP;
-using agsXMPP.protocol.iq.vcard;
 
-using DaldaNex.EaskMessages;
-using DaldaNex.Sounds;
 using DaldaNex;
-using DaldaNex.MediaOption;
 using DaldaNex.Helper;
-using DaldaNex.Classes;
 using DaldaNex.BaseClass;
 using System.Security.Cryptography;
-using Tiny;
 using DaldaNex.ConfigControl;
 using System.Windows.Threading;
 using Microsoft;
-using DaldaNex.Analyze;
-using DaldaNex.Helper.Msf;
-using DaldaNex.RTMP.Justin;
-using DaldaNex.JuActive;
 
 namespace DaldaNex
 {

@@ -256,12 +256,12 @@ namespace DaldaNex
             if (QuestionMember == null)
             {  
                 MemberInfo info = new MemberInfo();
-                info.UserName = Global.XmppClient.MyJID.User;
+                info.UserName = Global.XMPPClient.MyJID.User;
                 info.MyNickName = _nameText;
                 info.MyFullRole = GlobalFunction.Utf8Bytes(_position);
                 info.MyDescription = GlobalFunction.Utf8Bytes(_organize);
                 info.UserState = UserState.Online;
-                await HttpRequestMemberInfo.Call.RequestJoinChatRoom(CurrentAccount, Global.XmppClient.MyJID.User, info);
+                await HttpRequestMemberInfo.Call.RequestJoinChatRoom(CurrentAccount, Global.XMPPClient.MyJID.User, info);
             }
             else
             {

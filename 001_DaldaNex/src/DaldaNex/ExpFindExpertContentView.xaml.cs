@@ -1,12 +1,8 @@
 using agsXMPP;
 using agsXMPP.protocol.client;
-using agsXMPP.protocol.iq.roster;
-using agsXMPP.protocol.x.muc;
 using DaldaNex.BaseClass;
 using DaldaNex.Helper;
-using DaldaNex.SDK;
 using DaldaNex.ViewModels;
-using DaldaNex.Windows;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;

@@ -7,12 +7,10 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using DaldaNex.Helper;
 using System.Net.NetworkInformation;
-using DaldaNex.ViewModule;
 using DaldaNex;
 using System.Windows.Forms;
 using log4net;
 using System.Reflection;
-using DaldaNex.viewmodule;
 namespace DaldaNex
 {
     public class Global

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using DaldaNex.QAProcess;
 using Newtonsoft.Json.Linq;
 using DaldaNex.Helper;
 

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using service;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
 using DaldaNex.Helper;
-using ECBasic;
 
 namespace DaldaNex
 {

@@ -1,5 +1,4 @@
 using System;
-using Easkloud.ClientAPI.Chatrooms;
 
 namespace DaldaNex
 {

@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Management;
 
-using DaldaNex.Datas;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

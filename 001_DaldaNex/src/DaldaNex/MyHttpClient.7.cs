@@ -1,4 +1,3 @@
-using DaldaNex.BaseClass.Json;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -8,12 +8,10 @@ using DaldaNex.DataModel;
 using DaldaNex.Helper;
 using DaldaNex.BaseClass;
 using agsXMPP;
-using agsXMPP.protocol.iq.muc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 
-using ChnCharInfo;
 
 namespace DaldaNex
 {

@@ -11,7 +11,7 @@ using System.Windows.Forms;
 using DaldaNex.BaseClass;
 using DaldaNex.Helper;
 using log4net.Appender;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

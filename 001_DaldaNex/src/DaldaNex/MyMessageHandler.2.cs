@@ -4,13 +4,11 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 
-using XMPPClinet;
+using static DaldaNex.XMPPClinet;
 
 using DaldaNex.BaseClass;
 using DaldaNex.DataModel;
 using DaldaNex.Helper;
-using DaldaNex.Helper.ChatRoomHelper;
-using DaldaNex.Service;
 using System.Windows;
 using System.Windows.Threading;
 using DaldaNex;
@@ -611,7 +609,7 @@ namespace DaldaNex
                     return true;
                 }
 
-                await TaskEx.Run(() => { StartMonitor(); });
+                await Task.Run(() => { StartMonitor(); });
             }
             catch (Exception ex)
             {
@@ -653,7 +651,7 @@ namespace DaldaNex
                     return true;
                 }
 
-                await TaskEx.Run(() => { StartMonitor(); } );
+                await Task.Run(() => { StartMonitor(); } );
             }
             catch (Exception ex)
             {
@@ -1119,7 +1117,7 @@ namespace DaldaNex
                 }
                 if (PagesHelper.ExpGroupChatContentView != null && PagesHelper.ExpGroupChatContentView.IsVisible)
                 {
-                        await TaskEx.Delay(2);
+                        await Task.Delay(2);
                         PagesHelper.ExpGroupChatListView.RefreshChatRoomByChatRoomTag(chatRoom.tag);
                 }
                 else
@@ -1149,7 +1147,7 @@ namespace DaldaNex
                 ChatRoom chat = UtilityNormal.GetChatRoomById(chatroomids[1]);
                 if (chat != null)
                 {
-                    await TaskEx.Delay(2);
+                    await Task.Delay(2);
                         PagesHelper.ExpGroupChatListView.AddChatRoomAndRefresh(chat);
                 }
             }
@@ -1162,7 +1160,7 @@ namespace DaldaNex
                 ChatRoom chat = UtilityNormal.GetChatRoomById(chatroomids[1]);
                 if (chat != null)
                 {
-                    await TaskEx.Delay(2);
+                    await Task.Delay(2);
                         PagesHelper.ExpGroupChatListView.AddChatRoomAndRefresh(chat);
                 }
             }

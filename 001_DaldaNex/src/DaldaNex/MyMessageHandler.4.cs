@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using Microsoft.VisualBasic;
 using System.Linq;
 
-using XMPPClinet;
+using static DaldaNex.XMPPClinet;
 using System.Windows;
 using System.Diagnostics;
-using DaldaNex.Windows;
 using DaldaNex;
 using agsXMPP;
 using DaldaNex.Helper;
-using DaldaNex.Resources;
 using DaldaNex.Database;
-using DaldaNex.CustomControl;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using DaldaNex.BaseClass;

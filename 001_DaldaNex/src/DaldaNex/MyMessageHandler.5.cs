@@ -4,7 +4,7 @@ using DaldaNex.Helper;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using XMPPClinet;
+using static DaldaNex.XMPPClinet;
 
 namespace DaldaNex
 {

@@ -2,18 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
-using XMPPClinet;
-using MyProtocols;
-using SystemType;
+using static DaldaNex.XMPPClinet;
 
 using DaldaNex.Helper;
 using DaldaNex.DataModel;
-using DaldaNex.BaseClass.SecretLevel;
 using DaldaNex.Database;
 
-using Server.XmppProtocols;
 
-using ZYEaskServer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Security.Policy;

@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using ECMsgClient;
-using ECMsgClient.Helpers;
 using System.Runtime.Serialization.Formatters.Binary;
 using DaldaNex.Helper;
 using System.Diagnostics;
@@ -17,10 +15,7 @@ using DaldaNex.BaseClass;
 using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ECMsgClient.Office;
-using DaldaNex.Extern;
-using WebKitIE6;
-using XMPPClinet;
+using static DaldaNex.XMPPClinet;
 
 namespace DaldaNex
 {
@@ -81,7 +76,7 @@ namespace DaldaNex
 
             Global.Log.Info("***启动处理消息任务***");
             //处理所有消息事件
-            _ = TaskEx.Run(() => StartMonitor());
+            _ = Task.Run(() => StartMonitor());
 
             Global.Log.Info("***处理消息任务启动成功***");
             return true;
@@ -226,7 +221,7 @@ namespace DaldaNex
 
         private async Task<bool> HandlerMessage(MessageEventArgs e)
         {
-            await TaskEx.Run(() =>
+            await Task.Run(() =>
             {
                 MessageData data = new MessageData();
                 string account = e.from;
@@ -330,7 +325,7 @@ namespace DaldaNex
         /// </summary>
         private async Task CreateSystemAndChatMessageData(MessageEventArgs e, MessageData data, string roomAccount, string account)
         {
-            await TaskEx.Run(() =>
+            await Task.Run(() =>
             {
                 data.SendTime = e.sendTime;
                 data.QuestionId = e.id;
@@ -474,7 +469,7 @@ namespace DaldaNex
         /// <param name="account"></param>
         private async Task CreateMessageCenterRecord(MessageEventArgs e, MessageCenterRecord record, string roomAccount, string account)
         {
-            await TaskEx.Run(() =>
+            await Task.Run(() =>
             {
                 //创建或者处理消息列表中会话条目
                 if (roomAccount.Equals(Global.ExpCircleChatName)) //从专家群里发送的消息
@@ -616,7 +611,7 @@ namespace DaldaNex
         /// <returns></returns>
         private async Task<bool> HandleFindExpertMessage(MessageEventArgs e, string msg, MessageData data, MessageCenterRecord record, string account, string roomAccount)
         {
-            await TaskEx.Run(() =>
+            await Task.Run(() =>
             {
                 // Every record field this method may fill is reset first, so values from a reused
                 // record cannot leak into this message.

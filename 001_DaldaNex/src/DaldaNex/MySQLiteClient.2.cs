@@ -8,8 +8,8 @@ using System.Collections.Specialized;
 using System.Text;
 
 using DaldaNex.Database;
-using DaldaNex.Database.SQLiteCircle;
-using DaldaNex.Database.SQLiteBusiness;
+using static DaldaNex.Database.SQLiteCircle;
+using static DaldaNex.Database.SQLiteBusiness;
 using DaldaNex.Helper;
 
 namespace DaldaNex

@@ -1,5 +1,4 @@
 using DaldaNex.BaseClass;
-using DaldaNex.BaseClass.Common;
 using DaldaNex.Helper;
 using System;
 using System.Collections.Generic;

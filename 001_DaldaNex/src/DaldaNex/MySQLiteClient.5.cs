@@ -5,7 +5,6 @@ using System.Linq;
 using System.Data.SQLite;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using Ralmera.utils;
 using DaldaNex.Database;
 using DaldaNex.BaseClass;
 namespace DaldaNex

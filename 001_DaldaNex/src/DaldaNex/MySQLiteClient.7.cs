@@ -2,7 +2,6 @@ using System;
 using System.Data.SQLite;
 using System.Threading.Tasks;
 using DaldaNex.BaseClass;
-using Global = App.Global;
 using System.Collections.Generic;
 namespace DaldaNex
 {

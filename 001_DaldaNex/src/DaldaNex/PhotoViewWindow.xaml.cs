@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using DaldaNex.Helper;
-using DaldaNex.DbModel;
 using System.Windows.Interop;
 
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using DaldaNex.Pages;
 using System.Windows.Controls;
-using DaldaNex.Setting;
 
 namespace DaldaNex
 {

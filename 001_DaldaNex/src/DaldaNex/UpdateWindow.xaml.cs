@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics;
-using DaldaNex.Common;
 
 namespace DaldaNex
 {
@@ -88,7 +87,7 @@ namespace DaldaNex
             }
             catch (Exception ex)
             {
-                Common.Global.Log.Info("File Op failed: " + ex.Message);
+                Global.Log.Info("File Op failed: " + ex.Message);
             }
             // If the copy failed, run update.exe from the install folder instead.
             if (!File.Exists(desFile))
@@ -124,7 +123,7 @@ namespace DaldaNex
                 }
                 catch (Exception ex)
                 {
-                    Common.Global.Log.Info("Start insall exception: " + ex.Message);
+                    Global.Log.Info("Start insall exception: " + ex.Message);
                     // A non-forced failure stops after one attempt, leaving upPid at 0. A forced
                     // one retries with no limit.
                     isTry = this.IsForce; //强制更新时直接重试

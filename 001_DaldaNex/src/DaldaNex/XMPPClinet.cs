@@ -3,11 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using agsXMPP;
 using agsXMPP.protocol.client;
-using agsXMPP.protocol;
-using agsXMPP.protocol.iq.disco;
 using agsXMPP.Xml.Dom;
 using DaldaNex.Helper;
-using Microsoft.Runtime.CompilerServices;
 
 namespace DaldaNex
 {

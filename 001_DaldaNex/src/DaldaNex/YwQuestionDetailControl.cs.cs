@@ -75,7 +75,7 @@ namespace DaldaNex
                 this.Dispatcher.Invoke(new Action(
                     () =>
                     {
-                        int iScreenWidth = Global.MainWindow.GetScreenWidth();
+                        int iScreenWidth = Global.MainWindow.getScreenWidth();
 
                         SetAttachmentWordVisible(iScreenWidth);
                         // Runs before LoadQuestionDetail, so the placeholder frames are already in
@@ -162,7 +162,7 @@ namespace DaldaNex
                     questionDetail.question_id = _questionId;
                 }
 
-                screenwidth = Global.MainWindow.GetScreenWidth();
+                screenwidth = Global.MainWindow.getScreenWidth();
                 string creator = await AddressbookManager.Call.QueryPersonsName(questionDetail.account);
                 // All control updates run on the UI thread through the Dispatcher, whichever
                 // thread the awaits above resume on.
@@ -553,7 +553,7 @@ namespace DaldaNex
                 Height = 50,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
                 VerticalAlignment = System.Windows.VerticalAlignment.Center,
-                Source = new BitmapImage(new Uri("pack://application:,,,/pelraRa;Component/Photo/NewPic/Picture-frame.png")),
+                Source = new BitmapImage(new Uri("pack://application:,,,/DaldaNex;Component/Photo/NewPic/Picture-frame.png")),
                 Cursor = System.Windows.Input.Cursors.Hand
             };
 

@@ -3,10 +3,9 @@ using System.Windows;
 using System.Security.Principal;
 using log4net;
 using log4net.Config;
-using renrovia.EModules;
 using System.Windows.Threading;
 
-namespace renrovia
+namespace DaldaNex
 {
     public class App : Application
     {        
@@ -28,7 +27,7 @@ namespace renrovia
         /// </summary>
         private void Current_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            Global.log.Error("系统未处理意外异常1：" + e.Exception.Message);
+            Global.Log.Error("系统未处理意外异常1：" + e.Exception.Message);
             System.Windows.MessageBox.Show(@"我们很抱歉，当前应用程序遇到一些问题，该操作已经终止，请进行重试，如果问题继续存在，请联系管理员.", "意外的操作",
                 System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
             e.Handled = true;
@@ -39,7 +38,7 @@ namespace renrovia
         /// </summary>
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            Global.log.Error("系统未处理意外异常2：" + e.ExceptionObject.ToString());
+            Global.Log.Error("系统未处理意外异常2：" + e.ExceptionObject.ToString());
             System.Windows.MessageBox.Show(@"我们很抱歉，当前应用程序遇到一些问题，该操作已经终止，请进行重试，如果问题继续存在，请联系管理员.", "意外的操作",
                 System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
         }

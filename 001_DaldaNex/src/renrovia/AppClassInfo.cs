@@ -1,4 +1,4 @@
-namespace renrovia
+namespace DaldaNex
 {
     public class AppClassInfo
     {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// Unlike AppClassInfo, the string fields here have no defaults and stay null until set.

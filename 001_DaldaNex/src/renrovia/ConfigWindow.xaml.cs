@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// ConfigWindow.xaml 的交互逻辑
@@ -47,7 +47,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("init configwindow component failed,the reason is:"+ex.Message.ToString());
+                Global.Log.Error("init configwindow component failed,the reason is:"+ex.Message.ToString());
             }
         }
 

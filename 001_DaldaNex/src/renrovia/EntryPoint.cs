@@ -2,7 +2,7 @@ using System;
 using Microsoft.VisualBasic.ApplicationServices;
 using System.Windows;
 
-namespace renrovia
+namespace DaldaNex
 {
     public class EntryPoint
     {
@@ -40,7 +40,7 @@ namespace renrovia
             {
 
                 string str = string.Format("Source:{0}---StackTrace:{1}---Message:{2}", ex.Source, ex.StackTrace.ToString(), ex.Message.ToString());
-                Global.log.Error(str);
+                Global.Log.Error(str);
             }
 
             Global.MainWindow.Close();

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// Every field is a string, including the online count and creation time.

@@ -6,22 +6,16 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using System.Windows.Shapes;
 using System.Windows.Controls;
-using renrovia.MyUserControl;
+using DaldaNex.Controls;
 using System.Collections.Generic;
 using System.IO;
-using MyString;
 using Path = System.IO.Path;
-using ApiClient;
 using System.Linq;
-using ChatMessageAnalysis.ChatMessageAnalysis;
 using System.Windows.Resources;
 using System.Windows.Media.Effects;
-using GroupAvatarHelper;
-using static MyString.CommonClass;
-using static renrovia.MyHttpClient;
-using renrovia.ControlHelper;
+using static DaldaNex.MyHttpClient;
 
-namespace renrovia
+namespace DaldaNex
 {
     public partial class MainPage : Page
     {

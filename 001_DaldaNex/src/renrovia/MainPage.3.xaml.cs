@@ -8,20 +8,13 @@ using System.Windows.Controls;
 using agsXMPP;
 using System.Web.Script.Serialization;
 using log4net;
-using m1msgDLL;
-using eAsk.Utilities;
-using eAsk.Networking.Net;
 using System.Media;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.IO.Compression;
 using System.Windows.Threading;
-using eAsk.Models;
-using eAsk.Managers;
-using WaveEncoder;
-using LAPP;
 
-namespace renrovia
+namespace DaldaNex
 {
     public partial class MainPage : Page
     {
@@ -443,7 +436,7 @@ namespace renrovia
                         }
                         catch(Exception ex)
                         {
-                            Global.log.Error(ex.Message.ToString());
+                            Global.Log.Error(ex.Message.ToString());
                         }
                         data.MessageContent = orgStr;
                     }

@@ -5,24 +5,22 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Navigation;
-using renrovia.Autoupdate;
 using agsXMPP;
 using Microsoft.Win32;
 using System.Windows.Media.Animation;
 using System.Media;
 using System.Collections.ObjectModel;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using System.Threading.Tasks;
-using renrovia.MyUserControl;
+using DaldaNex.Controls;
 using log4net;
 using Newtonsoft.Json.Linq;
 using System.Windows.Threading;
 using System.Timers;
 using System.Runtime.InteropServices;
-using agsXMPP.Idle;
 using System.Windows.Interop;
 using System.Net.NetworkInformation;
-namespace renrovia
+namespace DaldaNex
 {
 	/// <summary>
 	/// MainPage.xaml 的交互逻辑
@@ -98,7 +96,7 @@ namespace renrovia
             }
             catch (Exception es)
             {
-                Global.log.Error("init mainpage component failed,the reason is:" + es.Message.ToString());
+                Global.Log.Error("init mainpage component failed,the reason is:" + es.Message.ToString());
             }
         }
         #endregion
@@ -334,7 +332,7 @@ namespace renrovia
         {
             // The sender must be a MenuRadioButton with non-null Content, or this line throws
             // before any state changes.
-            ShowWelcomeTitle((sender as renrovia.MyUserControl.MenuRadioButton).Content.ToString());
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
             Global.YwPageType = Global.PageType.Shouye;
             set_tab_background(Global.YwPageType);
             if (pageType != Global.PageType.Shouye)
@@ -519,7 +517,7 @@ namespace renrovia
         }
         private void Tab2_Clicked(object sender, RoutedEventArgs e)
         {
-            ShowWelcomeTitle((sender as renrovia.MyUserControl.MenuRadioButton).Content.ToString());
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
             Global.YwPageType = Global.PageType.MessageCenter;
             set_tab_background(Global.YwPageType);
             if (pageType != Global.PageType.MessageCenter)
@@ -554,7 +552,7 @@ namespace renrovia
 
         private void Tab3_Clicked(object sender, RoutedEventArgs e)
         {
-            ShowWelcomeTitle((sender as renrovia.MyUserControl.MenuRadioButton).Content.ToString());
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
             Global.YwPageType=Global.PageType.Fenpei;
             set_tab_background(Global.YwPageType);
             if (pageType != Global.PageType.Fenpei)
@@ -585,7 +583,7 @@ namespace renrovia
 
         private void Tab4_Clicked(object sender, RoutedEventArgs e)
         {
-            ShowWelcomeTitle((sender as renrovia.MyUserControl.MenuRadioButton).Content.ToString());
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
             Global.YwPageType=Global.PageType.Chuli;
             set_tab_background(Global.YwPageType);
             if (pageType != Global.PageType.Chuli)
@@ -611,7 +609,7 @@ namespace renrovia
 
         private void Tab5_Clicked(object sender, RoutedEventArgs e)
         {
-            ShowWelcomeTitle((sender as renrovia.MyUserControl.MenuRadioButton).Content.ToString());
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
             Global.YwPageType=Global.PageType.Jiean;
             set_tab_background(Global.YwPageType);
             if (pageType != Global.PageType.Jiean)
@@ -636,7 +634,7 @@ namespace renrovia
         }
         private void Tab6_Clicked(object sender, RoutedEventArgs e)
         {
-            ShowWelcomeTitle((sender as renrovia.MyUserControl.MenuRadioButton).Content.ToString());
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
             Global.YwPageType=Global.PageType.History;
             set_tab_background(Global.YwPageType);
             if (pageType != Global.PageType.History)
@@ -663,7 +661,7 @@ namespace renrovia
 
         private void Tab7_Clicked(object sender, RoutedEventArgs e)
         {
-            ShowWelcomeTitle((sender as renrovia.MyUserControl.MenuRadioButton).Content.ToString());
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
             Global.YwPageType=Global.PageType.Jiedan;
             set_tab_background(Global.YwPageType);
             if (pageType != Global.PageType.Jiedan)

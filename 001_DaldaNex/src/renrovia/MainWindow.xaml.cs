@@ -16,24 +16,20 @@ using System.Windows.Threading;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
-using renrovia.BaseClass;
 using System.Net;
 using System.Net.Sockets;
 using log4net.Core;
-using renrovia.MyUserControl;
+using DaldaNex.Controls;
 using Microsoft.VisualBasic;
-using renrovia.Properties;
 using System.Globalization;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using System.Windows.Media.Animation;
-using renrovia.Pages;
-using renrovia.Pages.YwPage;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// MainWindow.xaml 的交互逻辑
@@ -141,14 +137,14 @@ namespace renrovia
                 string requestedCulture = string.Format("/Resource/StringResource.{0}.xaml", ci.Name);
                 ResourceDictionary resourceDictionary = null;
                 try { resourceDictionary = Application.LoadComponent(new Uri(requestedCulture, UriKind.Relative)) as ResourceDictionary;}
-                catch (Exception ex) { Global.log.Error("load resource error1:" + ex.Message.ToString()); resourceDictionary = null; }
+                catch (Exception ex) { Global.Log.Error("load resource error1:" + ex.Message.ToString()); resourceDictionary = null; }
                
 
                 if (resourceDictionary == null)
                 {
                     requestedCulture = "Resource/StringResource.zh-CN.xaml";
                     try { resourceDictionary = Application.LoadComponent(new Uri(requestedCulture, UriKind.Relative)) as ResourceDictionary; }
-                    catch (Exception ex) { Global.log.Error("load resource error:" + ex.Message.ToString()); resourceDictionary = null; }
+                    catch (Exception ex) { Global.Log.Error("load resource error:" + ex.Message.ToString()); resourceDictionary = null; }
                 }
 
                 // Merged last, its keys take precedence over earlier merged dictionaries with the
@@ -185,7 +181,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("window loaded failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("window loaded failed,the reason is:" + ex.Message.ToString());
             }
 
         }
@@ -281,7 +277,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("check update failed, the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("check update failed, the reason is:" + ex.Message.ToString());
                 }
 
            
@@ -557,8 +553,8 @@ namespace renrovia
                     await Global.MainPage.UnInit();
                 if (Global.XMPPClient != null)
                     Global.XMPPClient.Close();
-                if (Global.photoViewWindow != null)
-                    Global.photoViewWindow.Close();
+                if (Global.PhotoViewWindow != null)
+                    Global.PhotoViewWindow.Close();
                 if (Global.ConfigWindow != null)
                     Global.ConfigWindow.Close();
                 await Global.MessageHandler.Uninit();
@@ -590,7 +586,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("log out failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("log out failed,the reason is:" + ex.Message.ToString());
             }
         }
         
@@ -609,8 +605,8 @@ namespace renrovia
                 {
                     Global.XMPPClient.Close();
                 }
-                if (Global.photoViewWindow != null)
-                    Global.photoViewWindow.Close();
+                if (Global.PhotoViewWindow != null)
+                    Global.PhotoViewWindow.Close();
 
                 // The sign-out request is sent only after a sign-in, with "1" as its last
                 // argument.
@@ -865,7 +861,7 @@ namespace renrovia
             }
             catch (Exception error)
             {
-                Global.log.Error("闪烁异常：" + error.Message);
+                Global.Log.Error("闪烁异常：" + error.Message);
             }
         }
 

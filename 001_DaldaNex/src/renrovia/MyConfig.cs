@@ -2,7 +2,7 @@ using System;
 using System.Xml.Linq;
 using System.IO;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// Settings sit under a "Config" root, and per-user values sit in a child named "User" plus the
@@ -31,7 +31,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("read root config failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("read root config failed,the reason is:" + ex.Message.ToString());
                 result = null;
             }
             return result;
@@ -66,7 +66,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("save config failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("save config failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
             return true;
@@ -97,7 +97,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("read root config failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("read root config failed,the reason is:" + ex.Message.ToString());
                 result = null;
             }
             return result;
@@ -145,7 +145,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("save config failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("save config failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
             return true;

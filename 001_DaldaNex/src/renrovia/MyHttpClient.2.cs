@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
 
-namespace renrovia
+namespace DaldaNex
 {
     public partial class MyHttpClient
     {
@@ -201,7 +201,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
                 args.Status = 1;
             }
 
@@ -291,7 +291,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
                 args.status = 1;
             }
 
@@ -374,7 +374,7 @@ namespace renrovia
             catch (Exception ex)
             {
                 stAdver = 1;
-                Global.log.Error("query app adver failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("query app adver failed,the reason is:" + ex.Message.ToString());
             }
 
             return stAdver;
@@ -427,7 +427,7 @@ namespace renrovia
             catch (Exception ex)
             {
                 args.status = 1;
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
             }
 
             return args;
@@ -478,7 +478,7 @@ namespace renrovia
             catch (Exception ex)
             {
                 args.status = 1;
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
             }
 
             return args;

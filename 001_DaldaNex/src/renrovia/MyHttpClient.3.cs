@@ -5,17 +5,13 @@ using Microsoft.VisualBasic.ApplicationServices;
 using System.Xml.Linq;
 using System.Threading.Tasks;
 
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using agsXMPP;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using renrovia.Resources;
-using renrovia.UserControl;
-using renrovia.Window;
-using renrovia.Resources.SQLite;
 
-namespace renrovia
+namespace DaldaNex
 {
     public partial class MyHttpClient
     {
@@ -58,12 +54,12 @@ namespace renrovia
                 catch (Exception ex)
                 {
                     iRespone = 1;
-                    Global.log.Error(ex.Message.ToString());
+                    Global.Log.Error(ex.Message.ToString());
                 }
             }
             catch (Exception ex)
             {
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
             }
             return iRespone;
         }
@@ -110,7 +106,7 @@ namespace renrovia
                 catch (Exception ex)
                 {
                     iRespone = 1;
-                    Global.log.Error(ex.Message.ToString());
+                    Global.Log.Error(ex.Message.ToString());
                 }
             }
             catch (Exception)
@@ -187,7 +183,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error(ex.Message.ToString());
+                    Global.Log.Error(ex.Message.ToString());
                 }
             }
             catch (Exception)
@@ -268,14 +264,14 @@ namespace renrovia
                         }
                         catch (Exception ex)
                         {
-                            Global.log.Error("parse public account list exceptioned,the reason is:" + ex.Message.ToString());
+                            Global.Log.Error("parse public account list exceptioned,the reason is:" + ex.Message.ToString());
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                Global.log.Error("query public account list failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("query public account list failed,the reason is:" + ex.Message.ToString());
             }
             return e;
         }
@@ -302,7 +298,7 @@ namespace renrovia
             catch (Exception e)
             {
                 fileId = string.Empty;
-                Global.log.Error("upload file failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("upload file failed,the reason is:" + e.Message.ToString());
             }
             return fileId;
         }
@@ -367,7 +363,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
             }
             return args;
         }
@@ -431,7 +427,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
             }
             return false;
         }

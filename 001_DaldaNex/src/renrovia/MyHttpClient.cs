@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 
-namespace renrovia
+namespace DaldaNex
 {
     #region 事件消息定义
     public partial class MyHttpClient
@@ -126,7 +126,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(" functon [" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error(" functon [" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
 
@@ -193,7 +193,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(" functon [" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error(" functon [" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
 
@@ -271,7 +271,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(" functon [" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error(" functon [" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -435,7 +435,7 @@ namespace renrovia
             }
             else
             {
-                Global.log.Error("找专家办结群组ID有错！");
+                Global.Log.Error("找专家办结群组ID有错！");
                 return false;
             }
      
@@ -671,7 +671,7 @@ namespace renrovia
                   }
                   catch (Exception ex)
                   {
-                      Global.log.Error(System.Reflection.MethodBase.GetCurrentMethod().Name + "failed,the reason is:" + ex.Message.ToString());
+                      Global.Log.Error(System.Reflection.MethodBase.GetCurrentMethod().Name + "failed,the reason is:" + ex.Message.ToString());
                       return null;
                   }
 
@@ -794,7 +794,7 @@ namespace renrovia
                 {
                     strDesc = "开始服务";
                 }
-                Global.log.Error("调用" + strDesc + "接口异常：" + ex.Message.ToString());
+                Global.Log.Error("调用" + strDesc + "接口异常：" + ex.Message.ToString());
                 return null;
             }
         }
@@ -868,7 +868,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("调用问题类别接口异常：" + ex.Message.ToString());
+                Global.Log.Error("调用问题类别接口异常：" + ex.Message.ToString());
                return null ;
             }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace renrovia
+namespace DaldaNex
 {
     //输入框的处理结果
     public class MyMessageInputBoxResult
@@ -61,7 +61,7 @@ namespace renrovia
                     this.boxWindow.Close();
                 }
 
-                Global.log.Error("show my message box failed,the reason is:" + ex.Message.ToString());                
+                Global.Log.Error("show my message box failed,the reason is:" + ex.Message.ToString());                
 
             }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace renrovia
+namespace DaldaNex
 {
     public class RedBagRecord : INotifyPropertyChanged
     {

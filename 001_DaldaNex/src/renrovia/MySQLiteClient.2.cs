@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 using System.Collections;
 using System.Threading.Tasks;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// 易信掌中云数据库访问类
@@ -88,7 +88,7 @@ namespace renrovia
                         }
                         catch (Exception ex)
                         {
-                            Global.log.Error("insert Contact with contactid=" + con.NodeID + " into company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
+                            Global.Log.Error("insert Contact with contactid=" + con.NodeID + " into company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
                         }
                     }
                     tran.Commit();
@@ -101,7 +101,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Info("insert into company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Info("insert into company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
         }
@@ -135,7 +135,7 @@ namespace renrovia
 
                 if (sql == null) return false;
 
-                // Progress is spread over fewer than 60 points above Global.loadPercent. Step is
+                // Progress is spread over fewer than 60 points above Global.LoadPercent. Step is
                 // lines.Length/60 plus one, so index/step always stays below 60. For 600 lines
                 // step is 11 and the last line gives 54. For 120 lines step is 3 and the top is
                 // 40. With fewer than 60 lines step is 0 and no progress is reported.
@@ -155,7 +155,7 @@ namespace renrovia
                         if (step > 0)
                         {
                             int percent = index / step;
-                            if (percent > 0) Global.percent = Global.loadPercent + percent;
+                            if (percent > 0) Global.percent = Global.LoadPercent + percent;
                         }
                         if (String.IsNullOrEmpty(line)) continue;
 
@@ -205,7 +205,7 @@ namespace renrovia
                         }
                         catch (Exception ex)
                         {
-                            Global.log.Error("parse addressbook exceptioned,the reason is:" + ex.Message.ToString());
+                            Global.Log.Error("parse addressbook exceptioned,the reason is:" + ex.Message.ToString());
                             continue;
                         }
                         //更新企业组织信息
@@ -246,7 +246,7 @@ namespace renrovia
                                 }
                                 catch (Exception ex)
                                 {
-                                    Global.log.Error("insert company info failed,the reason is:" + ex.Message.ToString());
+                                    Global.Log.Error("insert company info failed,the reason is:" + ex.Message.ToString());
                                     continue;
                                 }
                             }
@@ -264,7 +264,7 @@ namespace renrovia
                                 }
                                 catch (Exception ex)
                                 {
-                                    Global.log.Error("delete company " + info.EnterCode + " failed,the reason is:" + ex.Message.ToString());
+                                    Global.Log.Error("delete company " + info.EnterCode + " failed,the reason is:" + ex.Message.ToString());
                                     continue;
                                 }
 
@@ -296,7 +296,7 @@ namespace renrovia
                                 }
                                 catch (Exception ex)
                                 {
-                                    Global.log.Error("update company " + info.EnterCode + " failed,the reason is:" + ex.Message.ToString());
+                                    Global.Log.Error("update company " + info.EnterCode + " failed,the reason is:" + ex.Message.ToString());
                                 }
                             }
                         }
@@ -332,7 +332,7 @@ namespace renrovia
                                 }
                                 catch (Exception ex)
                                 {
-                                    Global.log.Error("insert Contact with contactid=" + con.NodeID + " into company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
+                                    Global.Log.Error("insert Contact with contactid=" + con.NodeID + " into company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
                                 }
                             }
                             //删除
@@ -351,7 +351,7 @@ namespace renrovia
                                 }
                                 catch (Exception ex)
                                 {
-                                    Global.log.Error("delete company contact with id " + con.ID + " and type " + con.Type.ToString() + " in company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
+                                    Global.Log.Error("delete company contact with id " + con.ID + " and type " + con.Type.ToString() + " in company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
                                 }
                             }
                             //更改
@@ -382,7 +382,7 @@ namespace renrovia
                                 }
                                 catch (Exception ex)
                                 {
-                                    Global.log.Error("update contact with id " + con.NodeID + " and type=" + con.Type + " in company " + con.EnterCode + "failed, the reason is:" + ex.Message.ToString());
+                                    Global.Log.Error("update contact with id " + con.NodeID + " and type=" + con.Type + " in company " + con.EnterCode + "failed, the reason is:" + ex.Message.ToString());
                                 }
                             }
                         }
@@ -397,7 +397,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Info("insert into company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Info("insert into company " + enterCode + " failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
         }
@@ -469,7 +469,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("query id " + nodeId + " company ID" + enterCode + " failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("query id " + nodeId + " company ID" + enterCode + " failed,the reason is:" + ex.Message.ToString());
                 list = null;
             }
             return list;
@@ -526,7 +526,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("query avater path of " + account + " failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("query avater path of " + account + " failed,the reason is:" + ex.Message.ToString());
                 path = string.Empty;
             }
             return path;
@@ -560,7 +560,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("query avater path of All failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("query avater path of All failed,the reason is:" + ex.Message.ToString());
                 list = null;
             }
             return list;

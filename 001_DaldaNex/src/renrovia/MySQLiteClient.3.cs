@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 #endregion imports
 
-namespace renrovia
+namespace DaldaNex
 {
     // The SQLite client manager.
     public partial class MySQLiteClient
@@ -55,7 +55,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update room nikc failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update room nikc failed,the reason is:" + e.Message.ToString());
             }
             return true;
         }
@@ -101,7 +101,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get chatroom owner failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get chatroom owner failed,the reason is:" + e.Message.ToString());
             }
             return owner;
         }
@@ -168,7 +168,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("add chatroom member failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("add chatroom member failed,the reason is:" + e.Message.ToString());
             }
         }
 
@@ -546,7 +546,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("create quadatec dir failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("create quadatec dir failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             // The database is opened only once. The method returns false only when a folder cannot
@@ -582,7 +582,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("create yw db dir failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("create yw db dir failed,the reason is:" + e.Message.ToString());
                 return null;
             }
 
@@ -766,7 +766,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("create yw " + type.ToString() + " db fail,the reason is:" + e.Message.ToString());
+                Global.Log.Error("create yw " + type.ToString() + " db fail,the reason is:" + e.Message.ToString());
                 return null;
             }
             return conn;
@@ -834,7 +834,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("insert yw history message failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("insert yw history message failed,the reason is:" + e.Message.ToString());
                 res = false;
             }
             return Task.FromResult(res);

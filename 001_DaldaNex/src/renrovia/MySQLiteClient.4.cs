@@ -7,7 +7,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace renrovia
+namespace DaldaNex
 {
     public partial class MySQLiteClient
     {
@@ -75,7 +75,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("add message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("add message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -111,7 +111,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get message count failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get message count failed,the reason is:" + e.Message.ToString());
             }
             return result;
         }
@@ -144,7 +144,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get message count failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get message count failed,the reason is:" + e.Message.ToString());
             }
             return result;
         }
@@ -208,7 +208,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -255,7 +255,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -294,7 +294,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return false;
@@ -328,7 +328,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("add message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("add message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -376,7 +376,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get message record failed,the reason is:" + e.Message.ToString());
             }
             return result;
         }
@@ -398,7 +398,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("删除历史专家聊天群出错：" + e.Message.ToString());
+                Global.Log.Error("删除历史专家聊天群出错：" + e.Message.ToString());
 
             }
             // True is returned even when the delete throws. A failure shows only in the log.
@@ -462,7 +462,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("add messageCenter record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("add messageCenter record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -529,7 +529,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("AddHistoryMessageCenterRecord failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("AddHistoryMessageCenterRecord failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -569,7 +569,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("GetHistoryMessageCenterRecordByAccount failed" + e.Message.ToString());
+                Global.Log.Error("GetHistoryMessageCenterRecordByAccount failed" + e.Message.ToString());
             }
             return message;
         }
@@ -597,7 +597,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("UpdateHistoryMessageCenterRecordByAccount failed" + e.Message.ToString());
+                Global.Log.Error("UpdateHistoryMessageCenterRecordByAccount failed" + e.Message.ToString());
             }
             return message;
         }
@@ -662,7 +662,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("HistoryMessageCenterRecordLastMessage failed" + e.Message.ToString());
+                Global.Log.Error("HistoryMessageCenterRecordLastMessage failed" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -704,7 +704,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -780,7 +780,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -831,7 +831,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -866,7 +866,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("YwMarkQuestion failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("YwMarkQuestion failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -907,7 +907,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("取工单是否标记异常：原因:" + e.Message.ToString() + "工单号：" + questionid);
+                Global.Log.Error("取工单是否标记异常：原因:" + e.Message.ToString() + "工单号：" + questionid);
                 return itemp;
             }
 
@@ -949,7 +949,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("YwMarkQuestion failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("YwMarkQuestion failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -1002,7 +1002,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("取找专家工单是否标记异常：原因:" + e.Message.ToString() + "工单号：" + im_group_id);
+                Global.Log.Error("取找专家工单是否标记异常：原因:" + e.Message.ToString() + "工单号：" + im_group_id);
                 return itemp;
             }
 
@@ -1038,7 +1038,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("YwMarkQuestion failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("YwMarkQuestion failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -1108,7 +1108,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -1155,7 +1155,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -1220,7 +1220,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -1262,7 +1262,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get YwGetMessageCenterRecord failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get YwGetMessageCenterRecord failed,the reason is:" + e.Message.ToString());
             }
             return result;
         }
@@ -1306,7 +1306,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get YwGetMessageCenterRecord failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get YwGetMessageCenterRecord failed,the reason is:" + e.Message.ToString());
             }
             return result;
         }
@@ -1348,7 +1348,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get YwGetMessageCenterRecord failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get YwGetMessageCenterRecord failed,the reason is:" + e.Message.ToString());
             }
             return result;
         }
@@ -1379,7 +1379,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get YwGetMessageCenterRecordHistory failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get YwGetMessageCenterRecordHistory failed,the reason is:" + e.Message.ToString());
             }
             return result;
         }
@@ -1414,7 +1414,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("get YwGetMessageCenterRecordHistory failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("get YwGetMessageCenterRecordHistory failed,the reason is:" + e.Message.ToString());
             }
             return result;
         }

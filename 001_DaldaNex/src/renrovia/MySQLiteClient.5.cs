@@ -5,7 +5,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Threading.Tasks;
 
-namespace renrovia
+namespace DaldaNex
 {
     public partial class MySQLiteClient
     {
@@ -122,7 +122,7 @@ namespace renrovia
                         // One unreadable row discards the whole list, so the method returns null
                         // rather than the rows read so far. Columns 0 to 5, 8 and 9 are read
                         // without a NULL check, so a NULL in any of them ends up here.
-                        Global.log.Error("YwGetMessageCenterRecord2 failed,the reason is:" + mydbex.Message.ToString());
+                        Global.Log.Error("YwGetMessageCenterRecord2 failed,the reason is:" + mydbex.Message.ToString());
                         return null;
                     }
                     list.Add(record);
@@ -132,7 +132,7 @@ namespace renrovia
             {
                 // Callers must tell null, meaning a connection or query failure, apart from an
                 // empty list, meaning no matching rows.
-                Global.log.Error("YwGetMessageCenterRecord failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwGetMessageCenterRecord failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
             return list;
@@ -222,14 +222,14 @@ namespace renrovia
                     }
                     catch (System.Exception mydbex)
                     {
-                        Global.log.Error("YwGetMessageCenterRecord4 failed,the reason is:" + mydbex.Message.ToString());
+                        Global.Log.Error("YwGetMessageCenterRecord4 failed,the reason is:" + mydbex.Message.ToString());
                         return null;
                     }
                 }
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwGetMessageCenterRecord failed5,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwGetMessageCenterRecord failed5,the reason is:" + ex.Message.ToString());
                 return null;
             }
             return record;
@@ -317,14 +317,14 @@ namespace renrovia
                     }
                     catch (System.Exception mydbex)
                     {
-                        Global.log.Error("YwGetMessageCenterRecord failed6,the reason is:" + mydbex.Message.ToString());
+                        Global.Log.Error("YwGetMessageCenterRecord failed6,the reason is:" + mydbex.Message.ToString());
                         return null;
                     }
                 }
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwGetMessageCenterRecord failed7,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwGetMessageCenterRecord failed7,the reason is:" + ex.Message.ToString());
                 return null;
             }
             return record;
@@ -378,7 +378,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("update yw message center failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("update yw message center failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -442,7 +442,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwAddQuestionAttachment failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwAddQuestionAttachment failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
 
@@ -594,7 +594,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwGetQuestionDetail failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwGetQuestionDetail failed,the reason is:" + ex.Message.ToString());
             }
 
             return null;
@@ -665,7 +665,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwUpdateOrgList failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwUpdateOrgList failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -771,7 +771,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwGetOrgList failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwGetOrgList failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
 
@@ -810,7 +810,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("Yw Satisfaction faild,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("Yw Satisfaction faild,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -879,7 +879,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("Yw Satisfaction get failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("Yw Satisfaction get failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
             return null;
@@ -948,7 +948,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("Yw Satisfaction get failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("Yw Satisfaction get failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
             return null;
@@ -970,7 +970,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwGetOrgList failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwGetOrgList failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
 
@@ -1018,7 +1018,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("update yw message center failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("update yw message center failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -1076,7 +1076,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwShortProcessAdd failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwShortProcessAdd failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -1102,7 +1102,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwShortProcessDelete, the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwShortProcessDelete, the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -1140,7 +1140,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwShortProcessGetLastTime failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwShortProcessGetLastTime failed,the reason is:" + ex.Message.ToString());
             }
             return time;
         }
@@ -1191,7 +1191,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwShortProcessGetUndeal failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwShortProcessGetUndeal failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
         }
@@ -1284,7 +1284,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("update yw message center failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("update yw message center failed,the reason is:" + ex.Message.ToString());
             }
 
             return null;
@@ -1377,7 +1377,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwShortProcessGetDetail failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwShortProcessGetDetail failed,the reason is:" + ex.Message.ToString());
                 return null;
             }
 
@@ -1428,7 +1428,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwShortProcessAddDetail failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwShortProcessAddDetail failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -1486,7 +1486,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("YwShortProcessAddAttachment failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("YwShortProcessAddAttachment failed,the reason is:" + ex.Message.ToString());
                 return true;
             }
 

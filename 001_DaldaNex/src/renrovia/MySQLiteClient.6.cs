@@ -6,7 +6,7 @@ using System.Data.SQLite;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace renrovia
+namespace DaldaNex
 {
     public partial class MySQLiteClient
     {
@@ -66,7 +66,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("query Owner of room with jid=" + RoomJid + " failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("query Owner of room with jid=" + RoomJid + " failed,the reason is:" + e.Message.ToString());
             }
             return jid;
         }
@@ -176,7 +176,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update message record failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update message record failed,the reason is:" + e.Message.ToString());
                 return false;
             }
             return true;
@@ -259,7 +259,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("insert yw MessageRecord failed ,the reason is:" + e.Message.ToString());
+                Global.Log.Error("insert yw MessageRecord failed ,the reason is:" + e.Message.ToString());
             }
             return true;
         }
@@ -315,7 +315,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("query ywmessage record count of " + account + " failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("query ywmessage record count of " + account + " failed,the reason is:" + e.Message.ToString());
             }
             return count;
         }
@@ -366,7 +366,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("query ywmessage record count of " + account + " failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("query ywmessage record count of " + account + " failed,the reason is:" + e.Message.ToString());
             }
             return count;
         }
@@ -413,7 +413,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("update chatroom failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("update chatroom failed,the reason is:" + e.Message.ToString());
             }
             return true;
         }
@@ -501,7 +501,7 @@ namespace renrovia
                 }
                 catch (Exception e)
                 {
-                    Global.log.Error("update chatroom Name failed,the reason is:" + e.Message.ToString());
+                    Global.Log.Error("update chatroom Name failed,the reason is:" + e.Message.ToString());
                 }
                 return true;
             }

@@ -5,11 +5,9 @@ using System.Data.SQLite;
 using System.Windows;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using VideoCall;
-using Hardcodet.Wpf.TaskbarNotification;
-using renrovia.JPushs;
+using H.NotifyIcon;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     ///本地缓存数据统一管理中心
@@ -116,7 +114,7 @@ namespace renrovia
                 }
                 catch (Exception e)
                 {
-                    Global.log.Error("update yw message center failed,the reason is:" + e.Message.ToString());
+                    Global.Log.Error("update yw message center failed,the reason is:" + e.Message.ToString());
                 }
                 // null means the query failed. An empty list means no item has status '1' or '2'.
                 return null;
@@ -247,7 +245,7 @@ namespace renrovia
                         }
                         catch (Exception e)
                         {
-                            Global.log.Error("YwShortProcessGetDetail failed,the reason is:" + e.Message.ToString());
+                            Global.Log.Error("YwShortProcessGetDetail failed,the reason is:" + e.Message.ToString());
                             return null;
                         }
                         
@@ -307,14 +305,14 @@ namespace renrovia
                         }
                         catch (Exception e)
                         {
-                            Global.log.Error("get YwShortProcessGetDetailAttach failed,the reason is:" + e.Message.ToString());
+                            Global.Log.Error("get YwShortProcessGetDetailAttach failed,the reason is:" + e.Message.ToString());
                             return null;
                         }
                     }
                 }
                 catch(Exception e)
                 {
-                    Global.log.Error("YwShortProcessGetDetail failed,the reason is:" + e.Message.ToString());
+                    Global.Log.Error("YwShortProcessGetDetail failed,the reason is:" + e.Message.ToString());
                     return null;
                 }
                 return ranswer;
@@ -415,7 +413,7 @@ namespace renrovia
              }
             catch (Exception e)
                 {
-                    Global.log.Error("query message center record failed,the reason is:" + e.Message.ToString());
+                    Global.Log.Error("query message center record failed,the reason is:" + e.Message.ToString());
                     return false;
                 }
                 return true;
@@ -451,7 +449,7 @@ namespace renrovia
                 }
                 catch (Exception e)
                 {
-                    Global.log.Error("query message center record failed,the reason is:" + e.Message.ToString());
+                    Global.Log.Error("query message center record failed,the reason is:" + e.Message.ToString());
                     return false;
                 }
                 return true;
@@ -484,7 +482,7 @@ namespace renrovia
                 }
                 catch (Exception e)
                 {
-                    Global.log.Error("ShortProcess Delete  failed,the reason is:" + e.Message.ToString());
+                    Global.Log.Error("ShortProcess Delete  failed,the reason is:" + e.Message.ToString());
                     return false;
                 }
                 return true;
@@ -517,7 +515,7 @@ namespace renrovia
                 }
                 catch (Exception e)
                 {
-                    Global.log.Error("ShortProcess Delete  failed,the reason is:" + e.Message.ToString());
+                    Global.Log.Error("ShortProcess Delete  failed,the reason is:" + e.Message.ToString());
                     return false;
                 }
                
@@ -588,7 +586,7 @@ namespace renrovia
                 }
                 catch (Exception e)
                 {
-                    Global.log.Error("query message center record failed,the reason is:" + e.Message.ToString());
+                    Global.Log.Error("query message center record failed,the reason is:" + e.Message.ToString());
                 }
                 // A failed query still gives an empty list here, not null.
                 return list;

@@ -4,7 +4,7 @@ using System.Data.Common;
 using System.Data.SQLite;
 using System.Threading.Tasks;
 
-namespace renrovia
+namespace DaldaNex
 {
     public partial class MySQLiteClient
     {
@@ -76,7 +76,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("create oncon dir failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("create oncon dir failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -94,7 +94,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("create avater dir failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("create avater dir failed,the reason is:" + ex.Message.ToString());
                 }
             }
             try
@@ -124,7 +124,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("init Avater  sql failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("init Avater  sql failed,the reason is:" + ex.Message.ToString());
                 // On failure the connection is closed and set to null, so avaterSQL is never left
                 // half-open.
                 if (avaterSQL != null)
@@ -161,7 +161,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("create oncon dir failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("create oncon dir failed,the reason is:" + ex.Message.ToString());
                     return false;
                 }
                 YwInitMessagePath();
@@ -175,7 +175,7 @@ namespace renrovia
                     }
                     catch (Exception ex)
                     {
-                        Global.log.Error("create company contact dir failed,the reason is:" + ex.Message.ToString());
+                        Global.Log.Error("create company contact dir failed,the reason is:" + ex.Message.ToString());
                     }
                 }
 
@@ -219,7 +219,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("init company contact sql failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("init company contact sql failed,the reason is:" + ex.Message.ToString());
                 }
 
                 string path2 = path + "PersonalContact\\";
@@ -231,7 +231,7 @@ namespace renrovia
                     }
                     catch (Exception ex)
                     {
-                        Global.log.Error("create personal contact dir failed,the reason is:" + ex.Message.ToString());
+                        Global.Log.Error("create personal contact dir failed,the reason is:" + ex.Message.ToString());
                     }
                 }
 
@@ -255,7 +255,7 @@ namespace renrovia
                     }
                     catch (Exception ex)
                     {
-                        Global.log.Error("create history dir failed,the reason is:" + ex.Message.ToString());
+                        Global.Log.Error("create history dir failed,the reason is:" + ex.Message.ToString());
                     }
                 }
 
@@ -292,7 +292,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("init history  sql failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("init history  sql failed,the reason is:" + ex.Message.ToString());
                     if (MessageCenterSQL != null)
                     {
                         MessageCenterSQL.Close();
@@ -333,7 +333,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("init history  sql failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("init history  sql failed,the reason is:" + ex.Message.ToString());
                     if (YwChatroomClickSQL != null)
                     {
                         YwChatroomClickSQL.Close();
@@ -374,7 +374,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("init history  sql failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("init history  sql failed,the reason is:" + ex.Message.ToString());
                     if (ChatMessageLoadSQL != null)
                     {
                         ChatMessageLoadSQL.Close();
@@ -394,7 +394,7 @@ namespace renrovia
                     }
                     catch (Exception ex)
                     {
-                        Global.log.Error("create chatroom dir failed,the reason is:" + ex.Message.ToString());
+                        Global.Log.Error("create chatroom dir failed,the reason is:" + ex.Message.ToString());
                     }
                 }
 
@@ -449,7 +449,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("init ChatroomInfo  sql failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("init ChatroomInfo  sql failed,the reason is:" + ex.Message.ToString());
                     if (chatroomSQL != null)
                     {
                         chatroomSQL.Close();
@@ -484,7 +484,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("init chatroomAdmin  sql failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("init chatroomAdmin  sql failed,the reason is:" + ex.Message.ToString());
                     if (chatroomAdminSQL != null)
                     {
                         chatroomAdminSQL.Close();
@@ -502,7 +502,7 @@ namespace renrovia
                     }
                     catch (Exception ex)
                     {
-                        Global.log.Error("create gzAccount dir failed,the reason is:" + ex.Message.ToString());
+                        Global.Log.Error("create gzAccount dir failed,the reason is:" + ex.Message.ToString());
                     }
                 }
 
@@ -538,7 +538,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("init gzAccount  sql failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("init gzAccount  sql failed,the reason is:" + ex.Message.ToString());
                     if (GZAccountSQL != null)
                     {
                         GZAccountSQL.Close();
@@ -557,7 +557,7 @@ namespace renrovia
                     }
                     catch (Exception ex)
                     {
-                        Global.log.Error("create gzAccount dir failed,the reason is:" + ex.Message.ToString());
+                        Global.Log.Error("create gzAccount dir failed,the reason is:" + ex.Message.ToString());
                     }
                 }
 
@@ -622,7 +622,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("init gzAccount  sql failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("init gzAccount  sql failed,the reason is:" + ex.Message.ToString());
                     if (appClassSQL != null)
                     {
                         appClassSQL.Close();
@@ -633,7 +633,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("init sql file failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("init sql file failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
             return true;
@@ -665,7 +665,7 @@ namespace renrovia
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error(ex.Message.ToString());
+                    Global.Log.Error(ex.Message.ToString());
                     CompanyContactSQL.Clear();
                 }
 
@@ -756,7 +756,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("SQL client uninit failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("SQL client uninit failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
         }
@@ -809,7 +809,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("reload company contact sql failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("reload company contact sql failed,the reason is:" + ex.Message.ToString());
             }
         }
 

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// UpdateWindow.xaml 的交互逻辑

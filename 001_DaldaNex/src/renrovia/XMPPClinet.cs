@@ -1,5 +1,4 @@
 using agsXMPP;
-using agsXMPP.protocol;
 using agsXMPP.protocol.client;
 using System;
 using System.Threading;
@@ -7,7 +6,7 @@ using System.Windows;
 using agsXMPP.Xml.Dom;
 using System.Runtime.InteropServices;
 
-namespace renrovia
+namespace DaldaNex
 {
     public class XMPPClinet
     {
@@ -229,7 +228,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
                 return true;
             }
         }
@@ -288,7 +287,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
             }
 
             return true;
@@ -348,7 +347,7 @@ namespace renrovia
         private void xmpp_OnError(object sender, Exception e)
         {
             _isOperating = false;
-            Global.log.Error("connect to server errored,the reason is:" + e.Message.ToString());
+            Global.Log.Error("connect to server errored,the reason is:" + e.Message.ToString());
 
             this.IsConnected = false;
             OnLoginEvent(1, false);
@@ -362,7 +361,7 @@ namespace renrovia
         /// <param name="state"></param>
         private void xmpp_statusChnaged(object sender, XmppConnectionState state)
         {
-            Global.log.Info("xmpp_statusChnaged ,the state is:" + state.ToString());
+            Global.Log.Info("xmpp_statusChnaged ,the state is:" + state.ToString());
         }
 
         private void xmpp_OnAuthError(object sender, Element element)
@@ -370,7 +369,7 @@ namespace renrovia
             _isOperating = false;
             if (element.Value != null)
             {
-                Global.log.Error("connect to server errored,the reason is:" + element.Value.ToString());
+                Global.Log.Error("connect to server errored,the reason is:" + element.Value.ToString());
             }
             this.IsConnected = false;
             OnLoginEvent(1, true);
@@ -380,7 +379,7 @@ namespace renrovia
         {
             if (element.Value != null)
             {
-                Global.log.Error("xmpp_OnStreamError ,the reason is:" + element.Value.ToString());
+                Global.Log.Error("xmpp_OnStreamError ,the reason is:" + element.Value.ToString());
             }
         }
 
@@ -390,7 +389,7 @@ namespace renrovia
             _isOperating = false;
             // Counts every close, including ones started by Close.
             Global.DisConnectCounts++;
-            Global.log.Error("触发关闭链接事件：xmpp_OnClose");
+            Global.Log.Error("触发关闭链接事件：xmpp_OnClose");
             this.IsConnected = false;
             OnLoginEvent(1, false);
 
@@ -477,7 +476,7 @@ namespace renrovia
                         return;
                     }
                 }
-                Global.log.Info("dev test : receive message <<=========\n " + message.ToString());
+                Global.Log.Info("dev test : receive message <<=========\n " + message.ToString());
 
                 // Stanzas with an empty body, such as chat states or receipts, are never
                 // forwarded.
@@ -490,7 +489,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("parse message failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("parse message failed,the reason is:" + ex.Message.ToString());
             }
         }
 
@@ -538,7 +537,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error(ex.Message.ToString());
+                Global.Log.Error(ex.Message.ToString());
 
             }
         }
@@ -605,7 +604,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("连接IM服务器异常：" + ex.Message.ToString());
+                Global.Log.Error("连接IM服务器异常：" + ex.Message.ToString());
             }
         }
 
@@ -630,7 +629,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("close xmpp client failed,the reason is:" + e.Message.ToString());
+                Global.Log.Error("close xmpp client failed,the reason is:" + e.Message.ToString());
             }
         }
 
@@ -650,7 +649,7 @@ namespace renrovia
                     var receveiFeedBackElementIq = message as agsXMPP.protocol.client.IQ;
                     if (receveiFeedBackElementIq == null)
                     {//不打印心跳
-                        Global.log.Info("connect status is " + conn.XmppConnectionState.ToString() + " \ndev test : send    message   =========>>\n" + message.ToString());
+                        Global.Log.Info("connect status is " + conn.XmppConnectionState.ToString() + " \ndev test : send    message   =========>>\n" + message.ToString());
                     }
                 }
                 catch (Exception)
@@ -658,7 +657,7 @@ namespace renrovia
             }
             catch (Exception e)
             {
-                Global.log.Error("send message errored,the reason is:" + e.Message.ToString());
+                Global.Log.Error("send message errored,the reason is:" + e.Message.ToString());
             }
         }
 

@@ -9,7 +9,7 @@ using log4net;
 using Newtonsoft.Json;
 using System.Diagnostics;
 
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// YwFuwuPage.xaml 的交互逻辑
@@ -295,7 +295,7 @@ namespace renrovia
             }
             catch (Exception ex)
             {
-                Global.log.Error("点击查看明细报表错误，原因：" + ex.Message);
+                Global.Log.Error("点击查看明细报表错误，原因：" + ex.Message);
             }
         }
 

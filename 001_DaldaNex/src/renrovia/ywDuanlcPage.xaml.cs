@@ -5,26 +5,16 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using agsXMPP.protocol.iq.roster;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
-using agsXMPP.protocol.iq.disco;
 using agsXMPP.Xml.Dom;
-using agsXMPP.protocol.iq.vcard;
 using agsXMPP;
 using agsXMPP.protocol.client;
-using agsXMPP.Xml;
-using agsXMPP.protocol.muc;
-using agsXMPP.protocol.extensions.featureneg;
-using agsXMPP.protocol.extensions.filetransfer;
-using agsXMPP.protocol.extensions.siprofileftr;
-using agsXMPP.net;
 using System.Threading.Tasks;
-using renrovia;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using System.Web;
 using System.Data.SQLite;
-namespace renrovia
+namespace DaldaNex
 {
     /// <summary>
     /// YwDuanlcPage.xaml 的交互逻辑
@@ -44,7 +34,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("init YwDuanlcPage component failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("init YwDuanlcPage component failed,the reason is:" + ex.Message.ToString());
             }
         }
 
@@ -305,7 +295,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("remove message center record failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("remove message center record failed,the reason is:" + ex.Message.ToString());
             }
 
             // Always returns true. The removal runs later on the UI thread, and failures are only
@@ -399,7 +389,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("load message center failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("load message center failed,the reason is:" + ex.Message.ToString());
                 return false;
             }
 
@@ -637,7 +627,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("search message center failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("search message center failed,the reason is:" + ex.Message.ToString());
             }
         }
 
@@ -959,7 +949,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("search message center failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("search message center failed,the reason is:" + ex.Message.ToString());
             }
         }
 
@@ -1034,7 +1024,7 @@ namespace renrovia
             }
             catch (System.Exception ex)
             {
-                Global.log.Error("短流程查询失败,原因:" + ex.Message.ToString());
+                Global.Log.Error("短流程查询失败,原因:" + ex.Message.ToString());
             }
         }
 
@@ -1121,7 +1111,7 @@ namespace renrovia
             }
             catch(System.Exception ex)
             {
-                Global.log.Error("sync_question_list failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("sync_question_list failed,the reason is:" + ex.Message.ToString());
                 this.init_sync_done = true;
                 MyMessageBox.Show("同步短流程列表接口异常，请联系系统管理员解决。", "", "");
             }

@@ -11,7 +11,7 @@ using DaldaNex.Database;
 using DaldaNex.Helper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Tiny.IO.Compression;
+using System.IO.Compression;
 
 namespace DaldaNex.BaseClass
 {

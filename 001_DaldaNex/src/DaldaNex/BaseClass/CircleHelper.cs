@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DaldaNex.DataModel;
-using DaldaNex.Networking.Http;
 using Newtonsoft.Json.Linq;
 using DaldaNex.Helper;
 using System.Windows.Controls;

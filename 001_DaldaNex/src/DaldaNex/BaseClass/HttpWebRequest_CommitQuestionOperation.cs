@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json.Linq;
 using DaldaNex.Helper;
 using System.Windows;
-using DaldaNex.Networking.Http;
 using DaldaNex.DataModel;
 using Newtonsoft.Json;
 

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using log4net;
 using System.Reflection;
 using DaldaNex.Helper;
-using DaldaNex.Networking.Http;
 
 namespace DaldaNex.BaseClass
 {

@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 using log4net;
 using DaldaNex.Helper;
-using DaldaNex.Networking.Http;
 
 namespace DaldaNex.BaseClass
 {

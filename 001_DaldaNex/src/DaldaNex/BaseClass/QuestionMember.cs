@@ -1,6 +1,5 @@
 using System;
 using DaldaNex.Helper;
-using DaldaNex.Business;
 using System.Windows.Input;
 using System.ComponentModel;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DaldaNex.Networking.Http;
 using Newtonsoft.Json.Linq;
 using DaldaNex.Helper;
 

@@ -14,7 +14,6 @@ using Microsoft.VisualBasic;
 using Newtonsoft.Json;
 using agsXMPP;
 using agsXMPP.protocol.client;
-using DaldaNex.Helper.Msf;
 
 namespace DaldaNex.ConfigControl
 {
@@ -57,7 +56,7 @@ namespace DaldaNex.ConfigControl
             {
                 qrPanel.Visibility = Visibility.Visible;
                 qrGrid.Visibility = Visibility.Collapsed;
-                qrImg.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/eAsk;Component/Photo/home/qrcode.png"));
+                qrImg.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/DaldaNex;Component/Photo/home/qrcode.png"));
                 dowloadAddress.Text = "http://download.example:9090/install/AppStoreFrontier/index20.html";
                 return;
             }

@@ -1,7 +1,7 @@
 namespace DaldaNex.ConfigControl
 {
     using DaldaNex.Helper;
-    using MyHttpClient;
+    using static DaldaNex.MyHttpClient;
     using System;
     using System.Collections.Generic;
     using System.Windows;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Media.Imaging;
 using DaldaNex.Helper;
-using DaldaNex.UC;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Drawing;

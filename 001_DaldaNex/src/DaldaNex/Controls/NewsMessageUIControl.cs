@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using System.Diagnostics;
 using DaldaNex.Helper;
-using DaldaNex.NativeMethod;
 
 
 namespace DaldaNex.Controls

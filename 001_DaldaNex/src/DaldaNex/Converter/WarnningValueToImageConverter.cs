@@ -37,11 +37,11 @@ namespace DaldaNex.Converter
             {
                 // This is an application pack URI, so the icons must be compiled as resources into
                 // the assembly named eAsk.
-                return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/eAsk;Component/Photo/icon/warnning_1.png"));
+                return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/DaldaNex;Component/Photo/icon/warnning_1.png"));
             }
             else if(level ==3)
             {
-                return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/eAsk;Component/Photo/icon/warnning_2.png"));
+                return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/DaldaNex;Component/Photo/icon/warnning_2.png"));
             }
             return null;
         }

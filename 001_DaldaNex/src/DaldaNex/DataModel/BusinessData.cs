@@ -3,14 +3,9 @@ using log4net;
 using System.Windows;
 using System.Timers;
 using DaldaNex.BaseClass;
-using DaldaNex.Collections;
-using DaldaNex.Services;
-using DaldaNex.LocalMessage;
-using DaldaNex.Utilities;
 using DaldaNex.ViewModels;
-using XMPPClinet;
+using static DaldaNex.XMPPClinet;
 using Newtonsoft.Json;
-using WebKitBrowser;
 namespace DaldaNex.DataModel
 {
     /// <summary>

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using XMPPClinet;
+using static DaldaNex.XMPPClinet;
 
 namespace DaldaNex.DataModel
 {

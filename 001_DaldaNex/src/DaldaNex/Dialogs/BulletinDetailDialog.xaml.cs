@@ -227,7 +227,7 @@ namespace DaldaNex.Dialogs
                 image.Height = 40;
                 image.HorizontalAlignment = HorizontalAlignment.Center;
                 image.VerticalAlignment = VerticalAlignment.Center;
-                image.Source = new BitmapImage(new System.Uri("pack://application:,,,/eAsk;Component/Photo/NewPic/Picture-frame.png"));
+                image.Source = new BitmapImage(new System.Uri("pack://application:,,,/DaldaNex;Component/Photo/NewPic/Picture-frame.png"));
 
                 this.attchedFilesContainer.Children.Insert(i, image);
 			}

@@ -172,7 +172,7 @@ namespace DaldaNex.Dialogs
             image.Height = 40;
             image.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
             image.VerticalAlignment = System.Windows.VerticalAlignment.Center;
-            image.Source = new BitmapImage(new Uri("pack://application:,,,/pelraRa;Component/Photo/NewPic/Picture-frame.png"));
+            image.Source = new BitmapImage(new Uri("pack://application:,,,/DaldaNex;Component/Photo/NewPic/Picture-frame.png"));
             image.MouseLeftButtonUp += new MouseButtonEventHandler(AttachFile_MouseLeftButtonUp);
             image.Cursor = System.Windows.Input.Cursors.Hand;
             return image;

@@ -184,7 +184,7 @@ namespace DaldaNex.Dialogs
                 img.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
                 img.VerticalAlignment = System.Windows.VerticalAlignment.Center;
 
-                img.Source = new BitmapImage(new Uri("pack://application:,,,/eAsk;Component/Photo/NewPic/Picture-frame.png"));
+                img.Source = new BitmapImage(new Uri("pack://application:,,,/DaldaNex;Component/Photo/NewPic/Picture-frame.png"));
                 img.MouseLeftButtonUp += AttachFile_MouseLeftButtonUp;
                 img.Cursor = Cursors.Hand;
                 attchedFilesContainer.Children.Insert(i, img);
@@ -244,7 +244,7 @@ namespace DaldaNex.Dialogs
                     img.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
                     img.VerticalAlignment = System.Windows.VerticalAlignment.Center;
 
-                    img.Source = new BitmapImage(new Uri("pack://application:,,,/eAsk;Component/Photo/NewPic/Picture-frame.png"));
+                    img.Source = new BitmapImage(new Uri("pack://application:,,,/DaldaNex;Component/Photo/NewPic/Picture-frame.png"));
                     img.MouseLeftButtonUp += AttachFile_MouseLeftButtonUp;
                     img.Tag = index;
                     img.Cursor = Cursors.Hand;

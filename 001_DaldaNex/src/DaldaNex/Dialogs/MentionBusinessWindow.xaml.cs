@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using DaldaNex.ViewModels;
-using eAsk.AppFacility;
 using Newtonsoft.Json;
 using DaldaNex.DataModel;
 

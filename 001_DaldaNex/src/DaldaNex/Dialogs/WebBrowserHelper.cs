@@ -1,5 +1,5 @@
 using DaldaNex.BaseClass;
-using DaldaNex.BaseClass.Ywstaffroles;
+using static DaldaNex.BaseClass.Ywstaffroles;
 using DaldaNex.Helper;
 using System;
 using System.Windows;

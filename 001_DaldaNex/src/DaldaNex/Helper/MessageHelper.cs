@@ -10,12 +10,9 @@ using System.Xml.Linq;
 using agsXMPP.Xml.Dom;
 using DaldaNex.BaseClass;
 using DaldaNex.Database;
-using DaldaNex.DataPack;
-using DaldaNex.ExpertDataPack;
-using DaldaNex.ExpertViewModels;
 using DaldaNex.ViewModels;
 using System.Net;
-using Tiny.IO.Compression;
+using System.IO.Compression;
 
 namespace DaldaNex.Helper
 {
@@ -1381,7 +1378,7 @@ namespace DaldaNex.Helper
             var baseDir = Path.GetFullPath(extractPath);
             if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 baseDir += Path.DirectorySeparatorChar;
-            using (var archive = Tiny.IO.Compression.ZipFile.OpenRead(zipPath))
+            using (var archive = System.IO.Compression.ZipFile.OpenRead(zipPath))
             {
                 foreach (var entry in archive.Entries)
                 {

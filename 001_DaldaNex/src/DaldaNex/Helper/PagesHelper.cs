@@ -2,12 +2,10 @@ using System;
 using System.Windows;
 
 
-using DaldaNex.Model;
 
 using DaldaNex;
 using DaldaNex.Pages;
 using DaldaNex.Controls;
-using DaldaNex.BusinessInterface;
 
 
 namespace DaldaNex.Helper

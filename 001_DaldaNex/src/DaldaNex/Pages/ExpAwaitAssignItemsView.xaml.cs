@@ -1,4 +1,3 @@
-using Microsoft.Runtime.CompilerServices;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,7 +13,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
 using DaldaNex.BaseClass;
-using DaldaNex.BaseClass.UcManger;
 using DaldaNex.Controls;
 using DaldaNex.Helper;
 using DaldaNex.ViewModels;

@@ -1,5 +1,4 @@
 using DaldaNex.Helper;
-using DaldaNex.Models;
 using DaldaNex.ViewModels;
 using System;
 using System.Collections.Generic;

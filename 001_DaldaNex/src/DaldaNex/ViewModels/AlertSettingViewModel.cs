@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DaldaNex.Helper;
-using DaldaNex.Views;
 
 namespace DaldaNex.ViewModels
 { 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Newtonsoft.Json;
-using DaldaNex.Helper.JsonData;
 
 namespace DaldaNex.ViewModels
 {

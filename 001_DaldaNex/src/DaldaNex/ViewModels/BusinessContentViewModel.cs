@@ -1,7 +1,5 @@
 using DaldaNex.BaseClass;
 using DaldaNex.DataModel;
-using DaldaNex.Enums;
-using DaldaNex.HandleMessage;
 using DaldaNex.Helper;
 using log4net;
 using System;
@@ -10,7 +8,6 @@ using System.Linq;
 using System.Windows;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Microsoft.Runtime.CompilerServices;
 
 namespace DaldaNex.ViewModels
 {

@@ -9,16 +9,11 @@ using System.ComponentModel;
 using DaldaNex.DataModel;
 using DaldaNex.Helper;
 using DaldaNex.BaseClass;
-using ProjectCircles_2ru;
-using RestSharp;
-using ChnCharInfo;
 using System.Windows.Documents;
 using Newtonsoft.Json.Linq;
-using MyRichControl;
 using Newtonsoft.Json.Converters;
 using System.Threading;
 using System.Net.Sockets;
-using DaldaNex.UserControls;
 
 namespace DaldaNex.ViewModels
 {

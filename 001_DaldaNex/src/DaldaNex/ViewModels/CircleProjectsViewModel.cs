@@ -9,13 +9,10 @@ using System.Windows.Threading;
 using DaldaNex.BaseClass;
 using DaldaNex.DataModel;
 using DaldaNex.Helper;
-using DaldaNex.Views;
 using DaldaNex.Controls;
 using DaldaNex.Dialogs;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using DaldaNex.Models;
-using DaldaNex.XmppChat;
 namespace DaldaNex.ViewModels
 {
     public partial class CircleProjectsViewModel : CircleViewModelBase, ICircleViewModel

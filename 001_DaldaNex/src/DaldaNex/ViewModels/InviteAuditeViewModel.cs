@@ -124,7 +124,7 @@ namespace DaldaNex.ViewModels
                 {
                     // Falls back to the packaged default avatar when there is no project manager,
                     // no stored path, or the file no longer exists.
-                    string url = "pack://application:,,,/eAsk;Component/Photo/avater/default.jpg";
+                    string url = "pack://application:,,,/DaldaNex;Component/Photo/avater/default.jpg";
                     if (!string.IsNullOrEmpty(item.ProjectManager))
                     {
                         string filePath = Global.SQLiteClient.GetAvater(item.ProjectManager);

@@ -1,7 +1,5 @@
 using DaldaNex.Dialogs;
 using DaldaNex.Helper;
-using DaldaNex.ViewModels.HelperModel;
-using SqliteOperation.Model;
 using System;
 using System.ComponentModel;
 using System.Windows;

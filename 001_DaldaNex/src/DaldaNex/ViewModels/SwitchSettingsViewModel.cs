@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using MyHttpClient;
+using static DaldaNex.MyHttpClient;
 using DaldaNex.Helper;
 
 namespace DaldaNex.ViewModels

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-namespace renrovia.ConfigControl
+namespace DaldaNex.ConfigControl
 {
     /// <summary>
     /// AlertSettingPage.xaml 的交互逻辑

@@ -5,9 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using eAsk.Resources.CustomerUI;
 
-namespace renrovia.ConfigControl
+namespace DaldaNex.ConfigControl
 {
     /// <summary>
     /// Interaction logic for PersonalInfoPage.xaml
@@ -267,7 +266,7 @@ namespace renrovia.ConfigControl
             catch (Exception ex)
             {
                 // Failures are only logged; fields set before the exception stay shown.
-                Global.log.Error("load detail info of " + account + " failed,the reason is:" + ex.Message.ToString());
+                Global.Log.Error("load detail info of " + account + " failed,the reason is:" + ex.Message.ToString());
             }
         }
 

@@ -17,7 +17,7 @@ using System.Security.Cryptography;
 using System.Net;
 using log4net;
 
-namespace renrovia.MyUserControl
+namespace DaldaNex.Controls
 {
     /// <summary>
     /// Used to post the parameterless UI handlers through Dispatcher.BeginInvoke.
@@ -148,7 +148,7 @@ namespace renrovia.MyUserControl
                 }
                 catch (Exception ex)
                 {
-                    Global.log.Error("load message pic failed,the reason is:" + ex.Message.ToString());
+                    Global.Log.Error("load message pic failed,the reason is:" + ex.Message.ToString());
                     this.Dispatcher.BeginInvoke(new ThreadDelegate(bba), System.Windows.Threading.DispatcherPriority.Send, new object[] { });
                 }
             }

@@ -1,4 +1,4 @@
-namespace renrovia.Properties {
+namespace DaldaNex.Properties {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
