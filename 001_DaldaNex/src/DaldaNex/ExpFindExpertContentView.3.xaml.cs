@@ -82,7 +82,7 @@ namespace DaldaNex
                 iq.To = new Jid(CurrentAccount);
                 iq.Query = new Element("query", "", "http://jabber.org/protocol/muc#owner");
 
-                Element ele = new Element("destroy ");
+                Element ele = new Element("destroy");
                 ele.SetAttribute("jid", ConfigManager.CurrentUserName + "@" + Global.XMPPClient.IM_Server);
                 Element eleReason = new Element("reason", "quit");
                 ele.AddChild(eleReason);
@@ -168,7 +168,7 @@ namespace DaldaNex
                     }
                     // Sends the current conversation as the room, not roomjid; the two are the
                     // same only while the room is still open.
-                    await Global.HttpClient.RequestQuitChatroom(CurrentAccount, ConfigManager.CurrentUserName, unameToDismis);
+                    await Global.HttpClient.RemoveMemberFromChatroom(CurrentAccount, ConfigManager.CurrentUserName, unameToDismis);
 
 
                     // Cleared once the quit request completes, before the local cleanup is queued

@@ -256,12 +256,12 @@ namespace DaldaNex
             if (QuestionMember == null)
             {  
                 MemberInfo info = new MemberInfo();
-                info.UserName = Global.XMPPClient.MyJID.User;
+                info.UserName = ConfigManager.CurrentUserName;
                 info.MyNickName = _nameText;
                 info.MyFullRole = GlobalFunction.Utf8Bytes(_position);
                 info.MyDescription = GlobalFunction.Utf8Bytes(_organize);
                 info.UserState = UserState.Online;
-                await HttpRequestMemberInfo.Call.RequestJoinChatRoom(CurrentAccount, Global.XMPPClient.MyJID.User, info);
+                await HttpRequestMemberInfo.Call.RequestJoinChatRoom(CurrentAccount, ConfigManager.CurrentUserName, info);
             }
             else
             {

@@ -147,6 +147,74 @@ namespace DaldaNex
                 }
                 return memberquery_args;
             }
+
+            /// <summary>
+            /// 自己加入聊天室：服务器上登记为成员，再以 MUC presence 进入房间
+            /// </summary>
+            public async Task<int> RequestJoinChatRoom(string roomjid, string account, MemberInfo info)
+            {
+                int status = 1;
+                try
+                {
+                    string strID = "";
+                    lock (mutex) { strID = id++.ToString(); }
+
+                    StringBuilder sb = new StringBuilder();
+                    StringWriter sw = new StringWriter(sb);
+                    using (JsonWriter writer = new JsonTextWriter(sw))
+                    {
+                        writer.Formatting = Formatting.Indented;
+                        writer.WriteStartObject();
+                        writer.WritePropertyName("version");
+                        writer.WriteValue("1.0");
+                        writer.WritePropertyName("id");
+                        writer.WriteValue(strID);
+                        writer.WritePropertyName("type");
+                        writer.WriteValue("m1_chatroom_member_add");
+                        writer.WritePropertyName("action");
+                        writer.WriteValue("request");
+                        writer.WritePropertyName("roomJID");
+                        writer.WriteValue(roomjid);
+                        writer.WritePropertyName("userJID");
+                        writer.WriteValue(account + "@" + Global.XMPPClient.IM_Server);
+                        writer.WritePropertyName("sysflag");
+                        writer.WriteValue("true");
+                        writer.WritePropertyName("memberlist");
+                        writer.WriteStartArray();
+                        writer.WriteStartObject();
+                        writer.WritePropertyName("memberJID");
+                        writer.WriteValue(info.UserName + "@" + Global.XMPPClient.IM_Server);
+                        writer.WritePropertyName("nick");
+                        writer.WriteValue(info.MyNickName);
+                        writer.WritePropertyName("role");
+                        writer.WriteValue("member");
+                        writer.WriteEndObject();
+                        writer.WriteEndArray();
+                        writer.WriteEndObject();
+                    }
+                    string strPara = sb.ToString();
+                    sw.Close();
+                    string strResult = await GetHttpResponse(ECUrl.Invoke.UrlChatroomServer, strPara);
+                    if (string.IsNullOrEmpty(strResult))
+                    {
+                        return status;
+                    }
+                    JObject jobj = JObject.Parse(strResult);
+                    if (jobj["status"] != null)
+                    {
+                        status = int.Parse(jobj["status"].ToString());
+                    }
+                    if (status == 0)
+                    {
+                        Global.XMPPClient.RequestJoinChatroom(roomjid, account + "@" + Global.XMPPClient.IM_Server);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Global.Log.Error("join chatroom failed,the reason is:" + ex.Message.ToString());
+                }
+                return status;
+            }
         }
     }
 }

@@ -527,5 +527,77 @@ namespace DaldaNex
             YwQuestionName = "";
             StateDesc = "";
         }
+
+        // 消息中心（会话列表）记录
+        public string MessageType { get; set; }
+        public string CenterType { get; set; }
+        public string LastMessageContent { get; set; }
+        public string LastMessageTime { get; set; }
+        public int UnreadMessageCount { get; set; }
+        public string Extra { get; set; }
+
+        /// <summary>
+        /// Extra 的 JSON 对象；Extra 为空或不是 JSON 对象时为 null
+        /// </summary>
+        public Newtonsoft.Json.Linq.JObject ExtraObject
+        {
+            get
+            {
+                try
+                {
+                    return string.IsNullOrEmpty(Extra) ? null : Newtonsoft.Json.Linq.JObject.Parse(Extra);
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
+            }
+        }
+
+        public Newtonsoft.Json.Linq.JObject ExtraAsString
+        {
+            get { return ExtraObject; }
+        }
+
+        // 问题单记录
+        public string displaytype { get; set; }
+        public string Questionsum { get; set; }
+        public string QuestionDate { get; set; }
+        public string AskId { get; set; }
+        public string AskQAccount { get; set; }
+
+        /// <summary>
+        /// 从服务器返回的问题单（qry）或短流程（querysp）记录填充
+        /// </summary>
+        public void Loadrecord(string type, string account, Newtonsoft.Json.Linq.JObject data)
+        {
+            displaytype = type;
+            if (!string.IsNullOrEmpty(account))
+                Account = account;
+            if (data == null)
+                return;
+            if (data["question_id"] != null)
+                QuestionId = data["question_id"].ToString();
+            if (data["group_id"] != null)
+                Account = data["group_id"].ToString();
+            if (data["question_no"] != null)
+                QuestionNo = data["question_no"].ToString();
+            if (data["question_title"] != null)
+                YwQuestionName = data["question_title"].ToString();
+            if (data["question_status"] != null)
+            {
+                int state = QuestionState;
+                int.TryParse(data["question_status"].ToString(), out state);
+                QuestionState = state;
+            }
+            if (data["question_time"] != null)
+            {
+                QuestionDate = data["question_time"].ToString();
+                DisplayTime = QuestionDate;
+                CreateTime = QuestionDate;
+            }
+            if (data["question_sum"] != null)
+                Questionsum = data["question_sum"].ToString();
+        }
     }
 }

@@ -244,5 +244,18 @@ namespace DaldaNex
         /// </summary>
         public MessageData()
         { }
+
+        /// <summary>
+        /// 消息文字
+        /// </summary>
+        public string msgtext
+        {
+            get { return MessageContent; }
+        }
+
+        public MessageRecord ConvertToMessageRecord()
+        {
+            return Helper.MessageHelper.ConvertToMessageRecord(this);
+        }
     }
 }

@@ -112,7 +112,7 @@ namespace DaldaNex
                 #endregion
 
                 #region 圈子聊天室处理
-                var chatroom = await DealChatRoomMessage(e.message, e.account);
+                var chatroom = await HandleMucMessage(e.message, e.account);
                 if (chatroom) {
                     Global.Log.Info("HandlerMessage: Handle Chatroom message finish. id = " + e.id);
                     return true;
@@ -120,7 +120,7 @@ namespace DaldaNex
                 #endregion
 
                 #region 业务咨询处理
-                var ask = await HandlerBusinessMessage(e);
+                var ask = await HandlerDispatheToCircleMessage(e);
                 if (ask) {
                     Global.Log.Info("HandlerMessage: 转派到商机单的消息处理结束. id = " + e.id);
                     return true;
@@ -138,7 +138,7 @@ namespace DaldaNex
 
                 #region 短流程消息处理
 
-                var shore = await HandlerShortProcessMessage(e);  //短流程处理
+                var shore = await HandlerShortProcessMessage(e, roomAccount == ConfigManager.CurrentUserName);  //短流程处理
                 if (shore) {
                     Global.Log.Info("HandlerMessage: Handle short workflow message finish. id = " + e.id);
                     return true;
@@ -147,7 +147,7 @@ namespace DaldaNex
                 #endregion
 
                 #region 转派到圈子的消息处理
-                var circle = await HandlerCircleMessage(e);  
+                var circle = await ProcessChatRoomMessage(e);
                 if (circle) {
                     Global.Log.Info("HandlerMessage: 转派到圈子的消息处理结束. id = " + e.id);
                     return true;
@@ -185,15 +185,6 @@ namespace DaldaNex
                     Global.Log.Info("HandlerMessage: Deal File receive message finished, return. id = " + e.id);
                     return true;
                 }
-                #endregion
-
-                #region
-                var findexpert = await this.HandleFindExpertMessage(e, e.message, data, record, account, roomAccount);
-                if (findexpert) {
-                    Global.Log.Info("HandlerMessage: Deal M1Extend message finished, return. id = " + e.id);
-                    return true;
-                }
-
                 #endregion
 
                 // Only messages carrying neither the extended nor the file protocol marker are
@@ -310,7 +301,8 @@ namespace DaldaNex
                     return true;
                 }
 
-                // Messages matching no group prefix are still reported as handled once stored.
+                // Messages matching no group prefix are stored and shown in the find-expert views.
+                MessageHelper.UiZzjUpdateUnreadAndMessage(account, e.message, record, data, e);
                 return true;// 默认消息处理完成done
 
             }

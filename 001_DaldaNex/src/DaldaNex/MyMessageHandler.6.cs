@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using agsXMPP;
 using agsXMPP.Xml.Dom;
 using Newtonsoft.Json;
+using static DaldaNex.XMPPClinet;
 
 namespace DaldaNex
 {
@@ -18,7 +19,7 @@ namespace DaldaNex
         /// message has been handled, including the early return for the user's own sent message.
         /// Any exception is rethrown unchanged to the caller.
         /// </summary>
-        private async Task<bool> ProcessChatRoomMessage(agsXMPP.protocol.client.Message e)
+        private async Task<bool> ProcessChatRoomMessage(MessageEventArgs e)
         {
             try
             {
@@ -185,7 +186,7 @@ namespace DaldaNex
                         // Index 0 of the parsed account is the room account, index 1 is the
                         // sender's phone number, and index 2 is the server-side room name. That
                         // last value is compared with this client's resource key below.
-                        string[] accountArray = ParserAccount(e.account);
+                        string[] accountArray = ParserAccount(e.account).ToArray();
                         string sendAccount = accountArray[0];
                         string fromPhoneno = accountArray[1];
                         string serverChatroomName = accountArray[2];

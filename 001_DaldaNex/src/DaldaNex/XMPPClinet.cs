@@ -16,8 +16,7 @@ namespace DaldaNex
         private bool _hasRecevieTestPing = false;
         private bool _isOperating = false;
         private bool _isConnected = false;
-
-        private string _im_server = "im.server.example";
+        private bool _isInited = false;
 
         /// <summary>
         /// 初始化信息
@@ -30,13 +29,17 @@ namespace DaldaNex
         /// <summary>
         /// 初始化
         /// </summary>
-        public void Init(string pro)
+        public void Init(string pro = null)
         {
             //设置省的配置
             if (!string.IsNullOrEmpty(pro))
             {
                 conn.SetProvinceConfig(pro);
             }
+            //窗口加载和登录时都会调用，接口只绑定一次
+            if (_isInited)
+                return;
+            _isInited = true;
             //绑定接口
 
 
@@ -86,6 +89,7 @@ namespace DaldaNex
             conn.OnSocketError -= this.xmpp_OnError;
             conn.OnStreamError -= this.xmpp_OnStreamError;
             conn.OnXmppConnectionStateChanged -= this.xmpp_statusChnaged;
+            _isInited = false;
 
             conn.Close();
             IsOperating = false;
@@ -94,9 +98,10 @@ namespace DaldaNex
         public string TestPingID { get => _testpingID; set => _testpingID = value; }
         public TimeSpan ReciveTestPingTime { get => _recevie_testpingTime; set => _recevie_testpingTime = value; }
         public bool HasRecevieTestPing { get => _hasRecevieTestPing; set => _hasRecevieTestPing = value; }
-        public string IM_Server { get => _im_server; set => _im_server = value; }
+        public string IM_Server { get => ConfigManager.IMServer; set => ConfigManager.IMServer = value; }
         public bool IsOperating { get => _isOperating; set => _isOperating = value; }
         public bool IsConnected { get => _isConnected; set => _isConnected = value; }
+        public Jid MyJID { get => new Jid(conn.Username + "@" + IM_Server); }
 
         //登录响应事件
         public delegate void XMPPLoginEventHandler(object sender, int status, bool error);
@@ -375,7 +380,7 @@ namespace DaldaNex
                 conn.Server = IM_Server;
                 conn.ConnectServer = IM_Server;
                 conn.Priority = 0;
-                conn.Port = 4222;
+                conn.Port = ConfigManager.IMPort;
                 conn.UseSSL = false;
                 conn.AutoPresence = true;
                 conn.AutoRoster = true;
@@ -420,6 +425,19 @@ namespace DaldaNex
             {
                 Global.Log.Error("发送消息给IM异常:" + ex.Message.ToString());
             }
+        }
+
+        /// <summary>
+        /// 请求加入聊天室
+        /// </summary>
+        public void RequestJoinChatroom(string roomjid, string userjid)
+        {
+            Presence presence = new Presence();
+            presence.From = new Jid(userjid);
+            presence.To = new Jid(roomjid + "/" + ConfigManager.CurrentUserName + "_" + ConfigManager.ResourceKey); //后面附带设备类型
+            Element x = new Element("x", "", "http://jabber.org/protocol/muc");
+            presence.AddChild(x);
+            SendMessage(presence);
         }
 
         public void Test()

@@ -1206,7 +1206,7 @@ namespace DaldaNex
                     Global.SQLiteClient.YwShortProcessAdd(rec);
 
                     //加入我的会话
-                    await Global.XMPPClient.RequestJoinChatroom(rec.Account, Global.CurrentUserName + "@" + Global.XMPPClient.IM_Server);// 从服务器请求加入多人聊天室
+                    Global.XMPPClient.RequestJoinChatroom(rec.Account, Global.CurrentUserName + "@" + Global.XMPPClient.IM_Server);// 从服务器请求加入多人聊天室
 
                     this.Insert(rec);
                 }

@@ -1,17 +1,31 @@
 using System;
+using DaldaNex.Helper;
 
 namespace DaldaNex.BaseClass
 {
     /// <summary>
-    /// Builds every server endpoint from one fixed origin, switched between two path layouts by
-    /// IsDynamicUrl.
+    /// Builds every server endpoint from one origin (the server host and port settings), switched
+    /// between two path layouts by IsDynamicUrl.
     /// </summary>
     public class ECUrl
     {
         public const string Http = "http://";
-        public const string Host = "api.service.example";
-        public const string Port = ":9060";
-        public const string BaseUrl_Fix = Http + Host + Port;
+        /// <summary>
+        /// Host and port come from the settings (ConfigManager.HttpServerHost/HttpServerPort), so
+        /// every URL below follows a change at once.
+        /// </summary>
+        public static string Host
+        {
+            get { return ConfigManager.HttpServerHost; }
+        }
+        public static string Port
+        {
+            get { return ":" + ConfigManager.HttpServerPort; }
+        }
+        public static string BaseUrl_Fix
+        {
+            get { return Http + Host + Port; }
+        }
         public static ECUrl Invoke
         {
             get { return instance; }
@@ -23,10 +37,12 @@ namespace DaldaNex.BaseClass
         public static bool IsDynamicUrl = false;
         public static string DynamicName = ""; // 默认动态名称
         /// <summary>
-        /// This is computed once at type initialization from BaseUrl_Fix, so IsDynamicUrl and
-        /// DynamicName never affect it.
+        /// Built from BaseUrl_Fix only, so IsDynamicUrl and DynamicName never affect it.
         /// </summary>
-        public static string FourAAccountUrl = BaseUrl_Fix  + "/throwbill/CXF/rest/";
+        public static string FourAAccountUrl
+        {
+            get { return BaseUrl_Fix + "/throwbill/CXF/rest/"; }
+        }
 
         /// <summary>
         /// This is the single shared instance behind Invoke. Its properties hold no state of their

@@ -725,6 +725,31 @@ namespace DaldaNex.Controls
             }
         }
 
+        /// <summary>
+        /// 群聊中自己发出的消息：单击发送状态查看已读/未读成员
+        /// </summary>
+        private async void sendstatus_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                if (Message == null || !Message.IsChatroom || Message.Direction != MessageData.SendDirection.Outing)
+                    return;
+                var args = await Global.HttpClient.QueryChatRoomMsgReadStatus(Message.SendAccount, Message.ID);
+                if (args == null || args.status != 0)
+                    return;
+                Point p = this.sendstatus.PointToScreen(new Point(0, 0));
+                QueryStatusWindow win = new QueryStatusWindow();
+                win.Left = p.X;
+                win.Top = p.Y;
+                win.Show();
+                await win.LoadStatus(args.readList, args.unReadList);
+            }
+            catch (Exception ex)
+            {
+                Global.Log.Error("查询群消息已读状态失败: " + ex.Message);
+            }
+        }
+
         private void Image_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
         {
             PersonInfoViewWindow win = new PersonInfoViewWindow();

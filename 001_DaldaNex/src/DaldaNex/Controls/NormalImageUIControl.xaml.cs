@@ -555,7 +555,7 @@ namespace DaldaNex.Controls
                         }
                         // The thumbnail is uploaded first, then the original. Both are uploaded
                         // under the bare Filename.
-                        smallid = await Global.HttpClient.RequestUploadFile(Filename, data2);
+                        smallid = await Global.HttpClient.UploadFile(Filename, data2);
                         fs1.Close();
                     }
 
@@ -579,7 +579,7 @@ namespace DaldaNex.Controls
                         }
                         read = fileStream.Read(data, total, count);
                     }
-                    bigid = await Global.HttpClient.RequestUploadFile(Filename, data);
+                    bigid = await Global.HttpClient.UploadFile(Filename, data);
                     fileStream.Close();
                 }
                 // Controls, XMPP state and view models are touched on the dispatcher thread.

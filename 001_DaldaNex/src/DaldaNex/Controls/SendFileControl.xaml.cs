@@ -214,7 +214,7 @@ namespace DaldaNex.Controls
                 using (FileStream fileStream = new FileStream(this.Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     bytes = GetBytes(fileStream);
-                    url = await Global.HttpClient.RequestUploadFile(fileName, bytes);
+                    url = await Global.HttpClient.UploadFile(fileName, bytes);
                     fileStream.Close();
                 }
                 // A file already saved under this name is kept, and the copy is made only when

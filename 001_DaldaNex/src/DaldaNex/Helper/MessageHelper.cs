@@ -240,7 +240,7 @@ namespace DaldaNex.Helper
             Global.XMPPClient.SendMessage(msg);
             // The status update runs on a pool task that nobody waits for, so the send is not held
             // up by the database write.
-            Task.Factory.StartNew(() => Global.SQLiteClient.YwUpdateMessageRecord(toaccount, data, updateStateOnly: true));
+            Task.Factory.StartNew(() => Global.SQLiteClient.YwUpdateMessageRecord(toaccount, data, false, false));
         }
 
         public static async Task RetrySend(MessageData msg)

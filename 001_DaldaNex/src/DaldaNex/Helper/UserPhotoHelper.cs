@@ -14,7 +14,7 @@ namespace DaldaNex.Helper
             BitmapImage _image = null;
             try
             {
-                MyHttpClient.DownloadPhotoEventArgs _avaterEntity = await Global.HttpClient.RequestDownloadAvaterAsyn(mobile, 1);
+                MyHttpClient.DownloadPhotoEventArgs _avaterEntity = await Global.HttpClient.RequestPhoto(mobile, 1);
                 // A non-zero status or a missing body falls back to the default without touching
                 // the file or the database.
                 if (_avaterEntity == null || _avaterEntity.Status != 0 || _avaterEntity.PhotoContent == null)
@@ -107,7 +107,7 @@ namespace DaldaNex.Helper
                 }
                 else
                 {
-                    _needDown = await Global.HttpClient.RequestCheckNeedDownloadAvaterAsyn(mobile, _lastUpdateTime, 1);
+                    _needDown = await Global.HttpClient.IsUpLoadMyPhoto(mobile, 1, _lastUpdateTime);
                 }
 
                 if (_needDown)

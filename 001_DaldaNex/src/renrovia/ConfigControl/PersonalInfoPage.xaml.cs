@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using DaldaNex.BaseClass;
 
 namespace DaldaNex.ConfigControl
 {

@@ -317,7 +317,7 @@ namespace DaldaNex.Controls
                     }
                     // The thumbnail is uploaded before the original. Both ids are needed before
                     // the message can be sent.
-                    string smallid = await Global.HttpClient.RequestUploadFile(Filename, data);
+                    string smallid = await Global.HttpClient.UploadFile(Filename, data);
                     data = null;
                     readLength = 0;
                     counter = 0;
@@ -338,7 +338,7 @@ namespace DaldaNex.Controls
                         }
                         readLength = fileStream.Read(data, counter, len);
                     }
-                    string bigid = await Global.HttpClient.RequestUploadFile(Filename, data);
+                    string bigid = await Global.HttpClient.UploadFile(Filename, data);
                     data = null;
                     fileStream.Close();
                     // BeginToUpLoad runs on a thread-pool task, so control updates and the send
