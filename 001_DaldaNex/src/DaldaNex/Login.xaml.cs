@@ -212,7 +212,7 @@ namespace DaldaNex
         /// may be raised off the UI thread, so all control access is posted to the Dispatcher.
         /// Status 0 is success; a null argument is treated as failure.
         /// </summary>
-        private void RequestLogin(object sender, RequestLoginEventArgs e)
+        private void RequestLogin(object sender, MyHttpClient.RequestLoginEventArgs e)
         {
             HttpRequestAccounts.Call.RequestLoginEvent -= RequestLogin;
 
@@ -265,7 +265,7 @@ namespace DaldaNex
                           
                             Global.IMAccount = e.IMAccount;
                             Global.IMPassword = e.IMPassword;
-                            ConfigManager.CurrentNickName = e.NickName;
+                            ConfigManager.CurrentNickName = e.nickname;
                             // ResourceKey is the per-machine key sent as the XMPP resource and
                             // with every heartbeat. CloseSelfIfLoginAnother compares against it to
                             // tell this client from another sign-in.
@@ -309,7 +309,7 @@ namespace DaldaNex
                 {
                     //login failed-----------
                     CancelLogin();
-                    tip.Text = e == null ? "登录异常，请联系管理员解决！" : e.Description;
+                    tip.Text = e == null ? "登录异常，请联系管理员解决！" : e.desc;
                     Global.Log.Error(tip.Text);
                 }
             }));
@@ -1017,13 +1017,4 @@ namespace DaldaNex
             { }
         }
     }
-
-   
-
-
-
-
-    public delegate void ThreadDelegate();
-
-    public delegate void CloseEventHandler();
 }

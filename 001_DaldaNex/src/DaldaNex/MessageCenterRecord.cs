@@ -385,6 +385,11 @@ namespace DaldaNex
             get;
             set;
         }
+        public string QuestionCopyTo
+        {
+            get;
+            set;
+        }
         public string StateDesc
         {
             get;
@@ -440,6 +445,38 @@ namespace DaldaNex
             }
         }
 
+
+        private bool isVideoConf = false;
+        public bool IsVideoConf
+        {
+            get
+            {
+                return this.isVideoConf;
+            }
+            set
+            {
+                if (this.isVideoConf != value)
+                {
+                    this.isVideoConf = value;
+                    this.ReportPropertyChanged("IsVideoConf");
+                }
+            }
+        }
+
+        /**
+         * 传阅中心条目（专家传阅列表）
+         * */
+        public string QUESTION_ID { get; set; }
+        public string CONTENT_CODE { get; set; }
+        public string QUESTION_CONTENT { get; set; }
+        public string SPREADER_NAME { get; set; }
+        public string SPREADER_MOBILE { get; set; }
+        public string BEINSTRUCTER_NAMES { get; set; }
+        public string BEINSTRUCTER_MOBILES { get; set; }
+        public string QUESTION_STATUS { get; set; }
+        public string QUESTION_STATUS_DESC { get; set; }
+        public DateTime ASK_TIME { get; set; }
+        public string QUESTION_TITLE { get; set; }
 
         public MessageCenterRecord YwQuestion
         {

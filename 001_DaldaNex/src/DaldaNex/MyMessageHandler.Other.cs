@@ -128,7 +128,7 @@ namespace DaldaNex
         {
             await Task.Run(() =>
             {
-                data.SendTime = e.sendTime;
+                data.SendTime = e.sendtime;
                 data.QuestionId = e.id;
                 data.ReceiveAccount = e.from;
                 data.SourceFrom = e.sourceFrom;

@@ -525,14 +525,14 @@ namespace DaldaNex
                 pageType = Global.PageType.MessageCenter;
                 set_tab_ischecked(2);
                 ContentFrame.Navigate(Global.MessageCenterPage);
-                // When the list has entries, its first entry is selected and opened. A Type of 1
+                // When the list has entries, its first entry is selected and opened. An AccountType of 1
                 // is passed to ChatWithBody as true, anything else as false.
                 ObservableCollection<MessageCenterRecord> messagecenterlist = Global.MessageCenterPage.MessageCenterList;
                 if (messagecenterlist.Count > 0)
                 {
                     Global.MessageCenterPage.set_selected_item(0);
                     MessageCenterRecord firstitem = messagecenterlist[0];
-                    if (firstitem.Type == 1)
+                    if (firstitem.AccountType == 1)
                         ChatWithBody(firstitem.Account, true, String.Empty, false);
                     else
                         ChatWithBody(firstitem.Account, false, String.Empty, false);

@@ -244,7 +244,7 @@ namespace DaldaNex
         }
 
         /// <summary>
-        /// isforce is true only for the startup check. It marks the dialog IsFocused, and when no
+        /// isforce is true only for the startup check. It marks the dialog IsForce, and when no
         /// update is found it starts the 10-minute timer. A startup check that finds an update
         /// leaves the timer stopped. Errors are logged and dropped.
         /// </summary>
@@ -262,10 +262,10 @@ namespace DaldaNex
                         {
                             UpdateWindow dlg = new UpdateWindow()
                                 {
-                                    URL = arg.url,
+                                    Url = arg.url,
                                     Version = arg.UpdateVersion,
                                     Desc = arg.UpdateDesc,
-                                    IsFocused = isforce,
+                                    IsForce = isforce,
                                 };
                             dlg.ShowDialog();
                         }, DispatcherPriority.Send);

@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
+using DaldaNex.BaseClass;
+using DaldaNex.Helper;
 
 namespace DaldaNex
 {
@@ -33,7 +35,7 @@ namespace DaldaNex
                 jsonMsg += "\"accountcode\":" + JsonString(mobile) + ",";
                 jsonMsg += "\"accounttype\":\"1\"";
                 jsonMsg += "}";
-                string str = await this.GetHttpResponse("http://im.example", "9090", "/httpserver/contact/apis/get_primaryenterinfo/v1.0", jsonMsg);
+                string str = await this.GetHttpResponse(ECUrl.Invoke.UrlQueryEnter, jsonMsg);
 
                 string jsonBody = str;
                 JObject jobj = JObject.Parse(jsonBody);
@@ -71,40 +73,6 @@ namespace DaldaNex
             return args;
         }
 
-        public class QueryChatroomReadStatusArgs
-        {
-            private List<string> _readlist = new List<string>();
-            private List<string> _unreadlist = new List<string>();
-            public QueryChatroomReadStatusArgs()
-            {
-                this.status = 1;
-            }
-
-            public int status { get; set; }
-            public string desc { get;set;}
-
-            public List<string> readList { get {
-                return _readlist;} set { _readlist = value; } }
-            public List<string> unReadList { get { return _unreadlist; } set { _unreadlist = value; } }
-        }
-
-        public class GroupMsgInfoArgs
-        {
-            public string id { get; set; }
-            public string action { get; set; }
-            public string type { get; set; }
-            public int status { get; set; }
-
-            public string desc { get; set; }
-
-            public string file_url { get; set; }
-            public GroupMsgInfoArgs()
-            { }
-
-
-        }
-
-
         public async Task<RequestLoginEventArgs> Login(string account, string password, string timeSpan)
         {
             string id = "";
@@ -122,7 +90,7 @@ namespace DaldaNex
             jsonMsg += "\"appid\":\"" + Global.APPID + "\",";
             jsonMsg += "\"timestamp\":" + JsonString(timeSpan);
             jsonMsg += "}";
-            string str = await this.GetHttpResponse(HostName, "9090", "/httpserver/auth/apis/m1_contact_easklogin/v1.0", jsonMsg);
+            string str = await this.GetHttpResponse(ECUrl.Invoke.UrlRequestLogin, jsonMsg);
 
             string jsonBody = str;
 
@@ -194,6 +162,11 @@ namespace DaldaNex
                             reader.Read();
                             args.nickname = reader.Value.ToString();
                         }
+                        else if (reader.TokenType == Newtonsoft.Json.JsonToken.PropertyName && reader.Value.ToString() == "desc")
+                        {
+                            reader.Read();
+                            args.desc = reader.Value.ToString();
+                        }
 
                     }
                 }
@@ -231,7 +204,7 @@ namespace DaldaNex
             jsonMsg += "\"pubaccount_id\":" + JsonString(aid) + ",";
             jsonMsg += "\"sessionId\":\"\"";
             jsonMsg += "}";
-            string str = await this.GetHttpResponse("http://im.example:9090/jk/public_account_getdetail/v1.0", jsonMsg);
+            string str = await this.GetHttpResponse(ECUrl.Invoke.UrlPublicAccountGetDetail, jsonMsg);
 
             string jsonBody = str;
 
@@ -352,9 +325,9 @@ namespace DaldaNex
             jsonMsg += "\"username\":" + JsonString(account) + ",";
             jsonMsg += "\"op_type\":\"1\",";
             jsonMsg += "\"relation_id\":" + JsonString(opAccount) + ",";
-            jsonMsg += "\"resource\":\"" + Global.ResourceKey + "\"";
+            jsonMsg += "\"resource\":\"" + ConfigManager.ResourceKey + "\"";
             jsonMsg += "}";
-            string str = await this.GetHttpResponse("http://im.example:9090/httpserver/contact/apis/report_op_action/v2.0", jsonMsg);
+            string str = await this.GetHttpResponse(ECUrl.Invoke.UrlReportOpAction, jsonMsg);
 
             string jsonBody = str;
             int stAdver = 1;
@@ -382,110 +355,7 @@ namespace DaldaNex
 
         #endregion
 
-        #region 获取昵称
-        public async Task<RequestNicknameEventArgs> RequestNickname(string account)
-        {
-            string id = "";
-            lock (mutex)
-            {
-                id = this.id++.ToString();
-            }
-            string jsonMsg = "{";
-            jsonMsg += "\"version\":\"1.0\",";
-            jsonMsg += "\"id\":\"" + id + "\",";
-            jsonMsg += "\"type\":\"m1_contact_nickname_query\",";
-            jsonMsg += "\"action\":\"request\",";
-            jsonMsg += "\"username\":" + JsonString(account);
-            jsonMsg += "}";
-            string str = await this.GetHttpResponse(HostName, "9090", "/httpserver/auth/apis/m1_contact_nickname_query/v1.0", jsonMsg);
-
-
-            string jsonBody = str;
-
-            RequestNicknameEventArgs args = new RequestNicknameEventArgs(null, 1);
-
-            try
-            {
-                using (Newtonsoft.Json.JsonReader reader = new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(jsonBody)))
-                {
-                    while (reader.Read())
-                    {
-                        if (reader.TokenType == Newtonsoft.Json.JsonToken.PropertyName && reader.Value.ToString() == "nickname")
-                        {
-                            reader.Read();
-                            args.nickname = reader.Value.ToString();
-                        }
-                        else if (reader.TokenType == Newtonsoft.Json.JsonToken.PropertyName && reader.Value.ToString() == "status")
-                        {
-                            reader.Read();
-                            args.status = int.Parse(reader.Value.ToString());
-                        }
-                    }
-                }
-
-            }
-            catch (Exception ex)
-            {
-                args.status = 1;
-                Global.Log.Error(ex.Message.ToString());
-            }
-
-            return args;
-
-        }
-        #endregion
-
         #region 下载图片
-        public async Task<DownloadPhotoEventArgs> DownloadPhoto(string account , int flag)
-        {
-
-            DownloadPhotoEventArgs args = new DownloadPhotoEventArgs();
-            string id = "";
-            lock (mutex)
-            {
-                id = this.id++.ToString();
-            }
-            string strMsg = "{";
-            strMsg += "\"version\":\"1.0\",";
-            strMsg += "\"id\":\"" + id + "\",";
-            strMsg += "\"type\":\"m1_contact_download_image\",";
-            strMsg += "\"action\":\"request\",";
-            strMsg += "\"username\":" + JsonString(account) + ",";
-            strMsg += "\"flag\":\"" + flag + "\""; // 图片缩略图为"0"，图片原图为"1"。
-            strMsg += "}";
-            string str = await this.GetHttpResponse(HostName, "9090", "/httpserver/auth/apis/m1_contact_download_image/v1.0", strMsg);
-            string jsonBody = str;
-            try
-            {
-                using (Newtonsoft.Json.JsonReader reader = new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(jsonBody)))
-                {
-                    while (reader.Read())
-                    {
-                        if (reader.TokenType == Newtonsoft.Json.JsonToken.PropertyName && reader.Value.ToString() == "status")
-                        {
-                            reader.Read();
-                            args.status = int.Parse(reader.Value.ToString());
-                        }
-                        else if (reader.TokenType == Newtonsoft.Json.JsonToken.PropertyName && reader.Value.ToString() == "photo")
-                        {
-                            reader.Read();
-                            args.photo = reader.Value.ToString();
-                        }
-                    }
-
-                }
-            }
-            catch (Exception ex)
-            {
-                args.status = 1;
-                Global.Log.Error(ex.Message.ToString());
-            }
-
-            return args;
-
-        }
-
-
         /// <summary>
         /// 查询所有群列表
         /// </summary>
@@ -504,7 +374,7 @@ namespace DaldaNex
             jsonMsg += "\"action\":\"request\",";
             jsonMsg += "\"userJID\":" + JsonString(account);
             jsonMsg += "}";
-            string str = await this.GetHttpResponse(HostName, "9090", "/plugins/controlchatroom/chatroomservlet", jsonMsg);
+            string str = await this.GetHttpResponse(ECUrl.Invoke.UrlChatroomlist, jsonMsg);
 
 
             string jsonBody = str;

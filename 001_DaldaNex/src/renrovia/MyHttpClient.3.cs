@@ -4,6 +4,7 @@ using System.Windows;
 using Microsoft.VisualBasic.ApplicationServices;
 using System.Xml.Linq;
 using System.Threading.Tasks;
+using DaldaNex.BaseClass;
 
 using H.NotifyIcon;
 using agsXMPP;
@@ -37,7 +38,7 @@ namespace DaldaNex
                 sendMsg += "\"action\":\"request\",";
                 sendMsg += "\"mobile\":" + JsonConvert.ToString(Mobile ?? string.Empty);
                 sendMsg += "}";
-                string strResponse = await GetHttpResponse(HostName, "9090", "/httpserver/auth/apis/m1_send_verify_code/v2.0", sendMsg);
+                string strResponse = await GetHttpResponse(ECUrl.Invoke.UrlPostMessage, sendMsg);
                 try
                 {
                     JsonReader reader = new JsonTextReader(new StringReader(strResponse));
@@ -89,7 +90,7 @@ namespace DaldaNex
                 sendMsg += "\"appid\":\"" + Global.APPID + "\",";
                 sendMsg += "\"vertfy_code\":" + JsonConvert.ToString(code ?? string.Empty);
                 sendMsg += "}";
-                string strResponse = await GetHttpResponse(HostName, "9090", "/httpserver/auth/apis/m1_contact_findPwd/v2.0", sendMsg);
+                string strResponse = await GetHttpResponse(ECUrl.Invoke.UrlM1ContactFindPwd, sendMsg);
                 try
                 {
                     JsonReader reader = new JsonTextReader(new StringReader(strResponse));
@@ -162,7 +163,7 @@ namespace DaldaNex
                 element3.Add(element5);
                 message.Add(element3);
                 string xmldata = message.ToString();
-                string strResponse = await GetHttpResponse(HostName, "9090", "/plugins/conferenceService/conferenceservice", xmldata);
+                string strResponse = await GetHttpResponse(ECUrl.Invoke.BaseUrlIm + "/plugins/conferenceService/conferenceservice", xmldata);
                 try
                 {
                     string XmlInfo = strResponse;
@@ -219,7 +220,7 @@ namespace DaldaNex
                 sendMsg += "\"page_no\":\"\",";
                 sendMsg += "\"page_size\":\"10000\"";
                 sendMsg += "}";
-                string url = "http://im-server.example:9090/jkpublic_account_industryquery/v1.0";
+                string url = ECUrl.Invoke.BaseUrlIm + "/jk/public_account_industryquery/v1.0";
                 string strResponse = await GetHttpResponse(url, sendMsg);
 
                 JObject str = JObject.Parse(strResponse);
@@ -287,7 +288,7 @@ namespace DaldaNex
             string fileId = string.Empty;
             try
             {
-                string gfsUrl = "http://im-server.example:9090/dfs/upload/plugins/fileproxy/fileproxy?type=upload&fileNameOrId=" + Uri.EscapeDataString(filename ?? string.Empty);
+                string gfsUrl = ECUrl.Invoke.UrlUploadFileLocation + Uri.EscapeDataString(filename ?? string.Empty);
                 string strResponse = await GetHttpResponse(gfsUrl, data);
                 fileId = strResponse;
                 int startIndex = fileId.IndexOf("<result>");
@@ -329,7 +330,7 @@ namespace DaldaNex
                 sendMsg += "\"flag\":\"" + flag.ToString() + "\",";
                 sendMsg += "\"username\":" + JsonConvert.ToString(account ?? string.Empty);
                 sendMsg += "}";
-                string strResponse = await GetHttpResponse(HostName, "9090", "/httpserver/auth/apis/m1_contact_photo_query/v1.0", sendMsg);
+                string strResponse = await GetHttpResponse(ECUrl.Invoke.UrlAvaster, sendMsg);
 
                 JsonReader reader = new JsonTextReader(new StringReader(strResponse));
                 while (reader.Read())
@@ -393,7 +394,7 @@ namespace DaldaNex
                 sendMsg += "\"timestamp\":" + JsonConvert.ToString(timestamp ?? string.Empty) + ",";
                 sendMsg += "\"username\":" + JsonConvert.ToString(account ?? string.Empty);
                 sendMsg += "}";
-                string strResponse = await GetHttpResponse(HostName, "9090", "/httpserver/auth/apis/m1_contact_photo_isUpload/v1.0", sendMsg);
+                string strResponse = await GetHttpResponse(ECUrl.Invoke.UrlAvasterUpdate, sendMsg);
                 string strInfo = strResponse;
                 if (string.IsNullOrEmpty(strInfo))
                 {

@@ -9,6 +9,8 @@ using agsXMPP;
 using agsXMPP.protocol.client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using DaldaNex.BaseClass;
+using DaldaNex.Helper;
 
 
 namespace DaldaNex
@@ -361,12 +363,12 @@ namespace DaldaNex
             ExpertDetail detail ;
 
             //首先判断Global里边有没有专家详情 
-            if (Global.ChatPage.detail == null)
+            if (PagesHelper.ExpFindExpertContentView.detail == null)
             {
                 detail = Global.HttpClient.GetExpertDetail(im_group_id);
             }else
             {
-                detail = Global.ChatPage.detail;
+                detail = PagesHelper.ExpFindExpertContentView.detail;
             }
 
             if (users != null && users.Count > 0)
@@ -474,82 +476,6 @@ namespace DaldaNex
             {
                 return false;
             }
-        }
-
-        /// <summary>
-        /// 通过找专家群组获取专家的详情
-        /// </summary>
-        public ExpertDetail GetExpertDetail( string im_group_id)
-        {
-
-            String status = string.Empty;
-            if (string.IsNullOrEmpty(im_group_id))
-            {
-                return null;
-            }
-
-            String url = ywurl + "/throwbill/CXF/rest/expertService/detail";
-
-
-            ExpertDetail expDetail = new ExpertDetail();
-            try
-            {
-                JObject queryJson = new JObject();
-                queryJson.Add("token", Global.Ywtoken);
-                queryJson.Add("im_group_id", im_group_id); 
-
-                String jsonstr = queryJson.ToString();
-
-                String responsestr = YwGetHttpResponse(url, jsonstr);
-
-                    //返回结果处理
-                if (string.IsNullOrEmpty(responsestr)) {return null;}
-                JObject Jdata = JObject.Parse(responsestr);
-
-                if (Jdata["status"] != null)
-                {
-                    status = Jdata["status"].ToString();
-                }
-                if (int.Parse(status) != 0)
-                {
-                    return null;
-                }
-
-                JObject jResult; 
-                if (Jdata["result"] != null)
-                {
-                    jResult = JObject.Parse(Jdata["result"].ToString());
-
-                    if (jResult["CREATEOR"] != null)
-                    {
-                        expDetail.Createor = jResult["CREATEOR"].ToString();
-                    }
-                    if (jResult["ONLINECOUNT"] != null)
-                    {
-                        expDetail.OnlieCount = jResult["ONLINECOUNT"].ToString();
-                    }
-                    if (jResult["CREATE_TIME"] != null)
-                    {
-                        expDetail.Create_Time = jResult["CREATE_TIME"].ToString();
-                    }
-                    if (jResult["POSITION_NAME"] != null)
-                    {
-                        expDetail.Position_Name = jResult["POSITION_NAME"].ToString();
-                    }
-                    if (jResult["LOGIN_NAME"] != null)
-                    {
-                        expDetail.Login_Name = jResult["LOGIN_NAME"].ToString();
-                    }
-
-                }
-                   
-            }
-            catch (Exception ex)
-            {
-                return null;
-            }
-
-            return expDetail;
         }
 
         /// <summary>
@@ -686,7 +612,7 @@ namespace DaldaNex
         /// <returns>返回统计图的查询链接</returns>
         public string GetStatisticalChartURL(string userPhone)
         {
-            return "http://eask.example:9090/ms/er/static/html/satisfaction.html?phone=" + userPhone;
+            return ywurl + "/ms/er/static/html/satisfaction.html?phone=" + userPhone;
         }
 
         /// <summary>
@@ -740,66 +666,6 @@ namespace DaldaNex
             }
             return token;
         }
-
-        /// <summary>
-        /// 设置易网通客户端服务状态
-        /// </summary>
-        /// <returns>返回易网通客户端服务器状态设置结果</returns>
-        public YwHttpRequestResult SetServiceState(string phone_no,string default_service)
-        {
-            string str = string.Empty;
-           
-            try
-            {
-                string url = ywurl + "/throwbill/CXF/rest/workservice/modService";
-                string token = Global.Ywtoken;
-
-                JObject queryJson = new JObject();
-                queryJson.Add("token", token);
-                queryJson.Add("phone_no", phone_no);
-                queryJson.Add("default_service", default_service);
-
-                string jsonstr = queryJson.ToString();
-
-                string responsestr = YwGetHttpResponse(url, jsonstr);
-
-                if (string.IsNullOrEmpty(responsestr))
-                {
-                    return null;
-                }
-
-                JObject Jdata = JObject.Parse(responsestr);
-
-                YwHttpRequestResult result = new YwHttpRequestResult();
-
-                string status = "";
-                if (Jdata["status"] != null)
-                {
-                    status = Jdata["status"].ToString();
-                    result.status = int.Parse(status);
-                }
-
-                if (Jdata["desc"] != null)
-                {
-                    result.desc =  Jdata["desc"].ToString();
-                 
-                }
-
-                return result ;
-              }
-            catch (Exception ex)
-            {
-                string strDesc = "停止服务";
-                if (default_service.Equals("0"))
-                {
-                    strDesc = "开始服务";
-                }
-                Global.Log.Error("调用" + strDesc + "接口异常：" + ex.Message.ToString());
-                return null;
-            }
-        }
-
-
 
         /// <summary>
         /// 调用易网通平台查询问题单类别的接口
@@ -875,11 +741,8 @@ namespace DaldaNex
             return lstQuestionType;
         }
 
-        private int id = 100000;
-        private object mutex = new object();
-
         #region 外呼通知、全网外呼发起相关功能
-        private string ywurl = "http://eask.example:9090";
+        private string ywurl { get { return ECUrl.Invoke.BaseUrl; } }
 
         #endregion
 
@@ -889,39 +752,6 @@ namespace DaldaNex
         }
 
         
-        public class MyEventArgs
-        {
-            public MyEventArgs()
-            {
-                Status = 1;
-            }
-
-
-            /// <summary>
-            /// 返回的状态码
-            /// RESPONSE_SUCCESS = 1;//操作成功
-            /// RESPONSE_FAIL = -1;//操作失敗
-            /// RESPONSE_REQUEST_TIMEROUT = -2;//超时
-            /// RESPONSE_REQUEST_ERROR = -3;//错误
-            /// RESPONSE_ACCOUNT_FREEZE = -4;//账号已冻结
-            /// RESPONSE_ACCOUNT_OR_PWD_ERROR = -5;//账号密码错误
-            /// RESPONSE_ACCOUNT_DOES_NOT_EXIT = -6;//指定的账号不存在
-            /// RESPONSE_ONLY_MANAGER_HAS_POWER = -7;//当前用户不是管理员
-            /// RESPONSE_OUT_OF_USER_MAX_SIZE = -8;//超出房间最大成员数
-            /// RESPONSE_ACCOUNT_IS_EXIT = -9;//增加的用户已存在或botjid已经被注册
-            /// RESPONSE_ROOMJID_IS_EXIT = -10;//增加的房间已经存在
-            /// RESPONSE_NICKNAME_IS_EXIT = -11;//增加的昵称已经存在
-            /// RESPONSE_ANONYMOUS_FORBID = -12;//匿名操作被禁止
-            /// 
-            /// 12-16 运维未设定的情况返回默认的失败信息
-            /// </summary>
-            public int Status { get; set; }
-            /// <summary>
-            /// 返回的错误描述信息
-            /// </summary>
-            public string ErrorMsg { get; set; }
-        }
-
         public class RequestLoginEventArgs
         {
 
@@ -990,6 +820,11 @@ namespace DaldaNex
             ///返回描述 
             /// </summary>
             public string desc;
+
+            /// <summary>
+            /// 省份（动态地址名称）
+            /// </summary>
+            public string Province;
         }
 
     
@@ -1034,73 +869,6 @@ namespace DaldaNex
             public long totalSize;
         }
 
-
-
-
-
-        /// <summary>
-        /// 查询昵称事件参数，返回查询昵称通知事件参数包括查询的情况及修改后的昵称。
-        /// </summary>
-        public class RequestNicknameEventArgs
-        {
-
-            public RequestNicknameEventArgs()
-            {
-
-            }
-
-            public RequestNicknameEventArgs(string nick, int status)
-            {
-                this.nickname = nick;
-                this.status = status;
-            }
-
-            /// <summary>
-            /// 昵称
-            /// </summary>
-            public string nickname
-            {
-                get;
-                set;
-            }
-
-            /// <summary>
-            /// 返回的状态码
-            /// RESPONSE_SUCCESS = 1;//操作成功
-            /// RESPONSE_FAIL = -1;//操作失敗
-            /// RESPONSE_REQUEST_TIMEROUT = -2;//超时
-            /// RESPONSE_REQUEST_ERROR = -3;//错误
-            /// RESPONSE_ACCOUNT_FREEZE = -4;//账号已冻结
-            /// RESPONSE_ACCOUNT_OR_PWD_ERROR = -5;//账号密码错误
-            /// RESPONSE_ACCOUNT_DOES_NOT_EXIT = -6;//指定的账号不存在
-            /// RESPONSE_ONLY_MANAGER_HAS_POWER = -7;//当前用户不是管理员
-            /// RESPONSE_OUT_OF_USER_MAX_SIZE = -8;//超出房间最大成员数
-            /// RESPONSE_ACCOUNT_IS_EXIT = -9;//增加的用户已存在或botjid已经被注册
-            /// RESPONSE_ROOMJID_IS_EXIT = -10;//增加的房间已经存在
-            /// RESPONSE_NICKNAME_IS_EXIT = -11;//增加的昵称已经存在
-            /// RESPONSE_ANONYMOUS_FORBID = -12;//匿名操作被禁止
-            /// 
-            /// 12-16 运维未设定的情况返回默认的失败信息
-            /// </summary>
-            public int status { get; set; }
-
-        }
-
-
-        /// <summary>
-        /// 群组通知参数
-        /// </summary>
-        public class ChatroomStruct
-        {
-            public ChatroomInfo ChatroomInfo { get; set; }
-            private List<ChatroomMemberInfo> _memberList = new List<ChatroomMemberInfo>();
-            public List<ChatroomMemberInfo> MemberList
-            {
-                get { return _memberList; }
-                set { _memberList = value; }
-            }
-        }
-
         public class GetAllChatroomEventArgs : MyEventArgs
         {
             private List<ChatroomInfo> _chatroomList = new List<ChatroomInfo>();
@@ -1110,55 +878,6 @@ namespace DaldaNex
                 set { _chatroomList = value; }
             }
         }
-
-
-
-
-       
-
-        /// <summary>
-        /// 下载头像请求的事件参数
-        /// </summary>
-        public class DownloadPhotoEventArgs
-        {
-
-            /// <summary>
-            /// 返回的状态码
-            /// RESPONSE_SUCCESS = 1;//操作成功
-            /// RESPONSE_FAIL = -1;//操作失敗
-            /// RESPONSE_REQUEST_TIMEROUT = -2;//超时
-            /// RESPONSE_REQUEST_ERROR = -3;//错误
-            /// RESPONSE_ACCOUNT_FREEZE = -4;//账号已冻结
-            /// RESPONSE_ACCOUNT_OR_PWD_ERROR = -5;//账号密码错误
-            /// RESPONSE_ACCOUNT_DOES_NOT_EXIT = -6;//指定的账号不存在
-            /// RESPONSE_ONLY_MANAGER_HAS_POWER = -7;//当前用户不是管理员
-            /// RESPONSE_OUT_OF_USER_MAX_SIZE = -8;//超出房间最大成员数
-            /// RESPONSE_ACCOUNT_IS_EXIT = -9;//增加的用户已存在或botjid已经被注册
-            /// RESPONSE_ROOMJID_IS_EXIT = -10;//增加的房间已经存在
-            /// RESPONSE_NICKNAME_IS_EXIT = -11;//增加的昵称已经存在
-            /// RESPONSE_ANONYMOUS_FORBID = -12;//匿名操作被禁止
-            /// 
-            /// 12-16 运维未设定的情况返回默认的失败信息
-            /// </summary>
-            public int Status { get; set; }
-            /// <summary>
-            /// 返回的错误描述信息
-            /// </summary>
-            public string Desc { get; set; }
-
-            /// <summary>
-            /// 图片类型(“USER”:单个用户头像,“PUBLIC”:公众帐号头像，“ENTRANCE”:企业大门头像，“CHATROOM:群组头像")
-            /// </summary>
-            public string PhotoType { set; get; }
-
-            /// <summary>
-            /// base64字符串
-            /// </summary>
-            public string PhotoContent { set; get; }
-
-            public string TimeStamp { set; get; }
-        }
-
 
         #region 升级检测相关
 
@@ -1178,263 +897,7 @@ namespace DaldaNex
 
         #endregion
 
-        #region 公众号管理部分
-        /// <summary>
-        /// 查询指定公众账号信息事件参数
-        /// </summary>
-        public class PublicAccountInfoEventArg
-        {
-            public int status { get; set; }
-
-            public string desc { get; set; }
-
-            private PulicAccountInfo _info = new PulicAccountInfo();
-            public PulicAccountInfo info
-            {
-                get { return _info; }
-                set { _info = value; }
-            }
-
-        }
-
-        /// <summary>
-        /// 查询指定公众账号信息事件参数
-        /// </summary>
-        public class PublicAccountListEventArg
-        {
-            public int status { get; set; }
-            public string desc { get; set; }
-
-            private List<PulicAccountInfo> _infoList = new List<PulicAccountInfo>();
-
-            public List<PulicAccountInfo> InfoList
-            {
-                get { return _infoList; }
-                set { _infoList = value; }
-            }
-        }
-        #endregion
-
-        #region 企业号广场功能
-
-        /// <summary>
-        /// 查询企业号广场事件参数
-        /// </summary>
-        public class MainEnterEventArgs
-        {
-            public MainEnterEventArgs()
-            {
-                enter_code = "";
-                enter_name = "";
-                isAdmin = false;
-                status = 1;
-                desc = "";
-            }
-
-            public string enter_code
-            {
-                get;
-                set;
-
-            }
-
-            public string enter_name
-            {
-                get;
-                set;
-            }
-            public bool isAdmin
-            {
-                get;
-                set;
-
-            }
-
-            public int status
-            {
-                get;
-                set;
-            }
-
-            public string desc
-            {
-                get;
-                set;
-            }
-        }
-
-        #endregion
-        #region 公众平台功能
-
-        public class QueryPublicAccountMenuEventArgs
-        {
-
-            private List<PublicMenuInfo> list = new List<PublicMenuInfo>();
-
-            public QueryPublicAccountMenuEventArgs()
-            {
-                status = 1;
-            }
-
-            public int status
-            {
-                set;
-                get;
-            }
-            public string desc
-            {
-                set;
-                get;
-            }
-            public List<PublicMenuInfo> MenuList
-            {
-                set
-                {
-                    list = value;
-                }
-                get
-                {
-                    return list;
-                }
-            }
-        }
-        #endregion
-
-        #region 会议功能
-        /// <summary>
-        /// 返回创建会议室的事件参数
-        /// </summary>
-        public class RequestCreateChatroomEventArgs
-        {
-            public RequestCreateChatroomEventArgs()
-            {
-                Status = 1;
-            }
-            /// <summary>
-            /// 房间JID
-            /// </summary>
-            public string RoomJid
-            {
-                set;
-                get;
-            }
-
-            /// <summary>
-            /// 网关返回的描述
-            /// </summary>
-            public string Desc
-            {
-                set;
-                get;
-            }
-
-            /// <summary>
-            /// 返回的状态码
-            /// RESPONSE_SUCCESS = 1;//操作成功
-            /// RESPONSE_FAIL = -1;//操作失敗
-            /// RESPONSE_REQUEST_TIMEROUT = -2;//超时
-            /// RESPONSE_REQUEST_ERROR = -3;//错误
-            /// RESPONSE_ACCOUNT_FREEZE = -4;//账号已冻结
-            /// RESPONSE_ACCOUNT_OR_PWD_ERROR = -5;//账号密码错误
-            /// RESPONSE_ACCOUNT_DOES_NOT_EXIT = -6;//指定的账号不存在
-            /// RESPONSE_ONLY_MANAGER_HAS_POWER = -7;//当前用户不是管理员
-            /// RESPONSE_OUT_OF_USER_MAX_SIZE = -8;//超出房间最大成员数
-            /// RESPONSE_ACCOUNT_IS_EXIT = -9;//增加的用户已存在或botjid已经被注册
-            /// RESPONSE_ROOMJID_IS_EXIT = -10;//增加的房间已经存在
-            /// RESPONSE_NICKNAME_IS_EXIT = -11;//增加的昵称已经存在
-            /// RESPONSE_ANONYMOUS_FORBID = -12;//匿名操作被禁止
-            /// 
-            /// 12-16 运维未设定的情况返回默认的失败信息
-            /// </summary>
-            public int Status { get; set; }
-            
-        }
-
-        /// <summary>
-        /// 返回的查询会议室成员的事件参数
-        /// </summary>
-        public class QueryChatroomMembersEventArgs
-        {
-
-            private List<ChatroomMemberInfo> _memberlist = new List<ChatroomMemberInfo>();
-
-            public QueryChatroomMembersEventArgs()
-            {
-                status = 1;
-            }
-            public int status
-            {
-                set;
-                get;
-            }
-            public string desc
-            {
-                set;
-                get;
-            }
-            public string RoomJid
-            {
-                set;
-                get;
-            }
-
-            public List<ChatroomMemberInfo> MemberList
-            {
-                set
-                {
-                    _memberlist = value;
-                }
-                get
-                {
-                    return _memberlist;
-                }
-            }
-        }
-        #endregion
-
         #region APP平台功能
-
-        public class OperatorAppArgs
-        {
-            public int status
-            {
-                get;
-                set;
-            }
-
-            public int installStatus
-            {
-                get;
-                set;
-            }
-
-            public string transact_key
-            {
-                set;
-                get;
-            }
-        }
-
-
-        public class QueryAppKeyArgs
-        {
-            public int status
-            {
-                get;
-                set;
-            }
-            public string key
-            {
-                get;
-                set;
-            }
-
-            public string vaild
-            {
-                get;
-                set;
-            }
-        }
 
         public class QueryAppDetailInfoArgs
         {
@@ -1452,164 +915,6 @@ namespace DaldaNex
             {
                 get;
                 set;
-            }
-        }
-
-        public class QueryVersionArgs
-        {
-            public class VersionInfo
-            {
-                /// <summary>
-                /// 应用ID
-                /// </summary>
-                public string appid { get; set; }
-
-                /// <summary>
-                /// 版本号
-                /// </summary>
-                public string version { get; set; }
-
-                /// <summary>
-                /// 更新说明
-                /// </summary>
-                public string remark { get; set; }
-
-                /// <summary>
-                /// 时间
-                /// </summary>
-                public string datetime { get; set; }
-
-            }
-            public QueryVersionArgs()
-            {
-                status = 1;
-            }
-            public string appid
-            {
-                set;
-                get;
-            }
-            public int status
-            {
-                set;
-                get;
-            }
-            private List<VersionInfo> _versionList = new List<VersionInfo>();
-            public List<VersionInfo> VersionList
-            {
-                get
-                {
-                    return _versionList;
-                }
-                set
-                {
-                    _versionList = value;
-                }
-            }
-        }
-
-        public class QueryAppGradeArgs
-        {
-            public class GradeInfo
-            {
-
-                public GradeInfo()
-                {
-
-                    number = 0;
-                }
-                public string grade
-                {
-                    set;
-                    get;
-                }
-
-                public int number
-                {
-                    set;
-                    get;
-                }
-            }
-            public int status
-            {
-                get;
-                set;
-            }
-
-            public string appid
-            {
-                set;
-                get;
-            }
-
-            private List<GradeInfo> _gradeList = new List<GradeInfo>();
-
-            public List<GradeInfo> GradeList
-            {
-                get
-                {
-                    return _gradeList;
-                }
-                set
-                {
-                    _gradeList = value;
-                }
-            }
-        }
-
-        public class QueryReviewArgs
-        {
-            public class ReviewInfo
-            {
-                public string mobile
-                {
-                    set;
-                    get;
-                }
-
-                public string username
-                {
-                    set;
-                    get;
-                }
-
-                public string content
-                {
-                    set;
-                    get;
-                }
-
-                public string datetime
-                {
-                    set;
-                    get;
-                }
-
-                public string title
-                {
-                    set;
-                    get;
-                }
-
-            }
-            public int status
-            {
-                get;
-                set;
-            }
-
-            private List<ReviewInfo> _reviewList = new List<ReviewInfo>();
-
-            public List<ReviewInfo> ReviewList
-            {
-                get
-                {
-                    return _reviewList;
-                }
-                set
-                {
-                    _reviewList = value;
-                }
             }
         }
 
@@ -1636,134 +941,8 @@ namespace DaldaNex
             }
         }
 
-        public class QueryAdverArgs
-        {
-            public class AdverInfo
-            {
-                /// <summary>
-                /// 图片地址
-                /// </summary>
-                public string imageUrl
-                {
-                    set;
-                    get;
-                }
-
-                /// <summary>
-                /// 广告id
-                /// </summary>
-                public string imageid
-                {
-                    set;
-                    get;
-                }
-                /// <summary>
-                /// messageurl
-                /// </summary>
-                public string messageurl
-                {
-                    set;
-                    get;
-                }
-
-            }
-            public int status
-            {
-                get;
-                set;
-            }
-
-            public string desc
-            {
-                get;
-                set;
-            }
-
-            private List<AdverInfo> _adverList = new List<AdverInfo>();
-
-            public List<AdverInfo> AdverList
-            {
-                get
-                {
-                    return _adverList;
-                }
-                set
-                {
-                    _adverList = value;
-                }
-            }
-        }
-
-        public class DeviceCustomInfoArgs
-        {
-            public int status
-            {
-                get;
-                set;
-            }
-
-            public string desc
-            {
-                get;
-                set;
-            }
-
-            public string url
-            {
-                set;
-                get;
-            }
-
-            public string optime
-            {
-                set;
-                get;
-            }
-
-
-        }
         #endregion
 
-        #region 视频会议邀请
-        public class VideoConfInviteArgs
-        {
-            public VideoConfInviteArgs()
-            {
-                status = 1;
-            }
-            public int status
-            {
-                set;
-                get;
-            }
-            public string desc
-            {
-                set;
-                get;
-            }
-
-            public string roomjid
-            {
-                set;
-                get;
-            }
-            public string imageUrl
-            {
-                set;
-                get;
-            }
-            public string title
-            {
-                set;
-                get;
-            }
-            public string content
-            { 
-                set;
-                get;
-            }
-        }
-        #endregion
         #endregion
       
     }

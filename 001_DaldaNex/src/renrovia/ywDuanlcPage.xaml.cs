@@ -404,9 +404,9 @@ namespace DaldaNex
             foreach (var m in records)
             {
                 //string 按时间排序算法
-                if (string.Compare(m.lastTime, last_time) > 0)
+                if (string.Compare(m.CreateTime, last_time) > 0)
                 {
-                    last_time = m.lastTime;
+                    last_time = m.CreateTime;
                 }
             }
 
@@ -606,9 +606,9 @@ namespace DaldaNex
                 SelectMessageCenterList.Clear();
                 foreach (var i in TmpList)
                 {
-                    // Matches are case-sensitive substrings of lastMessage, YwQuestionName or
+                    // Matches are case-sensitive substrings of LastMessage, YwQuestionName or
                     // QuestionCname, and each record is added at most once.
-                    if (i.lastMessage.Contains(value))
+                    if (i.LastMessage.Contains(value))
                     {
                         SelectMessageCenterList.Add(i);
                     }
@@ -996,9 +996,9 @@ namespace DaldaNex
                             foreach (var i in TmpList)
                             {
                                 //处理过滤器选中的数据
-                                if (string.IsNullOrEmpty(startDate) || string.IsNullOrEmpty(endDate) || (string.Compare(i.lastTime, startDate) >= 0 && string.Compare(i.lastTime, endDate) <= 0))
+                                if (string.IsNullOrEmpty(startDate) || string.IsNullOrEmpty(endDate) || (string.Compare(i.CreateTime, startDate) >= 0 && string.Compare(i.CreateTime, endDate) <= 0))
                                 {
-                                    if (i.lastMessage.Contains(value))
+                                    if (i.LastMessage.Contains(value))
                                     {
                                         SelectMessageCenterList.Add(i);
                                     }

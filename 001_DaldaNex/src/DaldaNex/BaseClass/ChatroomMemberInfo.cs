@@ -9,6 +9,7 @@ namespace DaldaNex.BaseClass
             Nick = "";
             UserJID = "";
             UserRole = "";
+            IsReMoving = false;
         }
 
         public int ID
@@ -27,6 +28,22 @@ namespace DaldaNex.BaseClass
             get
             {
                 return this;
+            }
+        }
+        private bool _isReMoving;
+        /// <summary>
+        /// The setter notifies, so a bound view can follow removal progress.
+        /// </summary>
+        public bool IsReMoving
+        {
+            get
+            {
+                return _isReMoving;
+            }
+            set
+            {
+                _isReMoving = value;
+                OnPropertyChanged("IsReMoving");
             }
         }
 

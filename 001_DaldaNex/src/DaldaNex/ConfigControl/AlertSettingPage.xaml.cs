@@ -45,6 +45,7 @@ namespace DaldaNex.ConfigControl
         private void Page_Loaded_1(object sender, RoutedEventArgs e)
         {
             this.check.IsChecked = new bool?(ConfigManager.GetIsAutoAccept(ConfigManager.CurrentUserName));
+            this.tabbar_check.IsChecked = new bool?(Global.ShowInTaskBar);
             this.Chk_check.IsChecked = new bool?(ConfigManager.WriteIMMessage);
             this.chk_Expert_ShutdownChatMessage.IsChecked = new bool?(ConfigManager.IsExpert_ShutdownChatMessage);
             this.chk_Expert_ShutdownSystemMessage.IsChecked = new bool?(ConfigManager.IsExpert_ShutdownSystemMessage);
@@ -59,6 +60,16 @@ namespace DaldaNex.ConfigControl
             // not duplicate the server-built controls.
             LoadShortMessageType();
             LoadPopWinMessageSettings();
+        }
+
+        private void tabbar_check_Checked_1(object sender, RoutedEventArgs e)
+        {
+            Global.ShowInTaskBar = true;
+        }
+
+        private void tabbar_check_Unchecked_1(object sender, RoutedEventArgs e)
+        {
+            Global.ShowInTaskBar = false;
         }
 
         private void Chk_check_Checked(object sender, RoutedEventArgs e)

@@ -16,6 +16,7 @@ namespace DaldaNex.ViewModels
 {
     public partial class CircleProjectsViewModel : CircleViewModelBase, ICircleViewModel
     {
+        private ObservableCollection<TaskSubtype> taskSubtypeCollection = new ObservableCollection<TaskSubtype>();
         public ObservableCollection<TaskSubtype> TaskSubtypeCollection
         {
             get { return taskSubtypeCollection; }
@@ -843,6 +844,12 @@ namespace DaldaNex.ViewModels
         }
 
         #region 请款审核
+        private bool isFinancialAccount;
+        private bool isContactNoNullOrEmpty;
+        private bool isIncomeConfirm;
+        private MarketAudit marketAudit;
+        private InComeConfim inComeConfim;
+
         public bool IsFinancialAccount
         {
             get { return this.isFinancialAccount; }

@@ -61,6 +61,7 @@ namespace DaldaNex.ViewModels
                    this.IsQuoteCheckVisible = false;
            });
         }
+        private bool isQuoteCheckVisible;
         public bool IsQuoteCheckVisible
         {
             get
@@ -130,6 +131,7 @@ namespace DaldaNex.ViewModels
             }
         }
 
+        private bool isCanEditContactNo;
         public bool IsCanEditContactNo
         {
             get { return this.isCanEditContactNo; }
@@ -277,6 +279,7 @@ namespace DaldaNex.ViewModels
                 }
             });
         }
+        private bool? isQuoteAreaSupported;
         public bool IsQuoteAreaSupported
         {
             get

@@ -201,27 +201,6 @@ namespace DaldaNex.ViewModels
             await task;
         }
 
-        /// <summary>
-        /// 加载业务流水项
-        /// </summary>
-        /// <returns></returns>
-        public async Task LoadProjectDetails()
-        {
-            var task = Task.Factory.StartNew(() =>
-            {
-                // SelectedItem is read on the worker thread, so changing the selection during the
-                // call can load details for a different item than the one the user chose.
-                var detail = DaldaNex.BaseClass.HttpRequestBusiness.Call.GetBusinessDetailsInfo(this.SelectedItem.BusinessType, this.SelectedItem.BusinessNo);
-
-                Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    AskBusinessViewModel.Call.BusinessDetail = detail;
-                }));
-            });
-
-            await task;
-        }
-
         public async void SaveProjectContactNo(string projectId, string contactNo)
         {
             var task = Task.Factory.StartNew(() =>
@@ -294,6 +273,35 @@ namespace DaldaNex.ViewModels
                     this.IsFinancialAccount = false;
                 }));
             });
+        }
+    }
+
+    /// <summary>
+    /// Loads a business item's details into the business list view model; it stood in this file
+    /// among the project-circle members. AskBusinessViewModel is not written yet: this part joins
+    /// it when it is.
+    /// </summary>
+    public partial class AskBusinessViewModel
+    {
+        /// <summary>
+        /// 加载业务流水项
+        /// </summary>
+        /// <returns></returns>
+        public async Task LoadProjectDetails()
+        {
+            var task = Task.Factory.StartNew(() =>
+            {
+                // SelectedItem is read on the worker thread, so changing the selection during the
+                // call can load details for a different item than the one the user chose.
+                var detail = DaldaNex.BaseClass.HttpRequestBusiness.Call.GetBusinessDetailsInfo(this.SelectedItem.BusinessType, this.SelectedItem.BusinessNo);
+
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    AskBusinessViewModel.Call.BusinessDetail = detail;
+                }));
+            });
+
+            await task;
         }
     }
 }

@@ -645,6 +645,7 @@ namespace DaldaNex.ViewModels
             get { return !BusinessViewModelBase.IsJXAreaSupported && CircleRequirementsViewModel.IsAreaSupported; }
         }
 
+        private string displayMonth;
         public string DisplayMonth
         {
             get { return displayMonth; }
@@ -661,6 +662,7 @@ namespace DaldaNex.ViewModels
 
         public MonthFeedbackItem SelectedFeedBackItem { get; set; }
 
+        private ObservableCollection<MonthFeedbackItem> monthFeedBackItemCollection = new ObservableCollection<MonthFeedbackItem>();
         public ObservableCollection<MonthFeedbackItem> MonthFeedBackItemCollection
         {
             get { return monthFeedBackItemCollection; }
