@@ -259,7 +259,7 @@ namespace DaldaNex
                             AddressbookManager.Call.InitAddressbook();
 
                             Global.Log.Info("初始化相关数据库.");
-                            bool retbool = await Global.SQLiteClient.Init();
+                            bool retbool = await Global.SQLiteClient.InitDB();
 
                             #region***********
                           

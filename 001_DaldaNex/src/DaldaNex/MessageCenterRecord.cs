@@ -390,6 +390,11 @@ namespace DaldaNex
             get;
             set;
         }
+        public string QuestionCopyTo
+        {
+            get;
+            set;
+        }
         public string StateDesc
         {
             get;

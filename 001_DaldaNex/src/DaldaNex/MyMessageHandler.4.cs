@@ -395,7 +395,7 @@ namespace DaldaNex
                         questiondetail = await HttpWebQuestionDetail.Call.YwGetQuestionDetail(messageRecord.QuestionId);
                         if (questiondetail != null)
                         {
-                            Global.SQLiteClient.YwAddQuestionDetail(questiondetail);
+                            Global.SQLiteClient.YwInsertQuestionDetail(questiondetail);
                         }
                     }
                     if (questiondetail != null)

@@ -145,7 +145,7 @@ namespace DaldaNex
         /// <param name="account"></param>
         /// <param name="imagefile"></param>
         /// <returns></returns>
-        public async Task<bool> SaveAvaterImage(string account, string imagefile)
+        public async Task<bool> InsertAvater(string account, string imagefile)
         {
             try
             {
@@ -188,7 +188,7 @@ namespace DaldaNex
         /// </summary>
         /// <param name="account"></param>
         /// <returns></returns>
-        public async Task<string> LoadAvaterImage(string account)
+        public async Task<string> GetAvaterAsync(string account)
         {
             var ret = "";
             try
@@ -652,7 +652,7 @@ namespace DaldaNex
         /// <param name="account"></param>
         /// <param name="data"></param>
         /// <returns></returns>
-        public async Task<bool> SaveMessageRecord(string account, MessageData data)
+        public async Task<bool> AddMessageRecord(string account, MessageData data)
         {
             SQLiteConnection sql = null;
             try
@@ -685,7 +685,7 @@ namespace DaldaNex
                     return false;
                 }
 
-                var record = data.ConvertToMessageRecord();
+                var record = ConvertToMessageRecord(data);
 
                 SQLiteCommand cmd = new SQLiteCommand(sql);
                 cmd.CommandText = "select * from MessageRecord where UID=@UID;";

@@ -20,7 +20,7 @@ namespace DaldaNex
         /// <param name="start"></param>
         /// <param name="offset"></param>
         /// <returns></returns>
-        public async Task<List<MessageData>> QueryMessageRecord(string account, int start, int offset)
+        public async Task<List<MessageData>> GetMessageRecord(string account, int start, int offset)
         {
             List<MessageData> list = new List<MessageData>();
             try
@@ -96,7 +96,7 @@ namespace DaldaNex
         /// </summary>
         /// <param name="account"></param>
         /// <returns></returns>
-        public async Task<bool> YwDeleteMessageRecord(string account)
+        public async Task<bool> ClearMessageRecord(string account)
         {
             SQLiteConnection sql = null;
             bool status = false;
@@ -140,7 +140,7 @@ namespace DaldaNex
         /// <param name="isupdatetime"></param>
         /// <param name="isupdatecontent"></param>
         /// <returns></returns>
-        public async Task<bool> YwUpdateMessageRecord(string account, MessageData data, bool isupdatetime, bool isupdatecontent)
+        public async Task<bool> UpdateMessageRecord(string account, MessageData data, bool isupdatetime = false, bool isupdatecontent = false)
         {
             // The incoming data is converted once. The same record supplies the UID for the lookup
             // and the values for the update.
@@ -216,7 +216,7 @@ namespace DaldaNex
                 }
                 else
                 {
-                    this.YwUpdateMessageRecord(account, data, isupdatetime, isupdatecontent);
+                    this.AddMessageRecord(account, data);
                 }
             }
             catch (Exception ex)
@@ -286,7 +286,7 @@ namespace DaldaNex
         /// </summary>
         /// <param name="account"></param>
         /// <returns></returns>
-        public async Task<long> YwQueryMessageRecordCount(string account)
+        public async Task<long> GetMessageCount(string account)
         {
             long count = 0;
             try
@@ -329,7 +329,7 @@ namespace DaldaNex
         /// </summary>
         /// <param name="account"></param>
         /// <returns></returns>
-        public async Task YwUpdateMessageUnreadCount(string account)
+        public async Task UpdateMessageUnReadCount(string account)
         {
             try
             {
@@ -374,7 +374,7 @@ namespace DaldaNex
         /// </summary>
         /// <param name="info"></param>
         /// <returns></returns>
-        public async Task<bool> YwAddChatroom(ChatroomInfo info)
+        public async Task<bool> AddChatroom(ChatroomInfo info)
         {
             // mutex1 serialises the add and delete operations on the shared chatroom connection,
             // including opening it the first time.
@@ -466,7 +466,7 @@ namespace DaldaNex
         /// </summary>
         /// <param name="roomjid"></param>
         /// <returns></returns>
-        public async Task<string> YwQueryChatroom(string roomjid)
+        public async Task<string> GetChatroomName(string roomjid)
         {
             // An empty string means either that no row matched or that the query failed.
             string value = string.Empty;
@@ -496,7 +496,7 @@ namespace DaldaNex
         /// 删除群聊缓存
         /// </summary>
         /// <param name="roomjid"></param>
-        public async Task<bool> YwDeleteChatroom(string roomjid)
+        public async Task<bool> RemoveChatroom(string roomjid)
         {
             lock (mutex1)
             {

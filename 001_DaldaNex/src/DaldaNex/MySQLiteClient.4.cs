@@ -11,7 +11,7 @@ namespace DaldaNex
 {
     public partial class MySQLiteClient
     {
-        public async Task<bool> UpdateChatRoomNameAsync(string roomjid, string roomname, string modifytime)
+        public async Task<bool> UpdateChatroom(string roomjid, string roomname, string modifytime)
         {
             try
             {

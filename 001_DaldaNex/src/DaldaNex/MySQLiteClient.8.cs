@@ -8,7 +8,7 @@ namespace DaldaNex
 
     public partial class MySQLiteClient
     {
-        private async Task<bool> YwShortProcessAddDetail(ShortProcess question)
+        public async Task<bool> YwShortProcessAddDetail(ShortProcess question)
         {
             if (question == null)
             {
@@ -118,7 +118,7 @@ namespace DaldaNex
             return true;
         }
 
-        private async Task<bool> YwShortProcessUpdateStatus(string sid, string status)
+        public async Task<bool> YwShortProcessUpdateStatus(string sid, string status)
         {
             try
             {
@@ -395,7 +395,14 @@ namespace DaldaNex
             YwShortProcessDetail = 10,
             MessageCenter = 11,
             RequirementCircle = 12,
-            ProjectCircle = 13
+            ProjectCircle = 13,
+            YwQuestionDetail = 14,
+            YwOrgList = 15,
+            ExpertMessageCenter = 16,
+            ChatroomClickedRecord = 17,
+            ChatMessageLoadFlag = 18,
+            ChatroomAdmin = 19,
+            ProjectSatisfaction = 20
         }
     }
 }

@@ -22,16 +22,8 @@ namespace DaldaNex
         {
             return await Task<bool>.Run(() =>
             {
-                return AddChatroomMemberSync(roomjid, list);
+                return AddRoomMembersAsync(roomjid, list);
             });
-        }
-
-        /// <summary>
-        /// This always completes with null and never touches the database.
-        /// </summary>
-        public async Task<string> GetChatroomOwner(string roomjid)
-        {
-            return null;
         }
 
         /// <summary>
@@ -279,6 +271,14 @@ namespace DaldaNex
                                           "DisplayName Text," +
                                           "business_type Text);";
                         cmd.ExecuteNonQuery();
+                        cmd.CommandText = "Create Table IF NOT EXISTS  yw_messageCenter(id INTEGER PRIMARY KEY AUTOINCREMENT," +
+                                          "account varchar(512) NOT NULL,question_id varchar(256),content Text,message_id varchar(256),message_type INTEGER," +
+                                          "question_sid varchar(128),user_id varchar(128),user_name Text,file_url Text,file_name Text,file_size Text," +
+                                          "audio_duration INTEGER,message_status INTEGER,time varchar(128),read_time varchar(128),image_link Text," +
+                                          "image_height Text,image_width Text,m_type Text,fku Text,group_id Text,group_ids Text,question_state Text," +
+                                          "question_user_id Text,photos Text,locationX Text,locationY Text,locationName Text,app_version Text,type Text," +
+                                          "device Text,sid varchar(128),message_desc Text);";
+                        cmd.ExecuteNonQuery();
 
                         break;
 
@@ -286,6 +286,7 @@ namespace DaldaNex
                     // UNIQUE QuestionId, and any number of attachment rows that share that
                     // QuestionId.
                     case SQLType.YwMessageDetail:
+                    case SQLType.YwQuestionDetail:
 
                         cmd.CommandText = @"Create Table IF NOT EXISTS  YwQuestionDetail(ID INTEGER PRIMARY KEY AUTOINCREMENT," +
                         "QuestionId varchar(256) NOT NULL UNIQUE," +
@@ -308,6 +309,14 @@ namespace DaldaNex
                                 "findex  INTEGER , "+
                                 "path Text, "+
                                 "attach_type Text);" ;
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "Create Table IF NOT EXISTS  QuestionDetail(ID INTEGER PRIMARY KEY AUTOINCREMENT," +
+                            "question_id varchar(256) NOT NULL,jgid varchar(256),title Text,description Text,initial_enter_code Text," +
+                            "category_1 Text,category_2 Text,category_3 Text,project_name Text,business_system Text,receipter Text," +
+                            "satisfaction_survey_grant Text,mq BOOLEAN,source INTEGER,initial_enter_code_ext Text,attachment Text," +
+                            "transfer_enter_codes Text,modify_time Text,transfer_time Text,state INTEGER,close_time Text,close_reason Text," +
+                            "transfer_reason Text,expertsatisfaction INTEGER,processsatisfaction INTEGER,eval_time Text,eval_desc Text," +
+                            "transfer_attachment Text,UNIQUE(question_id,jgid));";
                         cmd.ExecuteNonQuery();
 
 
@@ -421,6 +430,52 @@ namespace DaldaNex
                                           "UnReadCount INTEGER )";
                         cmd.ExecuteNonQuery();
                         break;
+                    case SQLType.YwOrgList:
+                        // localcode is UNIQUE here but not in experts, depts or subjects, which
+                        // may hold many rows per localcode.
+                        cmd.CommandText = "Create Table IF NOT EXISTS  defaultinfo(ID INTEGER PRIMARY KEY AUTOINCREMENT,localcode text NOT NULL UNIQUE,isdefault BOOLEAN);";
+                        cmd.ExecuteNonQuery();
+
+                        cmd.CommandText = "Create Table IF NOT EXISTS  experts(ID INTEGER PRIMARY KEY AUTOINCREMENT,localcode text NOT NUll,phone text NOT NULL);";
+                        cmd.ExecuteNonQuery();
+
+                        cmd.CommandText = "Create Table IF NOT EXISTS  depts(ID INTEGER PRIMARY KEY AUTOINCREMENT,localcode text NOT NUll,deptid text NOT NULL);";
+                        cmd.ExecuteNonQuery();
+
+                        cmd.CommandText = "Create Table IF NOT EXISTS  subjects(ID INTEGER PRIMARY KEY AUTOINCREMENT,localcode text NOT NUll,subject text NOT NULL);";
+                        cmd.ExecuteNonQuery();
+
+                        cmd.CommandText = "Create Table IF NOT EXISTS  OrgList(ID INTEGER PRIMARY KEY AUTOINCREMENT,localcode text NOT NULL UNIQUE,defaultgrp BOOLEAN);";
+                        cmd.ExecuteNonQuery();
+                        break;
+                    // The expert message centre read by UpdateMessageCenterRecord: AppName at 2,
+                    // LastMessageContent 3, UnreadMessageCount 5, LastMessageTime 7, CenterType 9.
+                    case SQLType.ExpertMessageCenter:
+                        cmd.CommandText = "Create Table IF NOT EXISTS MessageCenterRecord(ID INTEGER PRIMARY KEY AUTOINCREMENT,Account varchar(512) NOT NULL,AppName Text,LastMessageContent Text,MessageType varchar(128),UnreadMessageCount INTEGER,InfoStatus Text,LastMessageTime varchar(128),Extra Text,CenterType varchar(128));";
+                        cmd.ExecuteNonQuery();
+                        break;
+                    case SQLType.ChatroomClickedRecord:
+                        cmd.CommandText = "Create Table IF NOT EXISTS ChatroomClickedRecord(ID INTEGER PRIMARY KEY AUTOINCREMENT,Account varchar(512) NOT NULL,CommenFlag varchar(8),Flag varchar(8));";
+                        cmd.ExecuteNonQuery();
+                        break;
+                    case SQLType.ChatMessageLoadFlag:
+                        cmd.CommandText = "Create Table IF NOT EXISTS ChatMessageLoadFlag(ID INTEGER PRIMARY KEY AUTOINCREMENT,Account varchar(512) NOT NULL,Flag varchar(8));";
+                        cmd.ExecuteNonQuery();
+                        break;
+                    case SQLType.ChatroomInfo:
+                        cmd.CommandText = "Create Table IF NOT EXISTS ChatroomInfo(ID INTEGER PRIMARY KEY AUTOINCREMENT,RoomJID varchar(512) NOT NULL,RoomName text,MemberCount INTEGER default(0),ModifyTime text);";
+                        cmd.ExecuteNonQuery();
+                        break;
+                    case SQLType.ChatroomAdmin:
+                        cmd.CommandText = "Create Table IF NOT EXISTS chatroomAdmin(ID INTEGER PRIMARY KEY AUTOINCREMENT,RoomJID varchar(512) NOT NULL,AccountList text);";
+                        cmd.ExecuteNonQuery();
+                        break;
+                    case SQLType.ProjectSatisfaction:
+                        cmd.CommandText = "Create Table IF NOT EXISTS ProjectSatisfaction(ID INTEGER PRIMARY KEY AUTOINCREMENT,ProjectId varchar(256) NOT NULL);";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "Create Table IF NOT EXISTS mydata_his(ID INTEGER PRIMARY KEY AUTOINCREMENT,ProjectId varchar(256) NOT NULL);";
+                        cmd.ExecuteNonQuery();
+                        break;
                 }
             }
             catch (Exception ex)
@@ -441,7 +496,7 @@ namespace DaldaNex
         {
             return await Task<bool>.Run(() =>
             {
-                return YwUpdateMessageRecordSync(account, data, isupdatetime, isupdatecontent);
+                return YwUpdateMessageRecordAsync(account, data, isupdatetime, isupdatecontent);
             });
         }
 
@@ -449,7 +504,7 @@ namespace DaldaNex
         {
             return await Task<bool>.Run(() =>
             {
-                return YwAddMessageRecordSync(account, data);
+                return InserYwMessageRecordAsync(account, data);
             });
         }
 
@@ -462,35 +517,7 @@ namespace DaldaNex
         {
             return await Task<long>.Run(() =>
             {
-                return YwGetMessageCountSync(account);
-            });
-        }
-
-        /// <summary>
-        /// 更新应维接收信息
-        /// </summary>
-        /// <param name="account"></param>
-        /// <param name="data"></param>
-        /// <returns></returns>
-        public async Task<bool> YwUpdateMessageRecord(String account, MessageData data, bool isupdatetime = false, bool isupdatecontent = false)
-        {
-            return await Task<bool>.Run(() =>
-            {
-                return YwUpdateMessageRecordSync(account, data, isupdatetime, isupdatecontent);
-            });
-        }
-
-        /// <summary>
-        /// 更新应维消息状态
-        /// </summary>
-        /// <param name="account"></param>
-        /// <param name="status"></param>
-        /// <returns></returns>
-        public async Task<bool> YwUpdateMessageRecordStatus(String account, int status, String desc, String time)
-        {
-            return await Task<bool>.Run(() =>
-            {
-                return YwUpdateMessageRecordStatusSync(account, status, desc, time);
+                return QueryYwMessageRecordCountAsync(account);
             });
         }
 
@@ -504,7 +531,7 @@ namespace DaldaNex
         {
             return await Task<bool>.Run(() =>
             {
-                return YwIsExsitMessageSync(account, id);
+                return ExistMessageRecordAsync(account, id);
             });
         }
 
@@ -519,7 +546,7 @@ namespace DaldaNex
         {
             return await Task<bool>.Run(() =>
             {
-                return ClearYwMessageRecordSync(account);
+                return DeleteMessageRecordAsync(account);
             });
         }
 
@@ -533,25 +560,12 @@ namespace DaldaNex
         {
             return await Task<List<MessageData>>.Run(() =>
             {
-                return YwGetMessageRecordSync(account, start, offset);
+                return QueryMessageRecordAsync(account, start, offset);
             });
         }
 
 
 
-
-        /// <summary>
-        /// 删除一条应维会话
-        /// </summary>
-        /// <param name="questionid"></param>
-        /// <returns></returns>
-        public async Task<bool> YwDeleteMessageCenterRecord(String questionid)
-        {
-            return await Task<bool>.Run(() =>
-            {
-                return YwDeleteMessageCenterRecordSync(questionid);
-            });
-        }
 
         /// <summary>
         /// 添加应维会话
@@ -562,7 +576,7 @@ namespace DaldaNex
         {
             return await Task<bool>.Run(() =>
             {
-                return YwAddMessageCenterRecordSync(record);
+                return YwUpdateMessageCenterRecordAsync(record);
             });
         }
 
@@ -582,7 +596,7 @@ namespace DaldaNex
         {
             return await Task<bool>.Run(() =>
             {
-                return AddHistoryMessageCenterRecordSync(record);
+                return UpdateMessageCenterRecordAsync(record);
             });
         }
 
@@ -596,7 +610,7 @@ namespace DaldaNex
         {
             return await Task<List<MessageCenterRecord>>.Run(() =>
             {
-                return QueryHistoryMessageCenterRecordsSync(accounts);
+                return QueryMessageCenterRecordAsync(accounts);
             });
         }
 
@@ -609,7 +623,7 @@ namespace DaldaNex
         {
             return await Task<MessageCenterRecord>.Run(() =>
             {
-                return UpdateHistoryMessageCenterRecordByAccountSync(record);
+                return YwinsertMessageCenterRecord(record);
             });
         }
 
@@ -622,27 +636,13 @@ namespace DaldaNex
         {
             return await Task<bool>.Run(() =>
             {
-                return UpdateHistoryMessageCenterRecordSync(record);
+                return YwUpdateMessageCenterRecordStatus(record);
             });
         }
         #endregion
 
 
         #region 应维消息中心
-        /// <summary>
-        /// 更新应维会话最后一条消息状态
-        /// </summary>
-        /// <param name="record"></param>
-        /// <param name="state"></param>
-        /// <returns></returns>
-        public async Task<bool> YwUpdateMessageCenterRecordStatus(MessageCenterRecord record, int state)
-        {
-            return await Task<bool>.Run(() =>
-            {
-                return YwUpdateMessageCenterRecordSync(record, state);
-            });
-        }
-
         /// <summary>
         /// Despite its name, this runs synchronously on the calling thread. It returns false when
         /// the database is unavailable, the question is not found, or the update throws.

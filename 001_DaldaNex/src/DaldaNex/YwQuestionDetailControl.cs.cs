@@ -151,7 +151,7 @@ namespace DaldaNex
                 questionDetail = (await HttpWebQuestionDetail.Call.YwGetQuestionDetail(_questionId));
                 if (questionDetail != null)
                 {
-                    Global.SQLiteClient.YwAddQuestionDetail(questionDetail);
+                    Global.SQLiteClient.YwInsertQuestionDetail(questionDetail);
                 }
 
                 if (questionDetail == null)

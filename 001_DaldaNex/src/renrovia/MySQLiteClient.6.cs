@@ -72,10 +72,11 @@ namespace DaldaNex
         }
 
         /// <summary>
-        /// Updates an existing history row matched by UID. Returns false when no connection is
-        /// available, when the incoming status is stale, or on error.
+        /// Updates the history row matched by UID, or inserts the message when no row has that UID.
+        /// Returns false when no connection is available, when the incoming status is stale, or on
+        /// error.
         /// </summary>
-        private async Task<bool> YwUpdateMessageRecord(string account,
+        public async Task<bool> YwUpdateMessageRecord(string account,
             MessageData data,
             bool isUpdateTime,
             bool isUpdateContent)
@@ -171,7 +172,7 @@ namespace DaldaNex
                 }
                 else
                 {
-                    YwUpdateMessageRecord(account, data, isUpdateTime, isUpdateContent);
+                    YwInsertMessageRecord(account, data);
                 }
             }
             catch (Exception e)
