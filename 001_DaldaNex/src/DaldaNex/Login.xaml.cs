@@ -15,6 +15,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Management;
 using Microsoft.VisualBasic.ApplicationServices;
+using static DaldaNex.MyHttpClient;
 
 namespace DaldaNex
 {
@@ -341,7 +342,8 @@ namespace DaldaNex
                     {
                         femsg = "您的账号密码有误，请重新输入。";
                     }
-                    if (!isLogging)
+                    // Reset only while this login is still running; a cancelled one is already idle.
+                    if (isLogging)
                     {
                         CancelLogin();
                         tip.Text = femsg;

@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using System.Windows.Shapes;
 using System.Windows.Controls;
 using DaldaNex.Controls;
+using DaldaNex.Helper;
 using System.Collections.Generic;
 using System.IO;
 using Path = System.IO.Path;
@@ -147,7 +148,7 @@ namespace DaldaNex
             bool UrgencyFlag = false;
             // In this list, an urgent item as well as a hurried one sets Hurryflag. In the list
             // below, only urgent items count.
-            foreach (var item in Global.YwChuliPage.MessageCenterList)
+            foreach (var item in PagesHelper.ExpAwaitHandleItemsView.MessageCenterList)
             {
                 if (item.Questionurgent || item.QuestionHurry)
                 {
@@ -155,7 +156,7 @@ namespace DaldaNex
                     break;
                 }
             }
-            foreach (var item in Global.YwJieanPage.MessageCenterList)
+            foreach (var item in PagesHelper.ExpAwaitFinishItemsView.MessageCenterList)
             {
                 if (item.Questionurgent)
                 {
@@ -196,9 +197,22 @@ namespace DaldaNex
             await Task.Delay(1);
             return true;
         }
+        /// <summary>
+        /// Shows text in the tip bar for three seconds, longer while the pointer rests on it.
+        /// Callable from any thread.
+        /// </summary>
         public async Task<bool> ShowTips(string text)
         {
-            await Task.Delay(1);
+            await this.Dispatcher.InvokeAsync(() =>
+            {
+                tipsText.Text = text;
+                popupGrid.Visibility = Visibility.Visible;
+            });
+            do
+            {
+                await Task.Delay(3000);
+            } while (popupGrid_MouseMove);
+            await this.Dispatcher.InvokeAsync(() => popupGrid.Visibility = Visibility.Collapsed);
             return true;
         }
 
@@ -291,7 +305,7 @@ namespace DaldaNex
             }
 
             Global.PersonWin.mouse_event = e;
-            Global.PersonWin.account = Global.CurrentUserName;
+            Global.PersonWin.account = ConfigManager.CurrentUserName;
             Global.PersonWin.TBQuestionDetail.SelectedIndex = 2;
             // ShowDialog blocks this handler until the window closes.
             Global.PersonWin.ShowDialog();
@@ -304,7 +318,7 @@ namespace DaldaNex
                 Global.PersonWin = new PersonInfoViewWindow();
             }
             Global.PersonWin.mouse_event = e;
-            Global.PersonWin.account = Global.CurrentUserName;
+            Global.PersonWin.account = ConfigManager.CurrentUserName;
             Global.PersonWin.TBQuestionDetail.SelectedIndex = 1;
             Global.PersonWin.ShowDialog();
         }
@@ -314,6 +328,222 @@ namespace DaldaNex
             // Hidden keeps the overlay's layout space, unlike Collapsed.
             waitGrid.Visibility = System.Windows.Visibility.Hidden;
             wait.Visibility = System.Windows.Visibility.Hidden;
+        }
+
+        #region 等待进度
+        private int percent;
+        private DateTime start_time;
+        private DateTime end_time;
+        private double wait_time;
+        private bool progress_wait_flag;
+
+        /// <summary>
+        /// Marks the wait as running; stop_wait clears the flag.
+        /// </summary>
+        private void Pro_wait()
+        {
+            progress_wait_flag = true;
+        }
+        #endregion
+
+        /// <summary>
+        /// After login no tab is open yet, so the home page is shown. The connection handler is
+        /// attached once; UnInit detaches it before the connection is closed on logout.
+        /// </summary>
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            Global.XMPPClient.XMPPLoginEvent -= XMPPConnectStatus;
+            Global.XMPPClient.XMPPLoginEvent += XMPPConnectStatus;
+            if (pageType == Global.ExpPageType.Undefine)
+            {
+                Tab1.IsChecked = true;
+                Tab1_Clicked(Tab1, null);
+            }
+        }
+
+        /// <summary>
+        /// 注销或退出时释放
+        /// </summary>
+        public async Task UnInit()
+        {
+            Global.XMPPClient.XMPPLoginEvent -= XMPPConnectStatus;
+            logintimer.Stop();
+            ReconnectAnimationtimer.Stop();
+            pageType = Global.ExpPageType.Undefine;
+        }
+
+        /// <summary>
+        /// XMPPLoginEvent handler: status 0 means connected, anything else that the connection is
+        /// down. While it is down the disconnected panel shows and the tray icon blinks.
+        /// </summary>
+        private void XMPPConnectStatus(object sender, int status, bool error)
+        {
+            this.Dispatcher.BeginInvoke(new ThreadDelegate(delegate()
+            {
+                logintimer.Stop();
+                isConnecting = false;
+                MenuItem reconnect = (MenuItem)Global.MainWindow.FindName("MIReConnect");
+                if (status == 0)
+                {
+                    ReconnectAnimationtimer.Stop();
+                    if (trayIcons != null)
+                        Global.MainWindow.trayIcon.Icon = trayIcons[0];
+                    disconnectedPanel.Visibility = Visibility.Collapsed;
+                    reconnect.IsEnabled = false;
+                }
+                else
+                {
+                    disconnectedPanel.Visibility = Visibility.Visible;
+                    reconnect.IsEnabled = true;
+                    ReconnectAnimationtimer.Start();
+                    if (!hasShowBalloonTip)
+                    {
+                        hasShowBalloonTip = true;
+                        Global.MainWindow.trayIcon.ShowNotification(Global.APPTitle, "与服务器的连接已断开，请点击重连");
+                    }
+                }
+            }));
+        }
+
+        /// <summary>
+        /// The reconnect started by disconnectedPanel_MouseUp_1 got no answer within a minute.
+        /// </summary>
+        private void LoginTimeOut(object sender, EventArgs e)
+        {
+            logintimer.Stop();
+            isConnecting = false;
+            disconnectedPanel.Visibility = Visibility.Visible;
+        }
+
+        private System.Drawing.Icon[] trayIcons;
+
+        /// <summary>
+        /// Swaps the tray icon between the normal and the blank one on each tick. Both are loaded
+        /// once.
+        /// </summary>
+        private void TrayAnimation(object sender, EventArgs e)
+        {
+            if (trayIcons == null)
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory + "Photo/icon/";
+                trayIcons = new System.Drawing.Icon[] { new System.Drawing.Icon(dir + "pelraRa.ico"), new System.Drawing.Icon(dir + "blank.ico") };
+            }
+            T = (T + 1) % 2;
+            Global.MainWindow.trayIcon.Icon = trayIcons[T];
+        }
+
+        public void ShowWelcomeTitle(string title)
+        {
+            welcomeTitle.Text = title;
+        }
+
+        /// <summary>
+        /// Shows record in the detail view of the current tab.
+        /// </summary>
+        public async void LoadContentViewDetailChat(MessageCenterRecord record)
+        {
+            switch (Global.YwPageType)
+            {
+                case Global.ExpPageType.AwaitAssign:
+                    PagesHelper.ExpAwaitAssignContentViewEnable();
+                    ContentFrame.Navigate(PagesHelper.ExpAwaitAssignContentView);
+                    await PagesHelper.ExpAwaitAssignContentView.ChangeChatAccount(record);
+                    break;
+                case Global.ExpPageType.AwaitHandle:
+                    PagesHelper.ExpAwaitHandleContentViewEable();
+                    ContentFrame.Navigate(PagesHelper.ExpAwaitHandleContentView);
+                    await PagesHelper.ExpAwaitHandleContentView.ChangeChatAccount(record);
+                    break;
+                case Global.ExpPageType.AwaitFinish:
+                    PagesHelper.ExpAwaitFinishContentViewEable();
+                    ContentFrame.Navigate(PagesHelper.ExpAwaitFinishContentView);
+                    await PagesHelper.ExpAwaitFinishContentView.ChangeChatAccount(record);
+                    break;
+                case Global.ExpPageType.AwaitTaken:
+                    PagesHelper.ExpAwaitTakenContentViewEnable();
+                    ContentFrame.Navigate(PagesHelper.ExpAwaitTakenContentView);
+                    await PagesHelper.ExpAwaitTakenContentView.ChangeChatAccount(record);
+                    break;
+                case Global.ExpPageType.History:
+                    ContentFrame.Navigate(PagesHelper.ExpHistoryContentView);
+                    await PagesHelper.ExpHistoryContentView.ChangeChatAccount(record);
+                    break;
+                case Global.ExpPageType.ShortWorkFlow:
+                    PagesHelper.ExpShortWorkflowContentViewEnable();
+                    ContentFrame.Navigate(PagesHelper.ExpShortWorkflowContentView);
+                    await PagesHelper.ExpShortWorkflowContentView.ChangeChatAccount(record);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Opens a conversation in the chat view; a null account leaves a fresh, disabled view.
+        /// </summary>
+        public async void ChatWithBody(string account, bool isChatroom, string entercode, bool isForce)
+        {
+            if (account == null)
+            {
+                PagesHelper.ExpFindExpertContentView = new ExpFindExpertContentView();
+                PagesHelper.ExpFindExpertContentViewDisable();
+                ContentFrame.Navigate(PagesHelper.ExpFindExpertContentView);
+                return;
+            }
+            PagesHelper.ExpFindExpertContentViewEnable();
+            ContentFrame.Navigate(PagesHelper.ExpFindExpertContentView);
+            await PagesHelper.ExpFindExpertContentView.SwitchUser(account, isChatroom, entercode);
+        }
+
+        /// <summary>
+        /// The user was taken out of a chat room: its local chat is removed, and the chat view is
+        /// reset when it shows that room.
+        /// </summary>
+        public void BeRemoved(string roomjid)
+        {
+            this.Dispatcher.BeginInvoke(new ThreadDelegate(async () =>
+            {
+                await Global.SQLiteClient.ClearMessageRecord(roomjid);
+                await Global.SQLiteClient.RemoveChatroom(roomjid);
+                await Global.SQLiteClient.RemoveMessageCenterRecord(roomjid);
+                await PagesHelper.ExpFindExpertItemsView.RemoveMessageRecord(roomjid);
+                if (PagesHelper.ExpFindExpertContentView.CurrentAccount == roomjid)
+                {
+                    ChatWithBody(null, false, "", false);
+                }
+            }));
+        }
+
+        #region 菜单角标
+        public void UpdateAssignItemsCount(int count)
+        {
+            ShowCount(TabFcount, count);
+        }
+
+        public void UpdateAwaitFinishItemsCount(int count)
+        {
+            ShowCount(TabAFcount, count);
+        }
+
+        /// <summary>
+        /// 待结案未读条数
+        /// </summary>
+        public void UpdateANumNotify(int count)
+        {
+            ShowCount(TabANum, count);
+        }
+
+        private void ShowCount(TextBlock counter, int count)
+        {
+            this.Dispatcher.BeginInvoke(new ThreadDelegate(delegate()
+            {
+                counter.Text = count.ToString();
+                counter.Visibility = count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            }));
+        }
+        #endregion
+
+        private void Notice_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            noticePopup.IsOpen = true;
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using agsXMPP;
 using System.Web.Script.Serialization;
 using log4net;
 using System.Media;
@@ -393,7 +392,7 @@ namespace DaldaNex
 
                             // The group id is joined to the chat room domain to form the room
                             // address. No message type is set on this path.
-                            Global.MainPage.BeRemoved(strGroupId + Global.chat_room_domain);
+                            Global.MainPage.BeRemoved(strGroupId + Global.ChatRoomDomain);
                         }
                     }
                     else if (msgType == "type=16")/*网站分享*/

@@ -5,7 +5,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Navigation;
-using agsXMPP;
 using Microsoft.Win32;
 using System.Windows.Media.Animation;
 using System.Media;
@@ -13,6 +12,8 @@ using System.Collections.ObjectModel;
 using H.NotifyIcon;
 using System.Threading.Tasks;
 using DaldaNex.Controls;
+using DaldaNex.Helper;
+using DaldaNex.Pages;
 using log4net;
 using Newtonsoft.Json.Linq;
 using System.Windows.Threading;
@@ -37,12 +38,12 @@ namespace DaldaNex
         /// controls directly.
         /// </summary>
         private DispatcherTimer logintimer = new DispatcherTimer();       
-        private DispatcherTimer Reconnect_Animationtimer = new DispatcherTimer();
+        public DispatcherTimer ReconnectAnimationtimer = new DispatcherTimer();
         /// <summary>
-        /// Tracks the tab this page last navigated to, and starts on the home page. Handlers
-        /// compare against it to skip reloading the current tab.
+        /// Tracks the tab this page last navigated to. It starts undefined, so Page_Loaded opens
+        /// the home page. Handlers compare against it to skip reloading the current tab.
         /// </summary>
-        private Global.PageType pageType = Global.PageType.Shouye;
+        private Global.ExpPageType pageType = Global.ExpPageType.Undefine;
 
 
         private string CurretnConfno = string.Empty;
@@ -67,7 +68,6 @@ namespace DaldaNex
         private Storyboard story;
         private bool isShow;
         private bool popupGrid_MouseMove;
-        private int i;
         #endregion
 
         /// <summary>
@@ -90,8 +90,8 @@ namespace DaldaNex
                 #region 从连接失败到成功的动画timer
                 // Ticks ten times a second to drive the tray animation shown while going from
                 // connection failure to success. The timer is not started here.
-                this.Reconnect_Animationtimer.Interval = TimeSpan.FromMilliseconds(100);
-                this.Reconnect_Animationtimer.Tick += new EventHandler(TrayAnimation);/*订阅托盘动画*/
+                this.ReconnectAnimationtimer.Interval = TimeSpan.FromMilliseconds(100);
+                this.ReconnectAnimationtimer.Tick += new EventHandler(TrayAnimation);/*订阅托盘动画*/
                 #endregion
             }
             catch (Exception es)
@@ -132,12 +132,12 @@ namespace DaldaNex
             logintimer.Stop();
             if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
             {
-                Task.Run(async () =>
+                this.Dispatcher.InvokeAsync(async () =>
                 {
                     // A notice that is already on screen is left alone, so repeated clicks during
                     // an outage do not stack five-second notices.
                     if (WaitWindowTimer.Visibility == Visibility.Visible) return;
-                    TaskbarIcon.BalloonTipText = "网络故障，请检查网络，网络故障解除后请点击重连";
+                    Global.MainWindow.trayIcon.ShowNotification(Global.APPTitle, "网络故障，请检查网络，网络故障解除后请点击重连");
                     WaitWindowTimer.Visibility = Visibility.Visible;
                     // The notice stays visible for five seconds and then hides itself. The early
                     // return below skips Connect entirely.
@@ -146,7 +146,7 @@ namespace DaldaNex
                 });
                 return;
             }
-            Global.XMPPClient.Connect(Global.IMAccount, Global.IMPassword, Global.ResourceKey);
+            Global.XMPPClient.Connect(Global.IMAccount, Global.IMPassword, ConfigManager.ResourceKey);
             logintimer.Start();
         }
         #region 菜单－tab按钮clicked事件
@@ -275,7 +275,7 @@ namespace DaldaNex
         /// All eight backgrounds are reset before one is highlighted, so at most one tab is ever
         /// highlighted. A page type with no matching branch leaves all of them transparent.
         /// </summary>
-        private void set_tab_background(Global.PageType YwPageType)
+        private void set_tab_background(Global.ExpPageType YwPageType)
         {
 
             this.TabPcon.Background = Brushes.Transparent;
@@ -287,36 +287,36 @@ namespace DaldaNex
             this.TabJFcon.Background = Brushes.Transparent;
             this.TabDcon.Background = Brushes.Transparent;
 
-            if (Global.PageType.Shouye == YwPageType)
+            if (Global.ExpPageType.FirstPage == YwPageType)
             {
                 this.TabPcon.Background = Brushes.WhiteSmoke;
             }
             // The message-centre tab's container is Tabcon, with no letter.
-            if (Global.PageType.MessageCenter == YwPageType)
+            if (Global.ExpPageType.FindExpert == YwPageType)
             {
                 this.Tabcon.Background = Brushes.WhiteSmoke;
             }
-            if (Global.PageType.Fenpei == YwPageType)
+            if (Global.ExpPageType.AwaitAssign == YwPageType)
             {
                 this.TabFcon.Background = Brushes.WhiteSmoke;
             }
-            if (Global.PageType.Chuli == YwPageType)
+            if (Global.ExpPageType.AwaitHandle == YwPageType)
             {
                 this.TabCFcon.Background = Brushes.WhiteSmoke;
             }
-            if (Global.PageType.Jiean == YwPageType)
+            if (Global.ExpPageType.AwaitFinish == YwPageType)
             {
                 this.TabAFcon.Background = Brushes.WhiteSmoke;
             }
-            if (Global.PageType.History == YwPageType)
+            if (Global.ExpPageType.History == YwPageType)
             {
                 this.TabHcon.Background = Brushes.WhiteSmoke;
             }
-            if (Global.PageType.Jiedan == YwPageType)
+            if (Global.ExpPageType.AwaitTaken == YwPageType)
             {
                 this.TabJFcon.Background = Brushes.WhiteSmoke;
             }
-            if (Global.PageType.Duanlc == YwPageType)
+            if (Global.ExpPageType.ShortWorkFlow == YwPageType)
             {
                 this.TabDcon.Background = Brushes.WhiteSmoke;
             }
@@ -333,14 +333,14 @@ namespace DaldaNex
             // The sender must be a MenuRadioButton with non-null Content, or this line throws
             // before any state changes.
             ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
-            Global.YwPageType = Global.PageType.Shouye;
+            Global.YwPageType = Global.ExpPageType.FirstPage;
             set_tab_background(Global.YwPageType);
-            if (pageType != Global.PageType.Shouye)
+            if (pageType != Global.ExpPageType.FirstPage)
             {
-                pageType = Global.PageType.Shouye;//首页
+                pageType = Global.ExpPageType.FirstPage;//首页
                 set_tab_ischecked(1);
-                ContentFrame.Navigate(Global.YwShouyePage);
-                dataFrame.NavigationService.Navigate(Global.YwFuwuPage);
+                dataFrame.Navigate(PagesHelper.ExpFirstPageItemstView);
+                ContentFrame.NavigationService.Navigate(PagesHelper.ExpFirstPageContentView);
             }
             SetOtherPageListSelectIndex(pageType);
         }
@@ -350,165 +350,165 @@ namespace DaldaNex
         /// detail page from acting on a case picked in another list. Setting SelectedIndex to -1
         /// deselects, which can raise SelectionChanged on those lists.
         /// </summary>
-        private void SetOtherPageListSelectIndex(Global.PageType pagetype)
+        private void SetOtherPageListSelectIndex(Global.ExpPageType pagetype)
         {
             switch (pagetype)
             {
                
                 // Home page: every list selection is cleared, and every detail page loses its
                 // account and question id.
-                case Global.PageType.Shouye:
-                    Global.YwJiedanPage.list.SelectedIndex = -1;
-                    Global.YwFenpeiPage.list.SelectedIndex = -1;
-                    Global.YwChuliPage.list.SelectedIndex = -1;
-                    Global.YwJieanPage.list.SelectedIndex = -1;
-                    Global.YwDuanlcPage.list.SelectedIndex = -1;
-                    Global.MessageCenterPage.list.SelectedIndex = -1;
-                    Global.YwLishiPage.list.SelectedIndex = -1;
-                    Global.YwOpJdanPage.CurrentAccount = String.Empty;
-                    Global.YwOpFenPage.CurrentAccount = String.Empty;
-                    Global.YwChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJiePage.CurrentAccount = String.Empty;
-                    Global.YwOpDuanPage.CurrentAccount = String.Empty;
-                    Global.ChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJdanPage.Questionid = String.Empty;
-                    Global.YwOpFenPage.Questionid = String.Empty;
-                    Global.YwChatPage.Questionid = String.Empty;
-                    Global.YwOpJiePage.Questionid = String.Empty;
-                    Global.YwOpDuanPage.Questionid = String.Empty;
+                case Global.ExpPageType.FirstPage:
+                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitAssignItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitHandleItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitFinishItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpShortWorkflowItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpFindExpertItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpHistoryItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitTakenContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpFindExpertContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.Questionid = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;
                     break;
                 // Message centre keeps its own list selection and ChatPage's account. Every
                 // case-list detail page is reset.
-                case Global.PageType.MessageCenter:
-                    Global.YwJiedanPage.list.SelectedIndex = -1;
-                    Global.YwFenpeiPage.list.SelectedIndex = -1;
-                    Global.YwChuliPage.list.SelectedIndex = -1;
-                    Global.YwJieanPage.list.SelectedIndex = -1;
-                    Global.YwDuanlcPage.list.SelectedIndex = -1;
-                    Global.YwLishiPage.list.SelectedIndex = -1;
-                    Global.YwOpJdanPage.CurrentAccount = String.Empty;
-                    Global.YwOpFenPage.CurrentAccount = String.Empty;
-                    Global.YwChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJiePage.CurrentAccount = String.Empty;
-                    Global.YwOpDuanPage.CurrentAccount = String.Empty;
-                    Global.YwOpJdanPage.Questionid = String.Empty;
-                    Global.YwOpFenPage.Questionid = String.Empty;
-                    Global.YwChatPage.Questionid = String.Empty;
-                    Global.YwOpJiePage.Questionid = String.Empty;
-                    Global.YwOpDuanPage.Questionid = String.Empty;
+                case Global.ExpPageType.FindExpert:
+                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitAssignItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitHandleItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitFinishItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpShortWorkflowItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpHistoryItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitTakenContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.Questionid = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;
                     break;
                 // Assignment keeps YwFenpeiPage's selection and YwOpFenPage's account and question
                 // id.
-                case Global.PageType.Fenpei:
-                    Global.YwJiedanPage.list.SelectedIndex = -1;
-                    Global.YwChuliPage.list.SelectedIndex = -1;
-                    Global.YwJieanPage.list.SelectedIndex = -1;
-                    Global.YwDuanlcPage.list.SelectedIndex = -1;
-                    Global.MessageCenterPage.list.SelectedIndex = -1;
-                    Global.YwLishiPage.list.SelectedIndex = -1;
-                    Global.YwOpJdanPage.CurrentAccount = String.Empty;
-                    Global.YwChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJiePage.CurrentAccount = String.Empty;
-                    Global.YwOpDuanPage.CurrentAccount = String.Empty;
-                    Global.ChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJdanPage.Questionid = String.Empty;
-                    Global.YwChatPage.Questionid = String.Empty;
-                    Global.YwOpJiePage.Questionid = String.Empty;
-                    Global.YwOpDuanPage.Questionid = String.Empty;
+                case Global.ExpPageType.AwaitAssign:
+                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitHandleItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitFinishItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpShortWorkflowItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpFindExpertItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpHistoryItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitTakenContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpFindExpertContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.Questionid = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;
                     break;
                   // Handling keeps YwChuliPage's selection and YwChatPage's account and question
                   // id.
-                  case Global.PageType.Chuli:
-                    Global.YwJiedanPage.list.SelectedIndex = -1;
-                    Global.YwFenpeiPage.list.SelectedIndex = -1;
-                    Global.YwJieanPage.list.SelectedIndex = -1;
-                    Global.YwDuanlcPage.list.SelectedIndex = -1;
-                    Global.MessageCenterPage.list.SelectedIndex = -1;
-                    Global.YwLishiPage.list.SelectedIndex = -1;
-                    Global.YwOpJdanPage.CurrentAccount = String.Empty;
-                    Global.YwOpFenPage.CurrentAccount = String.Empty;
-                    Global.YwOpJiePage.CurrentAccount = String.Empty;
-                    Global.YwOpDuanPage.CurrentAccount = String.Empty;
-                    Global.ChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJdanPage.Questionid = String.Empty;
-                    Global.YwOpFenPage.Questionid = String.Empty;
-                    Global.YwOpJiePage.Questionid = String.Empty;
-                    Global.YwOpDuanPage.Questionid = String.Empty;
+                  case Global.ExpPageType.AwaitHandle:
+                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitAssignItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitFinishItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpShortWorkflowItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpFindExpertItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpHistoryItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitTakenContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpFindExpertContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.Questionid = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;
                     break;
                 // Closing keeps YwJieanPage's selection and YwOpJiePage's account and question id.
-                case Global.PageType.Jiean:
-                    Global.YwJiedanPage.list.SelectedIndex = -1;
-                    Global.YwFenpeiPage.list.SelectedIndex = -1;
-                    Global.YwChuliPage.list.SelectedIndex = -1;
-                    Global.YwDuanlcPage.list.SelectedIndex = -1;
-                    Global.MessageCenterPage.list.SelectedIndex = -1;
-                    Global.YwLishiPage.list.SelectedIndex = -1;
-                    Global.YwOpJdanPage.CurrentAccount = String.Empty;
-                    Global.YwOpFenPage.CurrentAccount = String.Empty;
-                    Global.YwChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpDuanPage.CurrentAccount = String.Empty;
-                    Global.ChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJdanPage.Questionid = String.Empty;
-                    Global.YwOpFenPage.Questionid = String.Empty;
-                    Global.YwChatPage.Questionid = String.Empty;
-                    Global.YwOpDuanPage.Questionid = String.Empty;
+                case Global.ExpPageType.AwaitFinish:
+                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitAssignItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitHandleItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpShortWorkflowItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpFindExpertItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpHistoryItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitTakenContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpFindExpertContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.Questionid = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;
                     break;
                 // History keeps only its own list selection. Every detail page is reset, including
                 // ChatPage.
-                case Global.PageType.History:
-                    Global.YwJiedanPage.list.SelectedIndex = -1;
-                    Global.YwFenpeiPage.list.SelectedIndex = -1;
-                    Global.YwChuliPage.list.SelectedIndex = -1;
-                    Global.YwJieanPage.list.SelectedIndex = -1;
-                    Global.YwDuanlcPage.list.SelectedIndex = -1;
-                    Global.MessageCenterPage.list.SelectedIndex = -1;
-                    Global.YwOpJdanPage.CurrentAccount = String.Empty;
-                    Global.YwOpFenPage.CurrentAccount = String.Empty;
-                    Global.YwChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJiePage.CurrentAccount = String.Empty;
-                    Global.YwOpDuanPage.CurrentAccount = String.Empty;
-                    Global.ChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJdanPage.Questionid = String.Empty;
-                    Global.YwOpFenPage.Questionid = String.Empty;
-                    Global.YwChatPage.Questionid = String.Empty;
-                    Global.YwOpJiePage.Questionid = String.Empty;
-                    Global.YwOpDuanPage.Questionid = String.Empty;
+                case Global.ExpPageType.History:
+                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitAssignItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitHandleItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitFinishItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpShortWorkflowItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpFindExpertItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitTakenContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpFindExpertContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.Questionid = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;
                     break;
-                case Global.PageType.Jiedan:
-                    Global.YwJiedanPage.list.SelectedIndex = -1;
-                    Global.YwFenpeiPage.list.SelectedIndex = -1;
-                    Global.YwChuliPage.list.SelectedIndex = -1;
-                    Global.YwDuanlcPage.list.SelectedIndex = -1;
-                    Global.MessageCenterPage.list.SelectedIndex = -1;
-                    Global.YwLishiPage.list.SelectedIndex = -1;
-                    Global.YwOpFenPage.CurrentAccount = String.Empty;
-                    Global.YwChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJiePage.CurrentAccount = String.Empty;
-                    Global.YwOpDuanPage.CurrentAccount = String.Empty;
-                    Global.ChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJdanPage.Questionid = String.Empty;
-                    Global.YwOpFenPage.Questionid = String.Empty;
-                    Global.YwChatPage.Questionid = String.Empty;
-                    Global.YwOpDuanPage.Questionid = String.Empty;
+                case Global.ExpPageType.AwaitTaken:
+                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitAssignItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitHandleItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpShortWorkflowItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpFindExpertItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpHistoryItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitAssignContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpFindExpertContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.Questionid = String.Empty;
+                    PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;
                     break;
                 // Duanlc keeps YwDuanlcPage's selection and YwOpDuanPage's account and question
                 // id.
-                case Global.PageType.Duanlc:
-                    Global.YwJiedanPage.list.SelectedIndex = -1;
-                    Global.YwFenpeiPage.list.SelectedIndex = -1;
-                    Global.YwChuliPage.list.SelectedIndex = -1;
-                    Global.YwJieanPage.list.SelectedIndex = -1;
-                    Global.MessageCenterPage.list.SelectedIndex = -1;
-                    Global.YwLishiPage.list.SelectedIndex = -1;
-                    Global.YwOpJdanPage.CurrentAccount = String.Empty;
-                    Global.YwOpFenPage.CurrentAccount = String.Empty;
-                    Global.YwChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJiePage.CurrentAccount = String.Empty;
-                    Global.ChatPage.CurrentAccount = String.Empty;
-                    Global.YwOpJdanPage.Questionid = String.Empty;
-                    Global.YwOpFenPage.Questionid = String.Empty;
-                    Global.YwChatPage.Questionid = String.Empty;
-                    Global.YwOpJiePage.Questionid = String.Empty;
+                case Global.ExpPageType.ShortWorkFlow:
+                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitAssignItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitHandleItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitFinishItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpFindExpertItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpHistoryItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitTakenContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpFindExpertContentView.CurrentAccount = String.Empty;
+                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitAssignContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitHandleContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.Questionid = String.Empty;
                     break;
                 // Any other page type changes nothing.
                 default:
@@ -518,19 +518,19 @@ namespace DaldaNex
         private void Tab2_Clicked(object sender, RoutedEventArgs e)
         {
             ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
-            Global.YwPageType = Global.PageType.MessageCenter;
+            Global.YwPageType = Global.ExpPageType.FindExpert;
             set_tab_background(Global.YwPageType);
-            if (pageType != Global.PageType.MessageCenter)
+            if (pageType != Global.ExpPageType.FindExpert)
             {
-                pageType = Global.PageType.MessageCenter;
+                pageType = Global.ExpPageType.FindExpert;
                 set_tab_ischecked(2);
-                ContentFrame.Navigate(Global.MessageCenterPage);
-                // When the list has entries, its first entry is selected and opened. An AccountType of 1
-                // is passed to ChatWithBody as true, anything else as false.
-                ObservableCollection<MessageCenterRecord> messagecenterlist = Global.MessageCenterPage.MessageCenterList;
+                dataFrame.Navigate(PagesHelper.ExpFindExpertItemsView);
+                // When the list has entries, its first entry is selected and opened. An AccountType
+                // of 1 (chat room) is passed to ChatWithBody as true, anything else as false.
+                ObservableCollection<MessageCenterRecord> messagecenterlist = PagesHelper.ExpFindExpertItemsView.MessageRecords;
                 if (messagecenterlist.Count > 0)
                 {
-                    Global.MessageCenterPage.set_selected_item(0);
+                    PagesHelper.ExpFindExpertItemsView.set_selected_item(0);
                     MessageCenterRecord firstitem = messagecenterlist[0];
                     if (firstitem.AccountType == 1)
                         ChatWithBody(firstitem.Account, true, String.Empty, false);
@@ -541,10 +541,10 @@ namespace DaldaNex
                 {
                     // For an empty list, a fresh ChatPage replaces the shared one and is disabled.
                     // This keeps the detail pane from showing the last conversation. Any code
-                    // holding the old Global.ChatPage keeps the old instance.
-                    Global.ChatPage = new ChatPage();
-                    Global.ChatPageDisable();
-                    dataFrame.Navigate(Global.ChatPage);
+                    // holding the old PagesHelper.ExpFindExpertContentView keeps the old instance.
+                    PagesHelper.ExpFindExpertContentView = new ExpFindExpertContentView();
+                    PagesHelper.ExpFindExpertContentViewDisable();
+                    ContentFrame.Navigate(PagesHelper.ExpFindExpertContentView);
                 }
             }
             SetOtherPageListSelectIndex(pageType);
@@ -553,29 +553,29 @@ namespace DaldaNex
         private void Tab3_Clicked(object sender, RoutedEventArgs e)
         {
             ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
-            Global.YwPageType=Global.PageType.Fenpei;
+            Global.YwPageType=Global.ExpPageType.AwaitAssign;
             set_tab_background(Global.YwPageType);
-            if (pageType != Global.PageType.Fenpei)
+            if (pageType != Global.ExpPageType.AwaitAssign)
             {
-                pageType = Global.PageType.Fenpei;
+                pageType = Global.ExpPageType.AwaitAssign;
                 set_tab_ischecked(3);
-                ContentFrame.Navigate(Global.YwFenpeiPage);
-                ObservableCollection<MessageCenterRecord> messagecenterlist = Global.YwFenpeiPage.MessageCenterList;
+                dataFrame.Navigate(PagesHelper.ExpAwaitAssignItemsView);
+                ObservableCollection<MessageCenterRecord> messagecenterlist = PagesHelper.ExpAwaitAssignItemsView.MessageCenterList;
                 if (messagecenterlist.Count > 0)
                 {
-                    Global.YwFenpeiPage.set_selected_item(0);
+                    PagesHelper.ExpAwaitAssignItemsView.set_selected_item(0);
                     // Opens the same first record that was just selected, so the list and the
                     // detail pane agree.
-                    YwChatWithBody(Global.YwFenpeiPage.MessageCenterList[0]);
+                    LoadContentViewDetailChat(PagesHelper.ExpAwaitAssignItemsView.MessageCenterList[0]);
                 }
                 else
                 {
                     // For an empty list, the shared detail page is replaced with a new, disabled
                     // instance so no earlier case stays visible. Tabs 4, 5 and 7 follow the same
                     // pattern with their own detail pages.
-                    Global.YwOpFenPage = new YwOpFenPage();
-                    Global.OPFenDisable();
-                    dataFrame.Navigate(Global.YwOpFenPage);
+                    PagesHelper.ExpAwaitAssignContentView = new ExpAwaitAssignContentView();
+                    PagesHelper.ExpAwaitAssignContentViewDisable();
+                    ContentFrame.Navigate(PagesHelper.ExpAwaitAssignContentView);
                 }
             }
             SetOtherPageListSelectIndex(pageType);
@@ -584,24 +584,24 @@ namespace DaldaNex
         private void Tab4_Clicked(object sender, RoutedEventArgs e)
         {
             ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
-            Global.YwPageType=Global.PageType.Chuli;
+            Global.YwPageType=Global.ExpPageType.AwaitHandle;
             set_tab_background(Global.YwPageType);
-            if (pageType != Global.PageType.Chuli)
+            if (pageType != Global.ExpPageType.AwaitHandle)
             {
-                pageType = Global.PageType.Chuli;
+                pageType = Global.ExpPageType.AwaitHandle;
                 set_tab_ischecked(4);
-                ContentFrame.Navigate(Global.YwChuliPage);
-                ObservableCollection<MessageCenterRecord> messagecenterlist = Global.YwChuliPage.MessageCenterList;
+                dataFrame.Navigate(PagesHelper.ExpAwaitHandleItemsView);
+                ObservableCollection<MessageCenterRecord> messagecenterlist = PagesHelper.ExpAwaitHandleItemsView.MessageCenterList;
                 if (messagecenterlist.Count > 0)
                 {
-                    Global.YwChuliPage.set_selected_item(0);
-                    YwChatWithBody(Global.YwChuliPage.MessageCenterList[0]);
+                    PagesHelper.ExpAwaitHandleItemsView.set_selected_item(0);
+                    LoadContentViewDetailChat(PagesHelper.ExpAwaitHandleItemsView.MessageCenterList[0]);
                 }
                 else
                 {
-                    Global.YwChatPage = new YwChatPage();
-                    Global.ChuLiDisable();
-                    dataFrame.Navigate(Global.YwChatPage);
+                    PagesHelper.ExpAwaitHandleContentView = new ExpAwaitHandleContentView();
+                    PagesHelper.ExpAwaitHandleContentViewDisable();
+                    ContentFrame.Navigate(PagesHelper.ExpAwaitHandleContentView);
                 }
             }
             SetOtherPageListSelectIndex(pageType);
@@ -610,24 +610,24 @@ namespace DaldaNex
         private void Tab5_Clicked(object sender, RoutedEventArgs e)
         {
             ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
-            Global.YwPageType=Global.PageType.Jiean;
+            Global.YwPageType=Global.ExpPageType.AwaitFinish;
             set_tab_background(Global.YwPageType);
-            if (pageType != Global.PageType.Jiean)
+            if (pageType != Global.ExpPageType.AwaitFinish)
             {
-                pageType = Global.PageType.Jiean;
+                pageType = Global.ExpPageType.AwaitFinish;
                 set_tab_ischecked(5);
-                ContentFrame.Navigate(Global.YwJieanPage);
-                ObservableCollection<MessageCenterRecord> messagecenterlist = Global.YwJieanPage.MessageCenterList;
+                dataFrame.Navigate(PagesHelper.ExpAwaitFinishItemsView);
+                ObservableCollection<MessageCenterRecord> messagecenterlist = PagesHelper.ExpAwaitFinishItemsView.MessageCenterList;
                 if (messagecenterlist.Count > 0)
                 {
-                    Global.YwJieanPage.set_selected_item(0);
-                    YwChatWithBody(Global.YwJieanPage.MessageCenterList[0]);
+                    PagesHelper.ExpAwaitFinishItemsView.SetSelectedItem(0);
+                    LoadContentViewDetailChat(PagesHelper.ExpAwaitFinishItemsView.MessageCenterList[0]);
                 }
                 else
                 {
-                    Global.YwOpJiePage =new YwOpJiePage();
-                    Global.JieAnDisable();
-                    dataFrame.Navigate(Global.YwOpJiePage);
+                    PagesHelper.ExpAwaitFinishContentView =new ExpAwaitFinishContentView();
+                    PagesHelper.ExpAwaitFinishContentViewDisable();
+                    ContentFrame.Navigate(PagesHelper.ExpAwaitFinishContentView);
                 }
             }
             SetOtherPageListSelectIndex(pageType);
@@ -635,25 +635,25 @@ namespace DaldaNex
         private void Tab6_Clicked(object sender, RoutedEventArgs e)
         {
             ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
-            Global.YwPageType=Global.PageType.History;
+            Global.YwPageType=Global.ExpPageType.History;
             set_tab_background(Global.YwPageType);
-            if (pageType != Global.PageType.History)
+            if (pageType != Global.ExpPageType.History)
             {
-                pageType = Global.PageType.History;
+                pageType = Global.ExpPageType.History;
                 set_tab_ischecked(6);
-                ContentFrame.Navigate(Global.YwLishiPage);
+                dataFrame.Navigate(PagesHelper.ExpHistoryItemsView);
                 // The history detail has its left and right buttons hidden each time this tab is
                 // entered. Other code that reuses YwOpLiPage sees them hidden.
-                Global.YwOpLiPage.question_detail.leftBtn.Visibility = System.Windows.Visibility.Hidden;
-                Global.YwOpLiPage.question_detail.rightBtn.Visibility = System.Windows.Visibility.Hidden;
-                dataFrame.Navigate(Global.YwOpLiPage);
+                PagesHelper.ExpHistoryContentView.question_detail.leftBtn.Visibility = System.Windows.Visibility.Hidden;
+                PagesHelper.ExpHistoryContentView.question_detail.rightBtn.Visibility = System.Windows.Visibility.Hidden;
+                ContentFrame.Navigate(PagesHelper.ExpHistoryContentView);
                 // A new LoadingWindow replaces any earlier one on every entry into History.
                 percentLw = new LoadingWindow();
                 // StartNew with an async lambda yields a Task<Task> that nothing awaits. The click
                 // returns at once, and LoadFirstPager runs on a pool thread until its first await.
                 Task.Factory.StartNew(async () =>
                 {
-                    await Global.YwLishiPage.LoadFirstPager();
+                    await PagesHelper.ExpHistoryItemsView.InitMessage();
                 });
             }
             SetOtherPageListSelectIndex(pageType);
@@ -662,25 +662,85 @@ namespace DaldaNex
         private void Tab7_Clicked(object sender, RoutedEventArgs e)
         {
             ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
-            Global.YwPageType=Global.PageType.Jiedan;
+            Global.YwPageType=Global.ExpPageType.AwaitTaken;
             set_tab_background(Global.YwPageType);
-            if (pageType != Global.PageType.Jiedan)
+            if (pageType != Global.ExpPageType.AwaitTaken)
             {
-                pageType = Global.PageType.Jiedan;
+                pageType = Global.ExpPageType.AwaitTaken;
                 set_tab_ischecked(7);
-                ContentFrame.Navigate(Global.YwJiedanPage);
-                ObservableCollection<MessageCenterRecord> messagecenterlist = Global.YwJiedanPage.MessageCenterList;
+                dataFrame.Navigate(PagesHelper.ExpAwaitTakenItemsView);
+                ObservableCollection<MessageCenterRecord> messagecenterlist = PagesHelper.ExpAwaitTakenItemsView.MessageCenterList;
                 if (messagecenterlist.Count > 0)
                 {
-                    Global.YwJiedanPage.set_selected_item(0);
-                    YwChatWithBody(Global.YwJiedanPage.MessageCenterList[0]);
+                    PagesHelper.ExpAwaitTakenItemsView.set_selected_item(0);
+                    LoadContentViewDetailChat(PagesHelper.ExpAwaitTakenItemsView.MessageCenterList[0]);
                 }
                 else
                 {
-                    Global.YwOpJdanPage =new YwOpJdanPage();
-                    Global.JieDanDisable();
-                    dataFrame.Navigate(Global.YwOpJdanPage);
+                    PagesHelper.ExpAwaitTakenContentView =new ExpAwaitTakenContentView();
+                    PagesHelper.ExpAwaitTakenContentViewDisable();
+                    ContentFrame.Navigate(PagesHelper.ExpAwaitTakenContentView);
                 }
+            }
+            SetOtherPageListSelectIndex(pageType);
+        }
+
+        private void Tab8_Clicked(object sender, RoutedEventArgs e)
+        {
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
+            Global.YwPageType = Global.ExpPageType.ShortWorkFlow;
+            set_tab_background(Global.YwPageType);
+            if (pageType != Global.ExpPageType.ShortWorkFlow)
+            {
+                pageType = Global.ExpPageType.ShortWorkFlow;
+                set_tab_ischecked(8);
+                dataFrame.Navigate(PagesHelper.ExpShortWorkflowItemsView);
+                ObservableCollection<MessageCenterRecord> messagecenterlist = PagesHelper.ExpShortWorkflowItemsView.MessageCenterList;
+                if (messagecenterlist.Count > 0)
+                {
+                    PagesHelper.ExpShortWorkflowItemsView.set_selected_item(0);
+                    LoadContentViewDetailChat(messagecenterlist[0]);
+                }
+                else
+                {
+                    PagesHelper.ExpShortWorkflowContentView = new ExpShortWorkflowContentView();
+                    PagesHelper.ExpShortWorkflowContentViewDisable();
+                    ContentFrame.Navigate(PagesHelper.ExpShortWorkflowContentView);
+                }
+            }
+            SetOtherPageListSelectIndex(pageType);
+        }
+
+        /// <summary>
+        /// 专家智库
+        /// </summary>
+        private void Tab10_Clicked(object sender, RoutedEventArgs e)
+        {
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
+            Global.YwPageType = Global.ExpPageType.Circle;
+            set_tab_background(Global.YwPageType);
+            if (pageType != Global.ExpPageType.Circle)
+            {
+                pageType = Global.ExpPageType.Circle;
+                dataFrame.Navigate(PagesHelper.ExpCircleItemsView);
+                ContentFrame.Navigate(PagesHelper.ExpCircleContentView);
+            }
+            SetOtherPageListSelectIndex(pageType);
+        }
+
+        /// <summary>
+        /// 商机
+        /// </summary>
+        private void Tab11_Clicked(object sender, RoutedEventArgs e)
+        {
+            ShowWelcomeTitle((sender as DaldaNex.Controls.MenuRadioButton).Content.ToString());
+            Global.YwPageType = Global.ExpPageType.Business;
+            set_tab_background(Global.YwPageType);
+            if (pageType != Global.ExpPageType.Business)
+            {
+                pageType = Global.ExpPageType.Business;
+                dataFrame.Navigate(PagesHelper.ExpBusinessItemsView);
+                ContentFrame.Navigate(PagesHelper.BusinessItemsContentView);
             }
             SetOtherPageListSelectIndex(pageType);
         }

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Interop;
-using agsXMPP.protocol.client;
 using _SCREEN_CAPTURE;
 using System.Windows.Threading;
 using System.Drawing.Drawing2D;
@@ -23,6 +22,11 @@ using DaldaNex.Controls;
 using Microsoft.VisualBasic;
 using System.Globalization;
 using H.NotifyIcon;
+using DaldaNex.BaseClass;
+using DaldaNex.DataModel;
+using DaldaNex.Helper;
+using DaldaNex.Properties;
+using DaldaNex.ViewModels;
 
 using System.Threading;
 using System.Threading.Tasks;
@@ -123,7 +127,7 @@ namespace DaldaNex
                 // The HWND is available by Loaded but not in the constructor, so the handle, the
                 // borderless style and the hotkey are set up here.
                 handle = new WindowInteropHelper(this).Handle;
-                Global.SetWindowNoBorder(handle);
+                NativeMethods.SetWindowNoBorder(handle);
                 CultureInfo ci = CultureInfo.CurrentUICulture;
                 List<ResourceDictionary> dictionaryList = new List<ResourceDictionary>();
                 foreach (ResourceDictionary dictionary in this.Resources.MergedDictionaries)
@@ -177,7 +181,7 @@ namespace DaldaNex
                 pageFrame.Navigate(Global.LoginPage);
                 RegistMyHotKey(handle);
                 // Queued, so it runs after this handler finishes.
-                this.Dispatcher.BeginInvoke(new Action(() => { YwGlobal.SetMenuItemVisible(false); }));
+                this.Dispatcher.BeginInvoke(new Action(() => { MenuHelper.SetMenuItemVisible(false); }));
             }
             catch (Exception ex)
             {
@@ -371,18 +375,18 @@ namespace DaldaNex
         /// </summary>
         public void Vibration()
         {
-            // Shakes at most once every 2 minutes, and never while Global.bvibration is set. The
-            // last shake time is kept in YwGlobal.vbtime as "yyyy-MM-dd HH:mm:ss", and Now is cut
+            // Shakes at most once every 2 minutes, and never while ConfigManager.bvibration is set. The
+            // last shake time is kept in Global.VbTime as "yyyy-MM-dd HH:mm:ss", and Now is cut
             // to whole seconds the same way before comparing. Example: last shake at 10:00:00 and
             // a call at 10:01:59 gives 1.98 minutes, so it returns.
             double iLeft = this.Left;
             double iTop = this.Top;
-            if (!Global.bvibration) {
-                if (!string.IsNullOrEmpty(YwGlobal.vbtime))
+            if (!ConfigManager.bvibration) {
+                if (!string.IsNullOrEmpty(Global.VbTime))
                 {
                     DateTime vorigtime = new DateTime();
                     DateTime vcomtime = new DateTime();
-                    vorigtime = DateTime.Parse(YwGlobal.vbtime);
+                    vorigtime = DateTime.Parse(Global.VbTime);
                     vcomtime = DateTime.Parse(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                     TimeSpan vtspan = vcomtime - vorigtime;
                     if (vtspan.TotalMinutes < 2)
@@ -390,7 +394,7 @@ namespace DaldaNex
                         return;
                     }
                 }
-                YwGlobal.vbtime= System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                Global.VbTime= System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
                 // 20 steps of 5 units, alternating down-right and back, 30 ms apart, about 600 ms
                 // in all. The calling thread is blocked throughout, and the saved position is
@@ -454,7 +458,11 @@ namespace DaldaNex
                 this.btnMin.Margin = new Thickness(0, 0, 62, 0);
                 this.Top = 0;
                 this.Left = 0;
-                pageFrame.Navigate(Global.MainPage);
+                // Role "6" signs in to the ask version, which has its own shell.
+                if (Global.SysVersion == Global.SystemVersion.AskVersion)
+                    pageFrame.Navigate(Global.MainPageTW);
+                else
+                    pageFrame.Navigate(Global.MainPage);
                 this.Show();
                 this.Activate();
                 this.ResizeMode =  System.Windows.ResizeMode.CanResize;
@@ -468,17 +476,17 @@ namespace DaldaNex
             this.btnMin.Style = this.Resources["btnMinButton_Login"] as Style;
             this.btnClose.Style = this.Resources["btnCloseButton_Login"] as Style;
             //设置：服务开启--图片与文字颜色
-            YwGlobal.SetMenuItemVisible(true);
+            MenuHelper.SetMenuItemVisible(true);
             //设置：和易问断开链接----图片与文字颜色
           ((MenuItem)Global.MainWindow.FindName("MIReConnect")).IsEnabled = false;
-            ((System.Windows.Controls.TextBlock)Global.MainWindow.trayIcon.FindName("tbMIRConnect")).Foreground = new SolidColorBrush(YwGlobal.Unablecolor);
+            ((System.Windows.Controls.TextBlock)Global.MainWindow.trayIcon.FindName("tbMIRConnect")).Foreground = new SolidColorBrush(MenuHelper.Unablecolor);
 
             //是否显示历史分配录音配置菜单
-          if (Global.Ywstaffroles.CityID == Global.HZDepartmentID && Global.Ywstaffroles.Roleid == "2" && Global.YwChatPage != null)
+          if (Ywstaffroles.Call.CityID == Global.HZDepartmentID && Ywstaffroles.Call.Roleid == "2" && PagesHelper.ExpAwaitHandleContentView != null)
             {
-              // Shown only for role "2" in Global.HZDepartmentID, and only when YwChatPage already
+              // Shown only for role "2" in Global.HZDepartmentID, and only when the handle view already
               // exists.
-              Global.YwChatPage.LR_Tab.Visibility = Visibility.Visible;
+              PagesHelper.ExpAwaitHandleContentView.LR_Tab.Visibility = Visibility.Visible;
             }
         }
 
@@ -501,7 +509,7 @@ namespace DaldaNex
                  {
                      string room = roomid;
                      if (room.IndexOf("@") < 0)
-                         room += Global.chat_room_domain;
+                         room += Global.ChatRoomDomain;
                  }
              }
         }
@@ -517,36 +525,35 @@ namespace DaldaNex
             try
             {
                 //资源释放
-                if (Global.ContactPage != null)
-                    Global.ContactPage.UnInit();
-                if (Global.ChatPage != null)
-                    Global.ChatPage.UnInit();
-                if (Global.MessageCenterPage != null)
-                    Global.MessageCenterPage.UnInit();
+                AddressbookManager.Call.UnInitAddressbook();
+                if (PagesHelper.ExpFindExpertContentView != null)
+                    PagesHelper.ExpFindExpertContentView.UnInit();
+                if (PagesHelper.ExpFindExpertItemsView != null)
+                    PagesHelper.ExpFindExpertItemsView.UnInit();
 
-                if (Global.YwDuanlcPage != null)
-                    Global.YwDuanlcPage.UnInit();
-                if (Global.YwFenpeiPage != null)
-                    Global.YwFenpeiPage.UnInit();
-                if (Global.YwChuliPage != null)
-                    Global.YwChuliPage.UnInit();
-                if (Global.YwJieanPage != null)
-                    Global.YwJieanPage.UnInit();
-                if (Global.YwOpJdanPage != null)
-                    Global.YwOpJdanPage.UnInit();
-                if (Global.YwLishiPage != null)
-                    Global.YwLishiPage.UnInit();
+                if (PagesHelper.ExpShortWorkflowItemsView != null)
+                    PagesHelper.ExpShortWorkflowItemsView.UnInit();
+                if (PagesHelper.ExpAwaitAssignItemsView != null)
+                    PagesHelper.ExpAwaitAssignItemsView.UnInit();
+                if (PagesHelper.ExpAwaitHandleItemsView != null)
+                    PagesHelper.ExpAwaitHandleItemsView.UnInit();
+                if (PagesHelper.ExpAwaitFinishItemsView != null)
+                    PagesHelper.ExpAwaitFinishItemsView.UnInit();
+                if (PagesHelper.ExpAwaitTakenContentView != null)
+                    PagesHelper.ExpAwaitTakenContentView.UnInit();
+                if (PagesHelper.ExpHistoryItemsView != null)
+                    PagesHelper.ExpHistoryItemsView.UnInit();
 
-                if (Global.YwChatPage != null)
-                    Global.YwChatPage.UnInit();
-                if (Global.YwOpDuanPage != null)
-                    Global.YwOpDuanPage.UnInit();
-                if (Global.YwOpFenPage != null)
-                    Global.YwOpFenPage.UnInit();
-                if (Global.YwOpJiePage != null)
-                    Global.YwOpJiePage.UnInit();
-                if (Global.YwOpLiPage != null)
-                    Global.YwOpLiPage.UnInit();
+                if (PagesHelper.ExpAwaitHandleContentView != null)
+                    PagesHelper.ExpAwaitHandleContentView.UnInit();
+                if (PagesHelper.ExpShortWorkflowContentView != null)
+                    PagesHelper.ExpShortWorkflowContentView.UnInit();
+                if (PagesHelper.ExpAwaitAssignContentView != null)
+                    PagesHelper.ExpAwaitAssignContentView.UnInit();
+                if (PagesHelper.ExpAwaitFinishContentView != null)
+                    PagesHelper.ExpAwaitFinishContentView.UnInit();
+                if (PagesHelper.ExpHistoryContentView != null)
+                    PagesHelper.ExpHistoryContentView.UnInit();
 
 
                 if (Global.MainPage != null)
@@ -561,8 +568,10 @@ namespace DaldaNex
                 await Global.SQLiteClient.UnInit();
 
 
-                YwGlobal.isSignin = false;
+                Global.IsSignin = false;
                 Global.expression_list_is_load = false;
+                // The next account may be an expert; Login sets the ask version again for role "6".
+                Global.SysVersion = Global.SystemVersion.ExpertVersion;
 
                 UpdateCheckTimer.Stop();
                 //还原为登录窗口大小
@@ -575,7 +584,7 @@ namespace DaldaNex
                 pageFrame.Navigate(Global.LoginPage);
 
 
-                Global.Login_state = false;
+                MainViewModel.Call.LoginState = false;
 
                 this.btnMax.Visibility = Visibility.Hidden;
                 this.btnMin.Margin = new Thickness(0, 0, 31, 0);
@@ -610,9 +619,9 @@ namespace DaldaNex
 
                 // The sign-out request is sent only after a sign-in, with "1" as its last
                 // argument.
-                if (YwGlobal.isSignin)
+                if (Global.IsSignin)
                 { 
-                Global.HttpClient.YwSigninout(Global.CurrentUserName,Global.Ywtoken,"1");
+                Global.HttpClient.YwSigninout(ConfigManager.CurrentUserName,Global.Ywtoken,"1");
                 }
                 this.Close();
           
@@ -647,7 +656,7 @@ namespace DaldaNex
             g.CopyFromScreen(new System.Drawing.Point(0, 0), new System.Drawing.Point(0, 0), System.Windows.Forms.Screen.AllScreens[0].Bounds.Size);
             body = new ScreenBody();
             body.BackgroundImage = image;
-            body.onSendImg += SendImg;
+            body.onSendImg += SendImg.Invoke;
             body.Show();
             body.Activate();
         }
@@ -660,7 +669,7 @@ namespace DaldaNex
                 m_frmCapture = new FrmCapture();
             }
                        
-            m_frmCapture.onSendImg += SendImg;
+            m_frmCapture.onSendImg += SendImg.Invoke;
             m_frmCapture.Show();
             m_frmCapture.Activate();
         }
@@ -805,25 +814,25 @@ namespace DaldaNex
                     // The capture callback comes from the page matching Global.YwPageType. On any
                     // other page type the hotkey does nothing, and a page returning null also
                     // skips the capture.
-                    if (Global.YwPageType == Global.PageType.Fenpei)
+                    if (Global.YwPageType == Global.ExpPageType.AwaitAssign)
                     {
-                        send_img_fun = Global.YwOpFenPage.get_send_img_fun();
+                        send_img_fun = PagesHelper.ExpAwaitAssignContentView.get_send_img_fun();
                     }
-                    else if (Global.YwPageType == Global.PageType.Chuli)
+                    else if (Global.YwPageType == Global.ExpPageType.AwaitHandle)
                     {
-                        send_img_fun = Global.YwChatPage.get_send_img_fun();
+                        send_img_fun = PagesHelper.ExpAwaitHandleContentView.get_send_img_fun();
                     }
-                    else if (Global.YwPageType == Global.PageType.Jiean)
+                    else if (Global.YwPageType == Global.ExpPageType.AwaitFinish)
                     {
-                        send_img_fun = Global.YwOpJiePage.get_send_img_fun();
+                        send_img_fun = PagesHelper.ExpAwaitFinishContentView.get_send_img_fun();
                     }
-                    else if (Global.YwPageType == Global.PageType.Duanlc)
+                    else if (Global.YwPageType == Global.ExpPageType.ShortWorkFlow)
                     {
-                        send_img_fun = Global.YwOpDuanPage.get_send_img_fun();
+                        send_img_fun = PagesHelper.ExpShortWorkflowContentView.get_send_img_fun();
                     }
-                    else if (Global.YwPageType == Global.PageType.MessageCenter)
+                    else if (Global.YwPageType == Global.ExpPageType.FindExpert)
                     {
-                        send_img_fun = Global.ChatPage.get_send_img_fun();
+                        send_img_fun = PagesHelper.ExpFindExpertContentView.get_send_img_fun();
                     }
                     else
                     {
@@ -891,14 +900,15 @@ namespace DaldaNex
             {
                 if (trayIcon != null)
                 {
+                    // The tray icon belongs to the UI thread, so the swap is made there.
                     if (i == 0)
                     {
-                        trayIcon.Icon = new System.Drawing.Icon(path + "Photo/icon/pelraRa.ico");
+                        this.Dispatcher.Invoke(new Action(() => trayIcon.Icon = new System.Drawing.Icon(path + "Photo/icon/pelraRa.ico")));
                         i = 1;
                     }
                     else
                     {
-                        trayIcon.Icon = new System.Drawing.Icon(path + "Photo/icon/blank.ico");
+                        this.Dispatcher.Invoke(new Action(() => trayIcon.Icon = new System.Drawing.Icon(path + "Photo/icon/blank.ico")));
                         i = 0;
                     }
                     Thread.Sleep(300);
@@ -913,7 +923,7 @@ namespace DaldaNex
         /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            if (Global.Login_state == true)
+            if (MainViewModel.Call.LoginState == true)
             {
                 if (!Global.ShowInTaskBar)
                 {
@@ -979,8 +989,8 @@ namespace DaldaNex
             ((MenuItem)this.trayIcon.FindName("MIStartTX")).IsEnabled = true;
             ((System.Windows.Controls.Image)this.trayIcon.FindName("ImgCloseTX")).Visibility = Visibility.Visible;
             ((System.Windows.Controls.Image)this.trayIcon.FindName("ImgOpenTX")).Visibility = Visibility.Hidden;
-            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbCloseTX")).Foreground = new SolidColorBrush(YwGlobal.Unablecolor);
-            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbOpenTX")).Foreground = new SolidColorBrush(YwGlobal.Enablecolor);
+            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbCloseTX")).Foreground = new SolidColorBrush(MenuHelper.Unablecolor);
+            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbOpenTX")).Foreground = new SolidColorBrush(MenuHelper.Enablecolor);
         }
         private void MITX_Click(object sender, RoutedEventArgs e)
         {
@@ -1011,14 +1021,20 @@ namespace DaldaNex
             Global.ConfigWindow.Activate();
         }
 
+        private void MIOpenMainWin_Click(object sender, RoutedEventArgs e)
+        {
+            // Close may have hidden the window to the tray, so it is shown before it is restored.
+            this.Show();
+            this.ShowWindow();
+        }
+
         private void MIReConnect_Click(object sender, RoutedEventArgs e)
         {
-            // MIOpenMainWin in the tray menu also uses this handler. It acts only while the XMPP
-            // client is disconnected.
+            // It acts only while the XMPP client is disconnected.
             if (!Global.XMPPClient.IsConnected)
             {
                 Global.MainPage.hasShowBalloonTip = false;
-                Global.XMPPClient.Connect(Global.IMAccount, Global.IMPassword, Global.ResourceKey);
+                Global.XMPPClient.Connect(Global.IMAccount, Global.IMPassword, ConfigManager.ResourceKey);
             }
         }
 
@@ -1033,8 +1049,8 @@ namespace DaldaNex
             ((MenuItem)this.trayIcon.FindName("MIClose")).IsEnabled = true;
             ((System.Windows.Controls.Image)this.trayIcon.FindName("ImgCloseTX")).Visibility = Visibility.Hidden;
             ((System.Windows.Controls.Image)this.trayIcon.FindName("ImgOpenTX")).Visibility = Visibility.Visible;
-            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbCloseTX")).Foreground = new SolidColorBrush(YwGlobal.Enablecolor);
-            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbOpenTX")).Foreground = new SolidColorBrush(YwGlobal.Unablecolor);
+            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbCloseTX")).Foreground = new SolidColorBrush(MenuHelper.Enablecolor);
+            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbOpenTX")).Foreground = new SolidColorBrush(MenuHelper.Unablecolor);
         }
 
         private void btnMax_Click(object sender, RoutedEventArgs e)
@@ -1072,7 +1088,7 @@ namespace DaldaNex
         public void TitleDoubleClick()
         {
             // Size toggling is ignored until sign-in.
-            if (!YwGlobal.isSignin)
+            if (!Global.IsSignin)
             {
                 return;
             }
@@ -1089,17 +1105,17 @@ namespace DaldaNex
             {
                 if (Global.AlertMessage.Contains("state=1"))
                 {
-                    if (Global.IsQuestion_ShutdownNewOrderMessage)
+                    if (ConfigManager.IsQuestion_ShutdownNewOrderMessage)
                         return;
                 }
                 else if (!Global.AlertMessage.Contains("state=1"))
                 {
-                    if (Global.IsQuestion_ShutdownSystemMessage)
+                    if (ConfigManager.IsQuestion_ShutdownSystemMessage)
                         return;
                 }
                 else if (!Global.AlertMessage.Contains("state"))
                 {
-                    if (Global.IsQuestion_ShutdownChatMessage)
+                    if (ConfigManager.IsQuestion_ShutdownChatMessage)
                         return;
                 } 
             }
@@ -1107,28 +1123,28 @@ namespace DaldaNex
             {
                 if (Global.AlertMessage.Contains("state=1"))
                 {
-                    if (Global.IsShortProcess_ShutdownNewOrderMessage)
+                    if (ConfigManager.IsShortProcess_ShutdownNewOrderMessage)
                         return;
                 }
                 else if (!Global.AlertMessage.Contains("state=1"))
                 {
-                    if (Global.IsShortProcess_ShutdownSystemMessage)
+                    if (ConfigManager.IsShortProcess_ShutdownSystemMessage)
                         return;
                 }
                 else if (!Global.AlertMessage.Contains("state"))
                 {
-                    if (Global.IsShortProcess_ShutdownChatMessage)
+                    if (ConfigManager.IsShortProcess_ShutdownChatMessage)
                         return;
                 }
             }
             else if (Global.AlertAccount.StartsWith("yw_2") && Global.AlertIsChatroom)
             {
-                if (Global.IsExpert_ShutdownChatMessage)
+                if (ConfigManager.IsExpert_ShutdownChatMessage)
                     return;
             }
             else if (Global.AlertMessage.Contains("opt=invite")||Global.AlertMessage.Contains("opt=kick"))
             {
-                if (Global.IsExpert_ShutdownSystemMessage)
+                if (ConfigManager.IsExpert_ShutdownSystemMessage)
                     return;
             }
             this.Dispatcher.BeginInvoke((ThreadDelegate)delegate()
@@ -1155,6 +1171,27 @@ namespace DaldaNex
                 }
                 RedBagwin.Show();
             }));
+        }
+
+        public void ShowInviteAuditWin(InviteAuditInfo info)
+        {
+            this.Dispatcher.Invoke(new ThreadDelegate(delegate()
+            {
+                InvitationAuditWindows auditWin = new InvitationAuditWindows();
+                auditWin.InviteAuditID = info.InviteAuditId;
+                auditWin.ProjectCircleId = info.ProjectId;
+                auditWin.InviteName = info.InvitorName;
+                auditWin.InvitorPhone = info.InvitorPhone;
+                auditWin.ProjectManagerName = info.ProjectManagerName;
+                auditWin.ManagerPhone = info.ProjectManager;
+                auditWin.ProjectName = info.ProjectName;
+                auditWin.Show();
+            }));
+        }
+
+        public void CloseMainWindow(bool close_promt_flage)
+        {
+            close_with_flag(close_promt_flage);
         }
     }
 }

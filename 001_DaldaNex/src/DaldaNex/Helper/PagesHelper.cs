@@ -326,6 +326,22 @@ namespace DaldaNex.Helper
             }
         }
 
+        /// <summary>
+        /// 专家端 待接单详情界面 - 禁用
+        /// </summary>
+        public static void ExpAwaitTakenContentViewDisable()
+        {
+            PagesHelper.ExpAwaitTakenContentView.IsEnabled = false;
+        }
+
+        /// <summary>
+        /// 专家端 待接单详情界面 - 启用
+        /// </summary>
+        public static void ExpAwaitTakenContentViewEnable()
+        {
+            PagesHelper.ExpAwaitTakenContentView.IsEnabled = true;
+        }
+
         public static void ExpShortWorkflowContentViewDisable()
         {
             PagesHelper.ExpShortWorkflowContentView.borderChat.IsEnabled = false;
