@@ -164,6 +164,42 @@ namespace DaldaNex
         public static bool IsSignin = false; //是否已签到
         public static bool IsDefaultServiceStart = true;
         public static string VbTime = string.Empty;
+        /// <summary>
+        /// 关闭主窗口时只隐藏到托盘
+        /// </summary>
+        public static bool ShowInTaskBar = false;
+        /// <summary>
+        /// 托盘菜单的开启/关闭提醒
+        /// </summary>
+        public static bool Reminder = true;
+        public static Color Enablecolor = Colors.Black;
+        public static Color Unablecolor = Colors.Gray;
+
+        public enum CompanyVersion
+        {
+            CYMERA,
+            OBNORIO,
+            CallaZo,
+            WELLERA,
+            YIWEN
+        }
+        public static CompanyVersion AppVersion = CompanyVersion.YIWEN;
+
+        /// <summary>
+        /// 消息中心记录类型：0 私聊，1 问题
+        /// </summary>
+        public enum RecordType
+        {
+            PrivateRecord = 0,
+            QuestionRecord = 1
+        }
+
+        /// <summary>
+        /// 为 true 时企业联系人库连接在下次使用时重新打开
+        /// </summary>
+        public static bool IsReloadContact = false;
+
+        public static JsonHelper OJson = new JsonHelper();
 
         public static List<string> ExpertsOnline = null;
 
@@ -176,7 +212,7 @@ namespace DaldaNex
         public static Login LoginPage = new Login();
         public static MainPage MainPage = new MainPage();
         public static MainPageTW MainPageTW = new MainPageTW();
-        public static MyConfig Config = new MyConfig();
+        public static MyConfig Config = ConfigManager.Config;
         public static MySQLiteClient SQLiteClient = new MySQLiteClient();
         public static MyHttpClient HttpClient = new MyHttpClient();
         public static CallManagerSelf CallManager = new CallManagerSelf();
@@ -211,11 +247,30 @@ namespace DaldaNex
             FolderHelper.CreateTempRootFoler(ResourceDir);
             FolderHelper.CreateAvaterFolder();
             FolderHelper.CreateAttachmentsFolder();
+            LoadWin = new LoadingWindow() { Owner = MainWindow };
             Global.MessageHandler.Init();
 
             PagesHelper.Instance.Init();
         }
         public static string File_Server_Key = "group1/M00";
+
+        /// <summary>
+        /// 开启/停止服务：未签到时签到（"0"），已签到时签退（"1"）；成功后托盘菜单显示下一步操作。
+        /// </summary>
+        public static void SetServerState()
+        {
+            string result = HttpClient.YwSigninout(ConfigManager.CurrentUserName, Ywtoken, IsSignin ? "1" : "0");
+            if (result == "0")
+            {
+                IsSignin = !IsSignin;
+                MainWindow.tbServer.Text = IsSignin ? "停止服务" : "开启服务";
+            }
+        }
+
+        public static string GetTimeStamp()
+        {
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        }
         public static bool PingIpOrDomainName(string strIpOrDName)
         {
             try
@@ -241,7 +296,13 @@ namespace DaldaNex
             }
         }
 
-        public static string ChatRoomDomain = "@conference.im.example";
+        /// <summary>
+        /// Appended to a room id to form the room JID, from the conference domain setting.
+        /// </summary>
+        public static string ChatRoomDomain
+        {
+            get { return "@" + ConfigManager.ConferenceDomain; }
+        }
 
         /// <summary>
         /// The logger is named after Global, found by reflection on the type that declares this

@@ -180,7 +180,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/questionservice/queryquestion";
@@ -524,7 +524,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             string expertInOut_status = "0";
             try
             {
@@ -575,7 +575,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             string sendResult = "0";
             try
             {
@@ -642,7 +642,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 // IsMine sends type "1", otherwise "2".
@@ -750,7 +750,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/workservice/traceOnline";
@@ -863,7 +863,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             bool result = false;
             try
             {
@@ -924,7 +924,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             bool result = false;
             try
             {
@@ -987,7 +987,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             bool result = false;
             try
             {
@@ -1062,7 +1062,7 @@ namespace DaldaNex
         {
             YwHttpRequestResult result = new YwHttpRequestResult();
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 string tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/spservice/referShortProcess";
@@ -1121,7 +1121,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/spservice/shortcut_flow_list";
@@ -1208,7 +1208,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/spservice/shortcut_flow_detail";
@@ -1351,7 +1351,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
 
             string fileurlvalue = string.Empty;
             // The whole upload step runs outside the try block. An exception here, such as a
@@ -1509,7 +1509,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/questionservice/waitJudgeQuestionList";
@@ -1586,7 +1586,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/questionservice/replaceTWQuestionlist";
@@ -1671,7 +1671,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/askservice/queryquestion";
@@ -1764,7 +1764,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             try
             {
                 tempUrl = ECUrl.Invoke.BaseUrl + "/throwbill/CXF/rest/dialservice/untaken_msg";
@@ -1890,7 +1890,7 @@ namespace DaldaNex
         {
             string tempUrl = string.Empty;
             string tempToken = Global.Ywtoken;
-            string tempPssword = Global.Ywpwd;
+            string tempPssword = ConfigManager.CurrentPassword;
             bool result = false;
             try
             {

@@ -17,14 +17,11 @@ namespace DaldaNex
     {
         App app;
 
+        /// <summary>
+        /// A later launch is forwarded to OnStartupNextInstance of the first process.
+        /// </summary>
         public SingleInstanceManager()
         {
-            // IsSingleInstance is still false here, so App is created before the flag is turned
-            // on. A later launch is forwarded to OnStartupNextInstance.
-            if (!IsSingleInstance)
-            {
-                app = new App();
-            }
             IsSingleInstance = true;
         }
 
@@ -32,6 +29,7 @@ namespace DaldaNex
         {
             try
             {
+                app = new App();
                 app.Run();
 
             }
@@ -56,10 +54,15 @@ namespace DaldaNex
         {
             base.OnStartupNextInstance(eventArgs);
 
-            // app can be null only if the constructor skipped creating it.
+            // app is null only until OnStartup has created it.
             if (app != null && Global.MainWindow != null)
             {
                 Global.MainWindow.ShowWindow();
+                // The second launch's arguments (such as a link) are handed to the App.
+                foreach (string arg in eventArgs.CommandLine)
+                {
+                    app.NextStartup(arg);
+                }
             }
         }
     }

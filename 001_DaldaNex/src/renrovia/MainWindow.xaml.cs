@@ -19,6 +19,9 @@ using System.Net;
 using System.Net.Sockets;
 using log4net.Core;
 using DaldaNex.Controls;
+using DaldaNex.BaseClass;
+using DaldaNex.Helper;
+using DaldaNex.ViewModels;
 using Microsoft.VisualBasic;
 using System.Globalization;
 using H.NotifyIcon;
@@ -479,7 +482,7 @@ namespace DaldaNex
             MenuHelper.SetMenuItemVisible(true);
             //设置：和易问断开链接----图片与文字颜色
           ((MenuItem)Global.MainWindow.FindName("MIReConnect")).IsEnabled = false;
-            ((System.Windows.Controls.TextBlock)Global.MainWindow.trayIcon.FindName("tbMIRConnect")).Foreground = new SolidColorBrush(MenuHelper.Unablecolor);
+            ((System.Windows.Controls.TextBlock)Global.MainWindow.trayIcon.FindName("tbMIRConnect")).Foreground = new SolidColorBrush(Global.Unablecolor);
 
             //是否显示历史分配录音配置菜单
           if (Ywstaffroles.Call.CityID == Global.HZDepartmentID && Ywstaffroles.Call.Roleid == "2" && PagesHelper.ExpAwaitHandleContentView != null)
@@ -569,7 +572,7 @@ namespace DaldaNex
 
 
                 Global.IsSignin = false;
-                Global.expression_list_is_load = false;
+                ExpressionsHelper.StandardMessageListIsload = false;
                 // The next account may be an expert; Login sets the ask version again for role "6".
                 Global.SysVersion = Global.SystemVersion.ExpertVersion;
 
@@ -989,8 +992,8 @@ namespace DaldaNex
             ((MenuItem)this.trayIcon.FindName("MIStartTX")).IsEnabled = true;
             ((System.Windows.Controls.Image)this.trayIcon.FindName("ImgCloseTX")).Visibility = Visibility.Visible;
             ((System.Windows.Controls.Image)this.trayIcon.FindName("ImgOpenTX")).Visibility = Visibility.Hidden;
-            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbCloseTX")).Foreground = new SolidColorBrush(MenuHelper.Unablecolor);
-            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbOpenTX")).Foreground = new SolidColorBrush(MenuHelper.Enablecolor);
+            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbCloseTX")).Foreground = new SolidColorBrush(Global.Unablecolor);
+            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbOpenTX")).Foreground = new SolidColorBrush(Global.Enablecolor);
         }
         private void MITX_Click(object sender, RoutedEventArgs e)
         {
@@ -1049,8 +1052,8 @@ namespace DaldaNex
             ((MenuItem)this.trayIcon.FindName("MIClose")).IsEnabled = true;
             ((System.Windows.Controls.Image)this.trayIcon.FindName("ImgCloseTX")).Visibility = Visibility.Hidden;
             ((System.Windows.Controls.Image)this.trayIcon.FindName("ImgOpenTX")).Visibility = Visibility.Visible;
-            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbCloseTX")).Foreground = new SolidColorBrush(MenuHelper.Enablecolor);
-            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbOpenTX")).Foreground = new SolidColorBrush(MenuHelper.Unablecolor);
+            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbCloseTX")).Foreground = new SolidColorBrush(Global.Enablecolor);
+            ((TextBlock)Global.MainWindow.trayIcon.FindName("tbOpenTX")).Foreground = new SolidColorBrush(Global.Unablecolor);
         }
 
         private void btnMax_Click(object sender, RoutedEventArgs e)

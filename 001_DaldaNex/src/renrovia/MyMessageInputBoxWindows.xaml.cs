@@ -40,11 +40,11 @@ namespace DaldaNex
             this.reason = reason;
             if (opttype == "bj")
             {
-                if (Global.Ywstaffroles.IsProvince)
+                if (BaseClass.Ywstaffroles.Call.IsProvince)
                 {
                     // The choice is shown only to province staff with role id 1, 2 or 3. For
                     // everyone else it stays hidden, but rb_hl is still checked by default.
-                    if (Global.Ywstaffroles.Roleid.Equals("1") || Global.Ywstaffroles.Roleid.Equals("2") || Global.Ywstaffroles.Roleid.Equals("3"))
+                    if (BaseClass.Ywstaffroles.Call.Roleid.Equals("1") || BaseClass.Ywstaffroles.Call.Roleid.Equals("2") || BaseClass.Ywstaffroles.Call.Roleid.Equals("3"))
                     {
                         DP.Visibility = Visibility.Visible;
                     }
@@ -52,7 +52,7 @@ namespace DaldaNex
             }
             // The category is required only on the processing page with "bj". Otherwise its row
             // stays collapsed, so the window shrinks to 235.
-            if (Global.YwPageType == Global.PageType.Chuli && opttype == "bj")
+            if (Global.YwPageType == Global.ExpPageType.AwaitHandle && opttype == "bj")
             {
                 this.Questiontype.Visibility = Visibility.Visible;
                 LoadQuestionType();
@@ -196,7 +196,7 @@ namespace DaldaNex
         /// </summary>
         private void ok_btn_Click(object sender, RoutedEventArgs e)
         {
-            if (Global.PageType.Chuli == Global.YwPageType && OPType == "bj")
+            if (Global.ExpPageType.AwaitHandle == Global.YwPageType && OPType == "bj")
             {
                 if (string.IsNullOrEmpty(this.QustionTypeID))
                 {

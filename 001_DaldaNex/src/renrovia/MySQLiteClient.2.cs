@@ -155,7 +155,7 @@ namespace DaldaNex
                         if (step > 0)
                         {
                             int percent = index / step;
-                            if (percent > 0) Global.percent = Global.LoadPercent + percent;
+                            if (percent > 0) Global.OnProgressed(Global.LoadPercent + percent);
                         }
                         if (String.IsNullOrEmpty(line)) continue;
 

@@ -303,13 +303,13 @@ namespace DaldaNex
         public Boolean GetYwExpertMark(string im_group_id)
         {
             Boolean itemp = false;
-            // A bare id gets Global.chat_room_domain appended, so "12345" is looked up as "12345"
+            // A bare id gets Global.ChatRoomDomain appended, so "12345" is looked up as "12345"
             // followed by that domain. An id that already contains "@" is used unchanged. This
             // runs before the try block, so a null id throws to the caller instead of being
             // logged.
             if (im_group_id.IndexOf("@") < 0)
             {
-                im_group_id += Global.chat_room_domain;
+                im_group_id += Global.ChatRoomDomain;
             }
 
 

@@ -181,8 +181,8 @@ namespace DaldaNex
 
                 try
                 {
-                    string path11 = path1 + Global.CurrentUserName + "(1)";
-                    CompanyContactPath = path1 + Global.CurrentUserName;
+                    string path11 = path1 + Helper.ConfigManager.CurrentUserName + "(1)";
+                    CompanyContactPath = path1 + Helper.ConfigManager.CurrentUserName;
                     if (System.IO.Directory.Exists(path11))
                     {
                         // Recursive delete removes the folder together with every database file
@@ -238,7 +238,7 @@ namespace DaldaNex
                 // This folder has no handler of its own. If it cannot be created, Init returns
                 // false and none of the history, chatroom, subscription or app databases are
                 // opened. No database connection is opened for it here.
-                PersonalContactPath = path2 + Global.CurrentUserName;
+                PersonalContactPath = path2 + Helper.ConfigManager.CurrentUserName;
                 if (!System.IO.Directory.Exists(PersonalContactPath))
                 {
                     System.IO.Directory.CreateDirectory(PersonalContactPath);
@@ -261,7 +261,7 @@ namespace DaldaNex
 
                 try
                 {
-                    HistoryPath = path3 + Global.CurrentUserName;
+                    HistoryPath = path3 + Helper.ConfigManager.CurrentUserName;
 
                     if (!System.IO.Directory.Exists(HistoryPath))
                     {
@@ -304,7 +304,7 @@ namespace DaldaNex
                 {
                     // HistoryPath is recomputed here so this block stands on its own, whatever
                     // happened in the block above.
-                    HistoryPath = path3 + Global.CurrentUserName;
+                    HistoryPath = path3 + Helper.ConfigManager.CurrentUserName;
 
                     if (!System.IO.Directory.Exists(HistoryPath))
                     {
@@ -345,7 +345,7 @@ namespace DaldaNex
                 #region "聊天消息加载后保存"
                 try
                 {
-                    HistoryPath = path3 + Global.CurrentUserName;
+                    HistoryPath = path3 + Helper.ConfigManager.CurrentUserName;
 
                     if (!System.IO.Directory.Exists(HistoryPath))
                     {
@@ -400,7 +400,7 @@ namespace DaldaNex
 
                 try
                 {
-                    ChatroomPath = path4 + Global.CurrentUserName;
+                    ChatroomPath = path4 + Helper.ConfigManager.CurrentUserName;
 
                     if (!System.IO.Directory.Exists(ChatroomPath))
                     {
@@ -412,7 +412,7 @@ namespace DaldaNex
                     // that user as updated. After that the existing file is reused. If the second
                     // delete in the catch also throws, the flag stays unset, chatroomSQL ends up
                     // null and the next Init tries the delete again.
-                    if (!Global.GetIsChatroomSQLUpdate(Global.CurrentUserName))
+                    if (!Helper.ConfigManager.GetIsChatroomSQLUpdate(Helper.ConfigManager.CurrentUserName))
                     {
                         try
                         {
@@ -424,7 +424,7 @@ namespace DaldaNex
                         {
                             System.IO.File.Delete(ChatroomDb);
                         }
-                        Global.SetIsChatroomSQLUpdate(Global.CurrentUserName, true);
+                        Helper.ConfigManager.SetIsChatroomSQLUpdate(Helper.ConfigManager.CurrentUserName, true);
                     }
                     if (!System.IO.File.Exists(ChatroomDb))
                     {
@@ -510,7 +510,7 @@ namespace DaldaNex
 
                 try
                 {
-                    GZAccountPath = path5 + Global.CurrentUserName;
+                    GZAccountPath = path5 + Helper.ConfigManager.CurrentUserName;
                     if (!System.IO.Directory.Exists(GZAccountPath))
                     {
                         System.IO.Directory.CreateDirectory(GZAccountPath);
@@ -565,7 +565,7 @@ namespace DaldaNex
                 // closes and clears appClassSQL even when only the App part failed.
                 try
                 {
-                    string pathData = path6 + Global.CurrentUserName;
+                    string pathData = path6 + Helper.ConfigManager.CurrentUserName;
                     if (!System.IO.Directory.Exists(pathData))
                     {
                         System.IO.Directory.CreateDirectory(pathData);
@@ -766,7 +766,7 @@ namespace DaldaNex
             // Builds the contact database in a separate "(1)" folder and points CompanyContactPath
             // and CompanyInfoSQL there. The folder is wiped first, so every call starts from an
             // empty database.
-            string path1 = Global.ResourceDir + "CompanyContact\\" + Global.CurrentUserName + "(1)";
+            string path1 = Global.ResourceDir + "CompanyContact\\" + Helper.ConfigManager.CurrentUserName + "(1)";
             CompanyContactPath = path1;
             try
             {

@@ -36,7 +36,7 @@ namespace DaldaNex
         {
             // Dispatchers get the start-service button and the detail-report link together; both
             // are hidden for everyone else.
-            if (Global.Ywstaffroles.is_dispatcher())
+            if (BaseClass.Ywstaffroles.Call.is_dispatcher())
             {
                 Tab1.Visibility = Visibility.Visible;
                 BBHyperGrid.Visibility = Visibility.Visible;
@@ -48,7 +48,7 @@ namespace DaldaNex
             }
             // The check is a text comparison, so only the exact string "1" shows the medal tab;
             // null or any other value hides it.
-            if (Global.Ywstaffroles.HasAuthority == "1")
+            if (BaseClass.Ywstaffroles.Call.HasAuthority == "1")
             {
                 tab_XZ.Visibility = Visibility.Visible;
             }
@@ -65,7 +65,7 @@ namespace DaldaNex
             CurrentMonth = Convert.ToInt32(curMonth.ToString());//当前月份
             GetMonthName(ShowMonth);
 
-            Global.HttpClient.GetStatisticalChartURL(Global.CurrentUserName); //获取数量统计的报表地址
+            Global.HttpClient.GetStatisticalChartURL(Helper.ConfigManager.CurrentUserName); //获取数量统计的报表地址
         }
 
         private void qsearch_Clicked_1(object sender)
@@ -189,15 +189,15 @@ namespace DaldaNex
                 // Makes three requests per month: user, department and district. Each result is
                 // stored under the same month key before the next is fetched, so April makes 12
                 // requests in a row.
-                sd = Global.HttpClient.YwGetSatisfactionByMonth(Global.CurrentUserName,
+                sd = Global.HttpClient.YwGetSatisfactionByMonth(Helper.ConfigManager.CurrentUserName,
                     month, YwSatisfaction_type.user);
                 Global.SQLiteClient.YwSatisfactionAdd(sd, month);
 
-                sd = Global.HttpClient.YwGetSatisfactionByMonth(Global.CurrentUserName,
+                sd = Global.HttpClient.YwGetSatisfactionByMonth(Helper.ConfigManager.CurrentUserName,
                     month, YwSatisfaction_type.depart);
                 Global.SQLiteClient.YwSatisfactionAdd(sd, month);
 
-                sd = Global.HttpClient.YwGetSatisfactionByMonth(Global.CurrentUserName,
+                sd = Global.HttpClient.YwGetSatisfactionByMonth(Helper.ConfigManager.CurrentUserName,
                     month, YwSatisfaction_type.district);
                 Global.SQLiteClient.YwSatisfactionAdd(sd, month);
             }
@@ -212,23 +212,23 @@ namespace DaldaNex
             for (int i = 1; i <= current_month; i++)
             {
                 month = DateTime.Today.AddMonths(i - current_month).ToString("yyyy-MM");
-                YwSatisfaction sd = Global.SQLiteClient.YwSatisfactionGetByMonth(Global.CurrentUserName,
+                YwSatisfaction sd = Global.SQLiteClient.YwSatisfactionGetByMonth(Helper.ConfigManager.CurrentUserName,
                     month, YwSatisfaction_type.user);
 
-                sd = Global.SQLiteClient.YwSatisfactionGetByMonth(Global.CurrentUserName,
+                sd = Global.SQLiteClient.YwSatisfactionGetByMonth(Helper.ConfigManager.CurrentUserName,
                     month, YwSatisfaction_type.depart);
 
-                sd = Global.SQLiteClient.YwSatisfactionGetByMonth(Global.CurrentUserName,
+                sd = Global.SQLiteClient.YwSatisfactionGetByMonth(Helper.ConfigManager.CurrentUserName,
                     month, YwSatisfaction_type.district);
             }
 
-            YwSatisfaction sd2 = Global.SQLiteClient.YwSatisfactionGetByYear(Global.CurrentUserName,
+            YwSatisfaction sd2 = Global.SQLiteClient.YwSatisfactionGetByYear(Helper.ConfigManager.CurrentUserName,
                 DateTime.Today.Year.ToString(), YwSatisfaction_type.user);
 
-            sd2 = Global.SQLiteClient.YwSatisfactionGetByYear(Global.CurrentUserName,
+            sd2 = Global.SQLiteClient.YwSatisfactionGetByYear(Helper.ConfigManager.CurrentUserName,
                 DateTime.Today.Year.ToString(), YwSatisfaction_type.depart);
 
-            sd2 = Global.SQLiteClient.YwSatisfactionGetByYear(Global.CurrentUserName,
+            sd2 = Global.SQLiteClient.YwSatisfactionGetByYear(Helper.ConfigManager.CurrentUserName,
                 DateTime.Today.Year.ToString(), YwSatisfaction_type.district);
         }
 
@@ -289,7 +289,7 @@ namespace DaldaNex
                 // Escaping keeps characters such as + or & inside the phone_no value; a null user
                 // name sends an empty value.
                 string strBB = "http://203.0.113.10:9090//ms/er/static/html/report_login.html?phone_no="
-                   + Uri.EscapeDataString(Global.CurrentUserName ?? string.Empty);
+                   + Uri.EscapeDataString(Helper.ConfigManager.CurrentUserName ?? string.Empty);
                 // Starting a URL opens it in the default browser; any failure is only logged.
                 Process.Start(strBB);
             }

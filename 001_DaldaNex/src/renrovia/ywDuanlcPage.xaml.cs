@@ -66,7 +66,7 @@ namespace DaldaNex
 
         private async Task InitTurnStatus()
         {
-            this.turn_status = await Global.HttpClient.YwSpGetTurnStatus(Global.CurrentUserName);
+            this.turn_status = await Global.HttpClient.YwSpGetTurnStatus(Helper.ConfigManager.CurrentUserName);
             SetTurnStatus(this.turn_status, false);
         }
 
@@ -92,7 +92,7 @@ namespace DaldaNex
                         turn_oper = "0";
                     }
 
-                    bool result = await Global.HttpClient.YwSpSetTurnStatus(Global.CurrentUserName, turn_oper);
+                    bool result = await Global.HttpClient.YwSpSetTurnStatus(Helper.ConfigManager.CurrentUserName, turn_oper);
 
                     if (result != true)
                     {
@@ -173,7 +173,7 @@ namespace DaldaNex
 
                         // While this page is active, the user's current selection is restored
                         // afterwards; otherwise the old index is used.
-                        if (Global.YwPageType == Global.PageType.Duanlc)
+                        if (Global.YwPageType == Global.ExpPageType.ShortWorkFlow)
                         {
                             selectedIndex = this.list.SelectedIndex;
                             MessageCenterRecord data = (MessageCenterRecord)this.list.SelectedItem;
@@ -215,7 +215,7 @@ namespace DaldaNex
 
                         //如果列表为空，默认选中第一条
                         //当短流程正在处理业务时，新进入的短流程插入到index=0的位置，需要更新右侧的编译结果和分页信息
-                        if (Global.YwPageType == Global.PageType.Duanlc && this.MessageCenterList.Count == 1)
+                        if (Global.YwPageType == Global.ExpPageType.ShortWorkFlow && this.MessageCenterList.Count == 1)
                         {
                             // Auto-selects only when this record made the list non-empty and the
                             // page is active.
@@ -279,7 +279,7 @@ namespace DaldaNex
                         Global.MainPage.UpdateDList(this.MessageCenterList.Count);
 
                         //如果删除的是正在打开的聊天记录，默认选中当前index
-                        if (Global.YwPageType == Global.PageType.Duanlc)
+                        if (Global.YwPageType == Global.ExpPageType.ShortWorkFlow)
                         {
                             // If the removed item was selected, the item that moved into its index
                             // is selected. SetLeftListSelectItem falls back to the first item when
@@ -347,7 +347,7 @@ namespace DaldaNex
                 // comes from the server. Otherwise the undealt records cached in SQLite are used.
                 if (string.IsNullOrEmpty(this.last_sync_time))
                 {
-                    arg = await Global.HttpClient.YwSpGetList(Global.CurrentUserName, this.last_sync_time);
+                    arg = await Global.HttpClient.YwSpGetList(Helper.ConfigManager.CurrentUserName, this.last_sync_time);
                 }
                 else
                 {
@@ -545,7 +545,7 @@ namespace DaldaNex
                             // the list and only the rest are removed: with q1, q2 and q3 selected
                             // and data "q2, q3", only q1 is removed. On any other status every
                             // selected id is removed.
-                            YwHttpRequestResult result = await Global.HttpClient.YwSpRefer(Global.CurrentUserName, questions);
+                            YwHttpRequestResult result = await Global.HttpClient.YwSpRefer(Helper.ConfigManager.CurrentUserName, questions);
                             //无论成功与否都移除短流程
                             if (result.status == 0)
                             {
@@ -1073,7 +1073,7 @@ namespace DaldaNex
 
                 refresh_timer.Stop();
                 // Reset to the still image so the icon does not stop on a mid-turn frame.
-                refresh.ImageSource = Global.default_img;
+                refresh.ImageSource = Helper.ViewsHelper.GetAnimationImage(0);
 
                 win.Close();
             }));
@@ -1087,7 +1087,7 @@ namespace DaldaNex
             try
             {
                 // last_sync_time is sent as is and is empty before the first load.
-                List<MessageCenterRecord> arg = await Global.HttpClient.YwSpGetList(Global.CurrentUserName, this.last_sync_time);
+                List<MessageCenterRecord> arg = await Global.HttpClient.YwSpGetList(Helper.ConfigManager.CurrentUserName, this.last_sync_time);
 
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(() =>
                 {
@@ -1166,7 +1166,7 @@ namespace DaldaNex
         {
             // Resets only when the short-process page is active and the removed question is the
             // one open.
-            if (Global.YwPageType == Global.PageType.Duanlc && Global.YwOpDuanPage != null && Global.YwOpDuanPage.Questionid == question_id)
+            if (Global.YwPageType == Global.ExpPageType.ShortWorkFlow && Global.YwOpDuanPage != null && Global.YwOpDuanPage.Questionid == question_id)
             {
                 //刷新右侧聊天对话
                 Global.YwOpDuanPage = new YwOpDuanPage();
@@ -1206,7 +1206,7 @@ namespace DaldaNex
                     Global.SQLiteClient.YwShortProcessAdd(rec);
 
                     //加入我的会话
-                    Global.XMPPClient.RequestJoinChatroom(rec.Account, Global.CurrentUserName + "@" + Global.XMPPClient.IM_Server);// 从服务器请求加入多人聊天室
+                    Global.XMPPClient.RequestJoinChatroom(rec.Account, Helper.ConfigManager.CurrentUserName + "@" + Global.XMPPClient.IM_Server);// 从服务器请求加入多人聊天室
 
                     this.Insert(rec);
                 }
@@ -1527,13 +1527,13 @@ namespace DaldaNex
                 // Shows one frame per 100 ms tick, cycling frames 1, 2, 3, 4 as i runs 1, 2, 3, 4,
                 // 5 and on. One full turn takes 400 ms.
                 if (i % 4 == 1)
-                    refresh.ImageSource = Global.refresh1;
+                    refresh.ImageSource = Helper.ViewsHelper.GetAnimationImage(1);
                 else if (i % 4 == 2)
-                    refresh.ImageSource = Global.refresh2;
+                    refresh.ImageSource = Helper.ViewsHelper.GetAnimationImage(2);
                 else if (i % 4 == 3)
-                    refresh.ImageSource = Global.refresh3;
+                    refresh.ImageSource = Helper.ViewsHelper.GetAnimationImage(3);
                 else if (i % 4 == 0)
-                    refresh.ImageSource = Global.refresh4;
+                    refresh.ImageSource = Helper.ViewsHelper.GetAnimationImage(4);
 
 
             }));
@@ -1551,7 +1551,7 @@ namespace DaldaNex
             refresh_timer.Stop();
             this.Dispatcher.BeginInvoke(new ThreadDelegate(() =>
             {
-                refresh.ImageSource = Global.default_img;
+                refresh.ImageSource = Helper.ViewsHelper.GetAnimationImage(0);
             }));
         }
 

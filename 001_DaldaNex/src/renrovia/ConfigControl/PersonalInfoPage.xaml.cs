@@ -25,8 +25,8 @@ namespace DaldaNex.ConfigControl
         /// </summary>
         private void Page_Loaded_1(object sender, RoutedEventArgs e)
         {
-            LoadDetailInfo(Global.YwEnterCode, Global.CurrentUserName);
-            loadYwExpertInfo(Global.CurrentUserName);
+            LoadDetailInfo(Global.YwEnterCode, Helper.ConfigManager.CurrentUserName);
+            loadYwExpertInfo(Helper.ConfigManager.CurrentUserName);
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace DaldaNex.ConfigControl
         private void Password_Clicked_1(object sender, RoutedEventArgs routedEventArgs)
         {
             // The in-memory current password is sent as the old password.
-            string cpassword = Global.user_pass;
+            string cpassword = Helper.ConfigManager.CurrentPassword;
             string npassword = string.Empty;
             string confirmpassowrd = string.Empty;
             try
@@ -295,12 +295,12 @@ namespace DaldaNex.ConfigControl
                     return;
                 }
                 // Synchronous server call on the UI thread; the page blocks until it answers.
-                bool status = Global.HttpClient.RequestModifyPassword(Global.CurrentUserName, cpassword, npassword);
+                bool status = Global.HttpClient.RequestModifyPassword(Helper.ConfigManager.CurrentUserName, cpassword, npassword);
                 if (status == true)
                 {
                     // Updated only on success, so a later change sends the new password as the old
                     // one.
-                    Global.user_pass = npassword;                    
+                    Helper.ConfigManager.CurrentPassword = npassword;                    
                     MyMessageBox.Show ("修改密码成功。", "", "");
                 }
                 else
