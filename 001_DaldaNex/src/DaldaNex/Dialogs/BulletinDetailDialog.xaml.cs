@@ -185,12 +185,13 @@ namespace DaldaNex.Dialogs
             {
                 return;
             }
-            // Paths are separated by "||"; empty pieces, such as from a trailing separator, are
-            // skipped.
+            // Paths are joined with "|| " by the publish dialog, so each piece is trimmed; empty
+            // pieces, such as from a trailing separator, are skipped.
             string[] words = files.Split(new string[] { "||" }, StringSplitOptions.None);
 
-            foreach (string s in words)
+            foreach (string word in words)
             {
+                string s = word.Trim();
                 if (string.IsNullOrEmpty(s))
                 {
                     continue;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
+using System.Linq;
+using DaldaNex.BaseClass;
 
 namespace DaldaNex.ViewModels
 {
@@ -38,5 +40,23 @@ namespace DaldaNex.ViewModels
         public string Content { get; set; }
         public bool IsModifyed { get; set; }
         public string BulletinId { get; set; }
+
+        /// <summary>
+        /// 发布请求：发布范围为所选部门、岗位的 ID，以逗号分隔
+        /// </summary>
+        public BulletinDataParas ToBulletinDataParas(string bulletinType, Dictionary<string, string> fileUrls)
+        {
+            return new BulletinDataParas()
+            {
+                Id = BulletinId,
+                Title = Title,
+                Content = Content,
+                PublishScopePerson = PersonType ?? string.Empty,
+                PublishScopePosition = TargetPositions == null ? string.Empty : string.Join(",", TargetPositions.Select(p => p.ID)),
+                PublishScopeDepartment = TargetDepartments == null ? string.Empty : string.Join(",", TargetDepartments.Select(d => d.ID)),
+                BulletinType = bulletinType,
+                FileUrls = fileUrls,
+            };
+        }
     }
 }
