@@ -390,11 +390,6 @@ namespace DaldaNex
             get;
             set;
         }
-        public string QuestionCopyTo
-        {
-            get;
-            set;
-        }
         public string StateDesc
         {
             get;

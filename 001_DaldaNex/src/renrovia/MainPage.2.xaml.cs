@@ -253,6 +253,7 @@ namespace DaldaNex
             await Task.Delay(1);
             return null;
         }
+        int i = 0;
         /// <summary>
         /// Each press starts its own 300 ms timer that resets the counter. A second press inside
         /// that window makes i even and counts as a double-click. For example, presses at 0 ms and
