@@ -54,7 +54,7 @@ namespace DaldaNex.Pages
             // blank new request (op type "0") instead of showing the last viewed item.
             AskBusinessViewModel.Call.IsShowDetails = false;
             AskBusinessViewModel.Call.SelectedItem = new DataModel.BusinessInfo();
-            (new SimpleMentionBusinessWindow() { CurrentOpType = "0" }).ShowDialog();
+            (new SimpleMentionBusinessWindow() { CurrentOpType = "0", DataContext = AskBusinessViewModel.Call }).ShowDialog();
         }
     }
 }

@@ -397,7 +397,7 @@ namespace DaldaNex.ViewModels
             //专属坐席权限使用
             if (Global.SysVersion == Global.SystemVersion.ExpertVersion
                 && Global.ExpPageType.Business == Global.YwPageType &&
-                ExpBusinessViewModel.Call.CurrentBussiView == BusinessListType.Unhandle)
+                ExpBusinessViewModel.Call.CurrentBussiView == ExpBusinessListType.AwaitHandle)
             {
                 this.IsDispatheButtonVisible = true;
                 this.IsHandleOverButtonVisible = true;
