@@ -204,19 +204,24 @@ namespace DaldaNex
         public static List<string> ExpertsOnline = null;
 
         /// <summary>
-        /// The instances created here are built once, on first use of Global, and shared for the
-        /// whole process. Those left null are assigned elsewhere.
+        /// The instances created here are built once and shared for the whole process; the pages and
+        /// the media player on their first use, the others on first use of Global. Those left null
+        /// are assigned elsewhere.
         /// </summary>
         public static MainWindow MainWindow = null;
         public static object SelectMember = null;
-        public static Login LoginPage = new Login();
-        public static MainPage MainPage = new MainPage();
-        public static MainPageTW MainPageTW = new MainPageTW();
+        public static Login LoginPage { get { return loginPage ?? (loginPage = new Login()); } }
+        public static MainPage MainPage { get { return mainPage ?? (mainPage = new MainPage()); } }
+        public static MainPageTW MainPageTW { get { return mainPageTW ?? (mainPageTW = new MainPageTW()); } }
         public static MyConfig Config = ConfigManager.Config;
         public static MySQLiteClient SQLiteClient = new MySQLiteClient();
         public static MyHttpClient HttpClient = new MyHttpClient();
         public static CallManagerSelf CallManager = new CallManagerSelf();
-        public static readonly System.Windows.Media.MediaPlayer MyMediaPlayer = new System.Windows.Media.MediaPlayer();
+        public static System.Windows.Media.MediaPlayer MyMediaPlayer { get { return myMediaPlayer ?? (myMediaPlayer = new System.Windows.Media.MediaPlayer()); } }
+        private static Login loginPage;
+        private static MainPage mainPage;
+        private static MainPageTW mainPageTW;
+        private static System.Windows.Media.MediaPlayer myMediaPlayer;
         public static MyMessageHandler MessageHandler = new MyMessageHandler();
         public static XMPPClinet XMPPClient = new XMPPClinet();
         public static ConfigWindow ConfigWindow = null;
