@@ -148,7 +148,7 @@ namespace DaldaNex
                     Trace.TraceInformation(p.ProcessName);
                     // Every running copy of the client is killed under any of its process names,
                     // except the updater that was just started.
-                    if (p.ProcessName != null && (p.ProcessName == "eAsk" || p.ProcessName == "eAsk.vshost" || p.ProcessName == "易问"))//进程名称
+                    if (p.ProcessName != null && (p.ProcessName == "DaldaNex" || p.ProcessName == "DaldaNex.vshost" || p.ProcessName == "易问"))//进程名称
                     {
                         if (upPid != p.Id)
                             p.Kill();
@@ -166,6 +166,8 @@ namespace DaldaNex
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
+            // Declining stops the ten-minute check, so the prompt does not come back this session.
+            Global.MainWindow.UpdateCheckStop();
             Close();
         }
 

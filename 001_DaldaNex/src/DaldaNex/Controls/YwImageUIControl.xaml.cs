@@ -32,7 +32,9 @@ namespace DaldaNex.Controls
             try
             {
                 // A single viewer window is shared by every image control, and each click replaces
-                // its Uri and Filename.
+                // its Uri and Filename. A window already open has had its Loaded, so Change loads
+                // the new picture.
+                bool isOpen = Global.PhotoViewWindow != null;
                 if (Global.PhotoViewWindow == null)
                 {
                     Global.PhotoViewWindow = new PhotoViewWindow();
@@ -41,6 +43,10 @@ namespace DaldaNex.Controls
                 Global.PhotoViewWindow.Filename = this.Filename;
                 Global.PhotoViewWindow.Topmost = true;
                 Global.PhotoViewWindow.IsMySelf = false;
+                if (isOpen)
+                {
+                    Global.PhotoViewWindow.Change();
+                }
                 Global.PhotoViewWindow.Show();
                 Global.PhotoViewWindow.Activate();
             }

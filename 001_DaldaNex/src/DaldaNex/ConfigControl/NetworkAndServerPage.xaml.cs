@@ -1,0 +1,48 @@
+using System.Windows;
+using System.Windows.Controls;
+using DaldaNex.Helper;
+
+namespace DaldaNex.ConfigControl
+{
+    /// <summary>
+    /// 网络及服务器：HTTP 代理，业务服务器与消息服务器的地址
+    /// </summary>
+    public partial class NetworkAndServerPage : Page
+    {
+        public NetworkAndServerPage()
+        {
+            InitializeComponent();
+        }
+
+        private void Page_Loaded_1(object sender, RoutedEventArgs e)
+        {
+            proxyText.Text = ConfigManager.http_request_proxy_ip;
+            httpHostText.Text = ConfigManager.HttpServerHost;
+            httpPortText.Text = ConfigManager.HttpServerPort;
+            imServerText.Text = ConfigManager.IMServer;
+            imPortText.Text = ConfigManager.IMPort.ToString();
+            conferenceDomainText.Text = ConfigManager.ConferenceDomain;
+        }
+
+        /// <summary>
+        /// HTTP requests use the new values at once; the message server ones apply at the next
+        /// connection.
+        /// </summary>
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            int imPort;
+            if (!int.TryParse(imPortText.Text.Trim(), out imPort))
+            {
+                MyMessageBox.Show("消息端口必须是数字，请重新输入！", "", "");
+                return;
+            }
+            ConfigManager.http_request_proxy_ip = proxyText.Text.Trim();
+            ConfigManager.HttpServerHost = httpHostText.Text.Trim();
+            ConfigManager.HttpServerPort = httpPortText.Text.Trim();
+            ConfigManager.IMServer = imServerText.Text.Trim();
+            ConfigManager.IMPort = imPort;
+            ConfigManager.ConferenceDomain = conferenceDomainText.Text.Trim();
+            MyMessageBox.Show("设置已保存。", "", "");
+        }
+    }
+}
