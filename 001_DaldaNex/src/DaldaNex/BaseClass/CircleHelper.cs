@@ -54,6 +54,21 @@ namespace DaldaNex.BaseClass
         /// 是否能进入核实界面编辑核实
         /// </summary>
         public bool CanEditCheck { get; set; }
+
+        /// <summary>
+        /// 是否财务账号（可看请款审核）
+        /// </summary>
+        public bool IsFinancialAccount { get; set; }
+    }
+
+    /// <summary>
+    /// 合同的请款审核和收入确认
+    /// </summary>
+    public class ProjectPaymentResult
+    {
+        public MarketAudit MarketAudit { get; set; }
+
+        public InComeConfim IncomeConfirm { get; set; }
     }
 
     public class CommonArgs

@@ -73,8 +73,9 @@ namespace DaldaNex.BaseClass
         }
 
         /// <summary>
-        /// Set only by CheckProjectFinished, ApplyProjectFinished and MaterailApplyCheck, and never
-        /// cleared. Read it right after the call whose failure it describes.
+        /// Set only by CheckProjectFinished, ApplyProjectFinished, MaterailApplyCheck and
+        /// GetProjectPaymentResult, and never cleared. Read it right after the call whose failure
+        /// it describes.
         /// </summary>
         public string ErrorMessage
         {
@@ -2852,6 +2853,101 @@ namespace DaldaNex.BaseClass
             var isShow = JsonParser.Object2Value(jsonReturn, "IS_SUBMIT_APPLY");
             bool ret= isShow == "1";
             return ret;
+        }
+
+        #region 任务操作：操作类型即操作后的任务状态（1 已接收，2 已完成，3 已验收，5 已驳回）
+        public bool AcceptTask(string taskId, ProjectCircleRecord task)
+        {
+            return OperateTask(task, "1", string.Empty);
+        }
+
+        /// <summary>
+        /// reason 为办结回执
+        /// </summary>
+        public bool FinishTask(string taskId, string reason, ProjectCircleRecord task)
+        {
+            return OperateTask(task, "2", reason);
+        }
+
+        public bool CheckTask(string taskId, ProjectCircleRecord task)
+        {
+            return OperateTask(task, "3", string.Empty);
+        }
+
+        public bool RejectTask(string taskId, string mobile, ProjectCircleInfo project, ProjectCircleRecord task)
+        {
+            return OperateTask(task, "5", string.Empty);
+        }
+        #endregion
+
+        /// <summary>
+        /// 在项目圈中分派任务（任务类型随 SubType 发送）
+        /// </summary>
+        public async Task<List<TaskReturnParas>> CreateProjectAsync(CreateProjectArgs input)
+        {
+            return await OnCreateTask(input, DaldaNex.Helper.ConfigManager.CurrentUserName);
+        }
+
+        /// <summary>
+        /// 有报价任务时分派任务，报价的任务类型在 SubType 中
+        /// </summary>
+        public async Task<List<TaskReturnParas>> CreateQuoteProjectAsync(CreateProjectArgs input)
+        {
+            return await CreateProjectAsync(input);
+        }
+
+        /// <summary>
+        /// 项目经理申请办结并评价成员（操作类型 3）
+        /// </summary>
+        public Task<ProjectRequestResult> PreEvaluateBusinessProject(ProjectCircleInfo circle, List<TaskEvaluate> telist)
+        {
+            return Task.Run(() =>
+            {
+                FinishedProjectArgs args = new FinishedProjectArgs();
+                args.QuestionId = circle.QuestionId;
+                args.BusinessNo = circle.BusinessNo;
+                args.ProjectCircleId = circle.CircleId;
+                args.Satisfication = "";
+                args.Comment = "";
+                args.OperateType = "3";
+                args.EvaluateList = telist;
+                return new ProjectRequestResult() { IsSuccess = ApplyProjectFinished(args) == 0 };
+            });
+        }
+
+        /// <summary>
+        /// 结案评价（操作类型 4）；level 为满意度
+        /// </summary>
+        public Task<bool> ProjectEvaluate(string questionId, string level, string comment)
+        {
+            return Task.Run(() =>
+            {
+                FinishedProjectArgs args = new FinishedProjectArgs();
+                args.QuestionId = questionId;
+                args.Satisfication = level;
+                args.Comment = comment;
+                args.OperateType = "4";
+                return ApplyProjectFinished(args) == 0;
+            });
+        }
+
+        /// <summary>
+        /// 合同的请款审核和收入确认（项目圈接口）；失败时返回 null，原因在 ErrorMessage
+        /// </summary>
+        public ProjectPaymentResult GetProjectPaymentResult(string pactCode)
+        {
+            var ret = HttpRequestHelper.Call.LifeCircleGetRequest<ProjectPaymentResult>("api/Projects/Payment?pactCode=" + Uri.EscapeDataString(pactCode)).Result;
+            if (ret == null)
+                ErrorMessage = "调用 GetProjectPaymentResult 返回内容为空";
+            return ret;
+        }
+
+        /// <summary>
+        /// 当前用户在项目圈中的权限（项目圈接口）；失败时返回 null
+        /// </summary>
+        public async Task<QuoteRightInfo> GetCircleRightInfo()
+        {
+            return await HttpRequestHelper.Call.LifeCircleGetRequest<QuoteRightInfo>("api/Users/CircleRight");
         }
     }
 }

@@ -236,6 +236,16 @@ namespace DaldaNex.DataModel
 
         public string CheckEvaluateLevel { get; set; }
 
+        private string isTaskChecked;
+        /// <summary>
+        /// "1" after the project manager has checked (验收) the task
+        /// </summary>
+        public string IsTaskChecked
+        {
+            get { return isTaskChecked; }
+            set { isTaskChecked = value; ReportPropertyChanged("IsTaskChecked"); }
+        }
+
         private bool isShowQuoteButton = false;
         public bool IsShowQuoteButton
         {
@@ -429,12 +439,12 @@ namespace DaldaNex.DataModel
 
         public List<AttachmentData> Attachments { get; set; }
 
-        private ObservableCollection<AttacheFileControl> attachmentCollection =
-               new ObservableCollection<AttacheFileControl>();
+        // Created on first use, so building a record does not load the UI control type.
+        private ObservableCollection<AttacheFileControl> attachmentCollection;
 
         public ObservableCollection<AttacheFileControl> AttachmentCollection
         {
-            get { return attachmentCollection; }
+            get { return attachmentCollection ?? (attachmentCollection = new ObservableCollection<AttacheFileControl>()); }
         }
     }
 

@@ -115,11 +115,12 @@ namespace DaldaNex.DataModel
 
         public List<AttachmentData> Attachments { get; set; }
 
-        private ObservableCollection<AttacheFileControl> attachmentCollection = new ObservableCollection<AttacheFileControl>();
+        // Created on first use, so building a record does not load the UI control type.
+        private ObservableCollection<AttacheFileControl> attachmentCollection;
 
         public ObservableCollection<AttacheFileControl> AttachmentCollection
         {
-            get { return attachmentCollection; }
+            get { return attachmentCollection ?? (attachmentCollection = new ObservableCollection<AttacheFileControl>()); }
         }
 
         public bool IsProjectCreated { get; set; }

@@ -16,9 +16,9 @@ namespace DaldaNex.Dialogs
     {
         /// <summary>
         /// This is OK only after the OK button or a double click. The close and cancel buttons both
-        /// set OKCancel.
+        /// set Cancel.
         /// </summary>
-        public MessageBoxButton ReturnResult { get; set; }
+        public DialogReturn ReturnResult { get; set; }
 
         public PersonSelectionDialog()
         {
@@ -55,13 +55,13 @@ namespace DaldaNex.Dialogs
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            ReturnResult = MessageBoxButton.OKCancel;
+            ReturnResult = DialogReturn.Cancel;
             Close();
         }
 
         private void cancel_btn_Click(object sender, RoutedEventArgs e)
         {
-            ReturnResult = MessageBoxButton.OKCancel;
+            ReturnResult = DialogReturn.Cancel;
             Close();
         }
 
@@ -69,7 +69,7 @@ namespace DaldaNex.Dialogs
         {
             GetSelectedMember();
 
-            ReturnResult = MessageBoxButton.OK;
+            ReturnResult = DialogReturn.OK;
             Close();
         }
 

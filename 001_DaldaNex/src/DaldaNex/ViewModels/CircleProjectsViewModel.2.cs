@@ -343,7 +343,7 @@ namespace DaldaNex.ViewModels
 
             Task.Factory.StartNew(() =>
             {
-                var result = HttpRequestProjectCircles.Call.FinishTask(task.TaskId, task.TaskCreatorName, task);
+                var result = HttpRequestProjectCircles.Call.FinishTask(task.TaskId, reason, task);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     if (result)
@@ -371,7 +371,7 @@ namespace DaldaNex.ViewModels
                 {
                     if (result)
                     {
-                        task.TaskStatus = "3";
+                        task.TaskStatus = "5";
                     }
                     else
                     {
@@ -613,7 +613,7 @@ namespace DaldaNex.ViewModels
             {
                 // Areas outside the JX setting send invitations for audit with a list of mobiles;
                 // the JX area adds members directly with the joined string.
-                if (IsJXAreaSupported == false)
+                if (BusinessViewModelBase.IsJXAreaSupported == false)
                 {
                     HttpRequestProjectCircles.Call.InviteCircleMembersAudit(this.SelectedItem, mobileList);
                 }
@@ -771,7 +771,7 @@ namespace DaldaNex.ViewModels
                 }));
 
                 //加载聊天室成员信息
-                this.LoadChatroomMembers();
+                this.LoadMember();
 
                 this.LoadChatMessages(this.chatMessageCount);
 
@@ -806,7 +806,7 @@ namespace DaldaNex.ViewModels
                         {
                             // Any exception while reading unread counts is swallowed so the record
                             // list is left as far as it got.
-                            record.UnReadCount = list.Select(it => it.UnreadCount).Count();
+                            record.UnReadCount = list.Select(it => it.UnreadCount).Sum();
                         }
                     }
                 }
@@ -831,6 +831,7 @@ namespace DaldaNex.ViewModels
             // life-cycle value is treated as "0".
             this.IsLifeCircleVisiable = item.BusinessType == "0" ? true : false;
             this.CurrentProjectLifeState = string.IsNullOrEmpty(item.ProjectLifeCircle) ? "0" : item.ProjectLifeCircle;
+            this.ProjectExtendInfo = new ProjectExtendInfo() { ProjectId = item.CircleId };
             this.IsProjectContactNoEdit = false;
             this.IsFinancialAccount = false;
             this.IsContactNoNullOrEmpty = false;
@@ -899,7 +900,7 @@ namespace DaldaNex.ViewModels
                     return;
                 }
                 //判断工作台缓存值是否有权限处理
-                var rightinfo = Global.PelraraWorkbench.CircleRightInfo ?? await HttpRequestProjectCircles.Call.GetCircleRightInfo();
+                var rightinfo = await HttpRequestProjectCircles.Call.GetCircleRightInfo();
                 // Financial accounts see the market audit, with an empty audit in place of null;
                 // everyone else sees the income confirmation only when its status is not "0".
                 if (rightinfo != null && rightinfo.CheckRight != null && rightinfo.CheckRight.First().IsFinancialAccount)

@@ -44,7 +44,7 @@ namespace DaldaNex.ViewModels
                if (CircleViewModelBase.InComeConfirmInfo != null)
                    CircleViewModelBase.InComeConfirmInfo.Clear();
 
-               var projectInfo = await HttpProjectCircleHelper.GetProjectItemList(this.SelectedItem.ProjectId);
+               var projectInfo = await HttpProjectCircleHelper.GetProjectItemList(this.SelectedItem.CircleId);
                if (projectInfo == null)
                {
                    // A null result hides the quote check on the UI thread. The success path below
@@ -274,7 +274,7 @@ namespace DaldaNex.ViewModels
                 // A failed save shows nothing to the user.
                 if (result.IsSuccess)
                 {
-                    await CircleViewModelBase.Call.LoadCircleDetailsContact(this.SelectedItem.CircleId);
+                    await this.LoadCircleDetailsContact(this.SelectedItem.CircleId);
                     MyMessageBox.Show("办公电话修改成功！", "提示：", "");
                 }
             });

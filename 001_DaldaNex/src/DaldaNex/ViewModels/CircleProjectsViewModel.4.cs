@@ -21,7 +21,7 @@ namespace DaldaNex.ViewModels
             {
                 // Operation code "1" accepts the task. On success the local TaskStatus is set to
                 // the same code, so the two values must stay in step.
-                var ret = DaldaNex.BaseClass.HttpRequestProjectCircles.Call.OperateTask(this.task, "1", string.Empty);
+                var ret = DaldaNex.BaseClass.HttpRequestProjectCircles.Call.OperateTask(this.SelectedProjectItem, "1", string.Empty);
 
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -33,9 +33,9 @@ namespace DaldaNex.ViewModels
 
                     // The unread count is cleared only after the server confirms success. A failed
                     // call leaves both the badge and the status unchanged.
-                    this.ClearTodoUnreadCount(this.task);
+                    this.ClearTodoUnreadCount(this.SelectedProjectItem);
 
-                    this.task.TaskStatus = "1";
+                    this.SelectedProjectItem.TaskStatus = "1";
                 }));
             });
 
@@ -52,7 +52,7 @@ namespace DaldaNex.ViewModels
             var task = Task.Factory.StartNew(() =>
             {
                 // Operation code "3" finishes the task and matches the TaskStatus written below.
-                var ret = DaldaNex.BaseClass.HttpRequestProjectCircles.Call.OperateTask(this.task, "3", string.Empty);
+                var ret = DaldaNex.BaseClass.HttpRequestProjectCircles.Call.OperateTask(this.SelectedProjectItem, "3", string.Empty);
 
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -62,16 +62,16 @@ namespace DaldaNex.ViewModels
                         return;
                     }
 
-                    this.ClearTodoUnreadCount(this.task);
+                    this.ClearTodoUnreadCount(this.SelectedProjectItem);
 
-                    this.task.TaskStatus = "3";
+                    this.SelectedProjectItem.TaskStatus = "3";
 
                     // The item collection is refreshed before the change notification and the
                     // life-cycle state update, so both read the task after its status is set to
                     // "3".
-                    this.UpdateProjectItemCollection(this.task);
+                    this.UpdateProjectItemCollection(this.SelectedProjectItem);
                     this.ReportPropertyChanged("ChangeTaskStatus");
-                    this.SetLifeCircleState(this.task);
+                    this.SetLifeCircleState(this.SelectedProjectItem);
                 }));
             });
 

@@ -160,7 +160,6 @@ namespace DaldaNex.ViewModels
         {
             if (!IsChatroom)
                 return false;
-            ShowNotificationCommand.Confirm(msgdata.msgtext);
             return await GroupChatControlBase.Instance.UpdateSendStatus(account, msgdata, sendTime);
         }
 
@@ -197,13 +196,13 @@ namespace DaldaNex.ViewModels
             {
                 return;
             }
-            await SendRichText(SelectedItem.GroupAccount, "", text, "", SelectedItem.CircleId, SelectedItem.CircleName);
+            await SendRichText(text, SelectedItem.GroupAccount);
         }
 
 
         public async Task SendSystemMessage(string message, string text, List<string> sendee)
         {
-            await SendSystemMessage(SelectedItem.GroupAccount, message, "", text, "chatroom", SelectedItem.CircleName, sendee);
+            await SendSystemMessage(message, text, sendee, SelectedItem.GroupAccount);
         }
 
 
@@ -282,12 +281,17 @@ namespace DaldaNex.ViewModels
                 var serilize = new DaldaNex.Helper.SerializeServices();
                 serilize.Value = httpResp.Content;
                 ProjectCirclePages pages = serilize.Deserialize<ProjectCirclePages>();
-                if (ProjectItemCollection == null)
-                    ProjectItemCollection = new ObservableCollection<ProjectCircleRecord>();
-                // SetRange replaces the whole list with the single page fetched (page 1, size
-                // 1000); tasks beyond the first 1000 are never shown.
-                ProjectItemCollection.SetRange(pages.Items);
-                BuildProjectCollectionView(ProjectItemCollection);
+                // The list and its view are bound to the page, so they are changed on the
+                // dispatcher thread.
+                Dispatcher.Invoke(new Action(() =>
+                {
+                    if (ProjectItemCollection == null)
+                        ProjectItemCollection = new ObservableCollection<ProjectCircleRecord>();
+                    // SetRange replaces the whole list with the single page fetched (page 1, size
+                    // 1000); tasks beyond the first 1000 are never shown.
+                    ProjectItemCollection.SetRange(pages.Items);
+                    BuildProjectCollectionView(ProjectItemCollection);
+                }));
                 DownloadAttachmentFiles();
 
             }
@@ -629,7 +633,7 @@ namespace DaldaNex.ViewModels
                 }
                 catch (Exception e)
                 {
-                    Log.LogOut(e.Message);
+                    Global.Log.Error(e.Message);
                 }
 
             });
@@ -682,7 +686,6 @@ namespace DaldaNex.ViewModels
         public bool OnFeedBackItemSelectionChanged(MonthFeedbackItem record)
         {
             SelectedFeedBackItem = record;
-            ClearFeedBackUnreadCount(record);
             return true;
         }
 

@@ -113,6 +113,11 @@ namespace DaldaNex.ViewModels
 
         public bool IsChatroom { get; set; }
         public int SelectedItemIndex { get; set; }
+
+        /// <summary>
+        /// 选中项目的收入确认（预算审核）项
+        /// </summary>
+        public static ObservableCollection<IncomeItem> InComeConfirmInfo { get; set; }
         private ObservableCollection<MessageData> chatMessageList = new ObservableCollection<MessageData>();
         public ObservableCollection<MessageData> ChatMessageList
         {
