@@ -227,6 +227,7 @@ namespace DaldaNex
         public static ConfigWindow ConfigWindow = null;
         public static PhotoViewWindow PhotoViewWindow = null;
         public static QueryStatusWindow QueryStatusWindow = null;
+        public static PersonInfoViewWindow PersonWin = null;
 
         public static LoadingWindow LoadWin = null;
 

@@ -258,6 +258,9 @@ namespace DaldaNex
                             ShowProgress(tbprocess, 3);
 
                             AddressbookManager.Call.InitAddressbook();
+                            // The address book is brought up to date (in full the first time) before the
+                            // IM connection, whose message handlers look names up in it.
+                            await Task.Run(() => AddressbookManager.Call.RequestUpdateCompanyContact());
 
                             Global.Log.Info("初始化相关数据库.");
                             bool retbool = await Global.SQLiteClient.InitDB();

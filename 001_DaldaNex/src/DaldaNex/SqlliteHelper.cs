@@ -53,5 +53,33 @@ namespace DaldaNex
             }
             return sql;
         }
+
+        /// <summary>
+        /// 保存一条未读数记录: 有则更新, 无则插入
+        /// </summary>
+        internal static void SaveUnreadCount(SQLiteConnection sql, string table, string idColumn, string id, string groupAccount, int count)
+        {
+            if (null == sql)
+            {
+                return;
+            }
+            try
+            {
+                SQLiteCommand cmd = new SQLiteCommand(sql);
+                cmd.Parameters.Add(new SQLiteParameter("@Id", id));
+                cmd.Parameters.Add(new SQLiteParameter("@GroupAccount", groupAccount ?? ""));
+                cmd.Parameters.Add(new SQLiteParameter("@UnReadCount", count));
+                cmd.CommandText = "update " + table + " set UnReadCount=@UnReadCount, GroupAccount=@GroupAccount where " + idColumn + "=@Id;";
+                if (cmd.ExecuteNonQuery() == 0)
+                {
+                    cmd.CommandText = "insert into " + table + "(GroupAccount," + idColumn + ",UnReadCount) values(@GroupAccount,@Id,@UnReadCount);";
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            catch (Exception e)
+            {
+                Global.Log.Error("save " + table + " failed,the reason is:" + e.Message);
+            }
+        }
     }
 }

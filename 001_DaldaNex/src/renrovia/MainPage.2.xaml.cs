@@ -306,7 +306,7 @@ namespace DaldaNex
             }
 
             Global.PersonWin.mouse_event = e;
-            Global.PersonWin.account = ConfigManager.CurrentUserName;
+            Global.PersonWin.Account = ConfigManager.CurrentUserName;
             Global.PersonWin.TBQuestionDetail.SelectedIndex = 2;
             // ShowDialog blocks this handler until the window closes.
             Global.PersonWin.ShowDialog();
@@ -319,7 +319,7 @@ namespace DaldaNex
                 Global.PersonWin = new PersonInfoViewWindow();
             }
             Global.PersonWin.mouse_event = e;
-            Global.PersonWin.account = ConfigManager.CurrentUserName;
+            Global.PersonWin.Account = ConfigManager.CurrentUserName;
             Global.PersonWin.TBQuestionDetail.SelectedIndex = 1;
             Global.PersonWin.ShowDialog();
         }

@@ -973,7 +973,7 @@ namespace DaldaNex.BaseClass
                         string fileName = DownloadTask.Instance.FileName;
                         string directoryName = Path.GetDirectoryName(fileName);
                         ExtractArchiveToDirectory(fileName, directoryName);
-                        content = FilesHelper.ReadContentToString(directoryName + "\\" + text, true);
+                        content = FilesHelper.ReadContentToString(Path.Combine(directoryName, text), true);
                     }
                     catch (Exception ex)
                     {
@@ -1119,8 +1119,9 @@ namespace DaldaNex.BaseClass
                     int divisionNum = lines.Length * 2 / (80 - initPercent);
                     int currentPercent = 0;
                     int progressNum = 0;
-                    SQLiteCommand dbCommand = new SQLiteCommand(connect);
-                    List<string> operateList = new List<string>();
+                    // Each statement carries its values as parameters; the virtual group helper
+                    // gives its statements as text.
+                    List<SQLiteCommand> operateList = new List<SQLiteCommand>();
                     string[] array = lines;
                     foreach (string text in array)
                     {
@@ -1158,7 +1159,9 @@ namespace DaldaNex.BaseClass
                                         PersonHelper.HandlePersonInfo(data, operateList, operate);
                                         break;
                                     case 3:
-                                        VirtualGroupHelper.HandleVirtualGroupInfo(data, operateList, operate);
+                                        List<string> groupSql = new List<string>();
+                                        VirtualGroupHelper.HandleVirtualGroupInfo(data, groupSql, operate);
+                                        operateList.AddRange(groupSql.Select(it => new SQLiteCommand(it)));
                                         break;
                                     case 4:
                                         PersonDepartmentHelper.HandlePersonDepartmentInfo(data, operateList, operate);
@@ -1177,7 +1180,7 @@ namespace DaldaNex.BaseClass
                     // Statements are collected first and executed afterwards, in the order the
                     // records arrived. Reordering them could apply a delete or update before the
                     // insert it depends on.
-                    foreach (string item in operateList)
+                    foreach (SQLiteCommand item in operateList)
                     {
                         if (divisionNum > 0)
                         {
@@ -1190,12 +1193,12 @@ namespace DaldaNex.BaseClass
                         }
                         try
                         {
-                            dbCommand.CommandText = item;
-                            dbCommand.ExecuteNonQuery();
+                            item.Connection = connect;
+                            item.ExecuteNonQuery();
                         }
                         catch (Exception ex2)
                         {
-                            Global.Log.Error(item);
+                            Global.Log.Error(item.CommandText);
                             Global.Log.Error("执行操作异常:" + ex2.Message.ToString());
                         }
                     }

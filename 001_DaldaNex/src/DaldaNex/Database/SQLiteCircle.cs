@@ -67,6 +67,14 @@ namespace DaldaNex.Database
             }
             return list;
         }
+
+        /// <summary>
+        /// 保存项目圈未读数
+        /// </summary>
+        public void UpdateProjectCircleUnreadCount(string circleId, string groupAccount, int count)
+        {
+            SqlliteHelper.SaveUnreadCount(circleSQL, "ProjectCircleUnRead", "CircleId", circleId, groupAccount, count);
+        }
     }
 
     /// <summary>
