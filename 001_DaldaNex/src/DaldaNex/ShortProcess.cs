@@ -29,6 +29,64 @@ namespace DaldaNex
         }
 
         /// <summary>
+        /// 由详情接口返回的 Row 构造；字段名与快处件详情接口相同，缺少的字段保持默认值
+        /// </summary>
+        public ShortProcess(JObject row) : this()
+        {
+            Sid = Read(row, "sid");
+            SpName = Read(row, "sp_name");
+            SerialNo = Read(row, "serial_no");
+            State = Read(row, "sp_status");
+            SpDesc = Read(row, "sp_desc");
+            Content = Read(row, "sp_content") ?? "";
+            DoneContent = Read(row, "done_content");
+            CreateTime = Read(row, "create_time");
+            CreatorId = Read(row, "creator_id");
+            CreatorName = Read(row, "creator_name");
+            CurrentHandlerId = Read(row, "current_handler_id");
+            CurrentHandlerName = Read(row, "current_handler_name");
+            TurnFlag = Read(row, "turn_flag");
+            TurnFromId = Read(row, "turn_from_id");
+            TurnFromName = Read(row, "turn_from_name");
+            ImGroupId = Read(row, "im_group_id");
+            LastModifyTime = Read(row, "last_modify_time");
+            RetreatFlag = Read(row, "retreat_flag");
+            RetreatContent = Read(row, "retreat_content");
+            Position = Read(row, "position");
+            NeedDoneDate = Read(row, "need_done_date");
+
+            // Image and scan entries carry VALUE and TYPE; voice entries carry ATTACHMENT_URL only.
+            ImgsUrl = ReadAttachments(row, "camera_list", "VALUE", null, imglist);
+            VoicesUrl = ReadAttachments(row, "voice_list", "ATTACHMENT_URL", "voice", voicelist);
+            ScanCodesUrl = ReadAttachments(row, "scancode_list", "VALUE", null, scanCodeslist);
+        }
+
+        private static string Read(JObject row, string key)
+        {
+            return row[key] != null ? row[key].ToString() : null;
+        }
+
+        private static string ReadAttachments(JObject row, string key, string valueKey, string type, List<YwQuestionAttachment> list)
+        {
+            if (row[key] == null)
+            {
+                return null;
+            }
+            foreach (JToken item in row[key])
+            {
+                if (item[valueKey] != null)
+                {
+                    list.Add(new YwQuestionAttachment()
+                    {
+                        value = item[valueKey].ToString(),
+                        type = type ?? (item["TYPE"] != null ? item["TYPE"].ToString() : null)
+                    });
+                }
+            }
+            return row[key].ToString();
+        }
+
+        /// <summary>
         /// 业务ID
         /// </summary>
         public string Sid { get; set; }
@@ -223,6 +281,10 @@ namespace DaldaNex
             get { return scanCodeslist; }
             set { scanCodeslist = value; }
         }
+        /// <summary>
+        /// 功能链接，与扫描件一同保存
+        /// </summary>
+        public List<YwQuestionAttachment> FunctionUrlTypes { get; set; } = new List<YwQuestionAttachment>();
 
 
         /// <summary>

@@ -532,6 +532,22 @@ namespace DaldaNex
             ShowCount(TabANum, count);
         }
 
+        /// <summary>
+        /// 短流程条数
+        /// </summary>
+        public void UpdateDList(int count)
+        {
+            ShowCount(TabDcount, count);
+        }
+
+        /// <summary>
+        /// 短流程未读条数
+        /// </summary>
+        public void UpdateDNumNotify(int count)
+        {
+            ShowCount(TabDNum, count);
+        }
+
         private void ShowCount(TextBlock counter, int count)
         {
             this.Dispatcher.BeginInvoke(new ThreadDelegate(delegate()

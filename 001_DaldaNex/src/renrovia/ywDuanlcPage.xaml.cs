@@ -14,6 +14,8 @@ using System.Threading.Tasks;
 using H.NotifyIcon;
 using System.Web;
 using System.Data.SQLite;
+using DaldaNex.Helper;
+using DaldaNex.Pages;
 namespace DaldaNex
 {
     /// <summary>
@@ -56,6 +58,7 @@ namespace DaldaNex
             {
                 //5分钟前
                 sync_time_stamp = DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm:ss");
+                await InitTurnStatus();
                 await sync_question_list();
             }
             catch (System.Exception ex)
@@ -229,11 +232,11 @@ namespace DaldaNex
                     //更新短流程列表数目信息
                     Global.MainPage.UpdateDList(this.MessageCenterList.Count);
 
-                    if (record.QuestionId == Global.YwOpDuanPage.Questionid)//开启短流程人员和已办理的人员同时进行转派业务产生冲突bug
+                    if (record.QuestionId == PagesHelper.ExpShortWorkflowContentView.Questionid)//开启短流程人员和已办理的人员同时进行转派业务产生冲突bug
                     {
-                        Global.YwOpDuanPage.button_Visibility(record);
+                        PagesHelper.ExpShortWorkflowContentView.button_Visibility(record);
                     }
-                    Global.YwOpDuanPage.ctrl_Flow.Init(record.QuestionId, 1);//右侧流程图更新后还需更新左侧短流程列表，这两个功能模块需要统一
+                    PagesHelper.ExpShortWorkflowContentView.LoadFlowLocus(record.QuestionId);//右侧流程图更新后还需更新左侧短流程列表，这两个功能模块需要统一
                 }));
             }
             catch (System.Exception ex)
@@ -351,7 +354,7 @@ namespace DaldaNex
                 }
                 else
                 {
-                    arg = await Global.SQLiteClient.YwShortProcessGetUndeal();
+                    arg = await Global.SQLiteClient.YwShortProcessLoadAll();
                 }
 
                 //添加或修改短流程
@@ -549,7 +552,7 @@ namespace DaldaNex
                             //无论成功与否都移除短流程
                             if (result.status == 0)
                             {
-                                string lists = result.data as string;
+                                string lists = result.data ?? string.Empty;
                                 // Only the exact two-character separator ", " splits ids; a plain
                                 // comma leaves them joined as one id that matches nothing.
                                 List<string> slist = new List<string>(lists.Split(new [] { ", " }, StringSplitOptions.RemoveEmptyEntries));
@@ -683,7 +686,7 @@ namespace DaldaNex
                         {
                             // Messages for the account open on the right do not raise its count.
                             // With 2 unread and count 3 on another account, 5 is stored.
-                            if (data.Account != Global.YwOpDuanPage.CurrentAccount)//后台运行的短流程有消息到来时，加入未读数
+                            if (data.Account != PagesHelper.ExpShortWorkflowContentView.CurrentAccount)//后台运行的短流程有消息到来时，加入未读数
                             {
                                 //添加已有用户未读数
                                 data.UnReadCount += count;
@@ -1157,7 +1160,7 @@ namespace DaldaNex
                 // Each dropped record also leaves SQLite, and if it is the one open on the right,
                 // the right side is reset.
                 this.MessageCenterList.Remove(record);
-                Global.SQLiteClient.YwDeleteMessageCenterRecord(record.QuestionId);
+                Global.SQLiteClient.YwShortProcessDelete(record.QuestionId);
                 this.flush_op_page(record.QuestionId);
             }
         }
@@ -1166,12 +1169,12 @@ namespace DaldaNex
         {
             // Resets only when the short-process page is active and the removed question is the
             // one open.
-            if (Global.YwPageType == Global.ExpPageType.ShortWorkFlow && Global.YwOpDuanPage != null && Global.YwOpDuanPage.Questionid == question_id)
+            if (Global.YwPageType == Global.ExpPageType.ShortWorkFlow && PagesHelper.ExpShortWorkflowContentView != null && PagesHelper.ExpShortWorkflowContentView.Questionid == question_id)
             {
                 //刷新右侧聊天对话
-                Global.YwOpDuanPage = new YwOpDuanPage();
-                Global.DlcDisable();
-                Global.MainPage.dataFrame.Navigate(Global.YwOpDuanPage);
+                PagesHelper.ExpShortWorkflowContentView = new ExpShortWorkflowContentView();
+                PagesHelper.ExpShortWorkflowContentViewDisable();
+                Global.MainPage.ContentFrame.Navigate(PagesHelper.ExpShortWorkflowContentView);
             }
         }
 
@@ -1247,6 +1250,16 @@ namespace DaldaNex
             catch (System.Exception ex)
             {
 
+            }
+        }
+
+        //点击左侧列表项，右侧打开该短流程
+        private void list_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MessageCenterRecord record = this.list.SelectedItem as MessageCenterRecord;
+            if (record != null && Global.YwPageType == Global.ExpPageType.ShortWorkFlow)
+            {
+                Global.MainPage.LoadContentViewDetailChat(record);
             }
         }
 
@@ -1564,10 +1577,10 @@ namespace DaldaNex
                 // An empty list replaces the right side with a fresh blank page and disables it.
                 if (this.MessageCenterList.Count == 0)
                 {
-                    Global.YwOpDuanPage.MessageList.Clear();
-                    Global.YwOpDuanPage = new YwOpDuanPage();
-                    Global.DlcDisable();
-                    Global.MainPage.dataFrame.Navigate(Global.YwOpDuanPage);
+                    PagesHelper.ExpShortWorkflowContentView.MessageList.Clear();
+                    PagesHelper.ExpShortWorkflowContentView = new ExpShortWorkflowContentView();
+                    PagesHelper.ExpShortWorkflowContentViewDisable();
+                    Global.MainPage.ContentFrame.Navigate(PagesHelper.ExpShortWorkflowContentView);
                 }
                 else
                 {
@@ -1577,19 +1590,19 @@ namespace DaldaNex
                     {
                         this.list.SelectedItem = this.MessageCenterList[index];
                         //更改右侧内容
-                        Global.DlcIsEnable();
-                        Global.MainPage.dataFrame.Navigate(Global.YwOpDuanPage);
+                        PagesHelper.ExpShortWorkflowContentViewEnable();
+                        Global.MainPage.ContentFrame.Navigate(PagesHelper.ExpShortWorkflowContentView);
                         //等待聊天的新窗口加载完成
-                        await Global.YwOpDuanPage.ChangeChatAccount(this.MessageCenterList[index]);
+                        await PagesHelper.ExpShortWorkflowContentView.ChangeChatAccount(this.MessageCenterList[index]);
                     }
                     else
                     {
                         this.list.SelectedItem = this.MessageCenterList[0];
                         //更改右侧内容
-                        Global.DlcIsEnable();
-                        Global.MainPage.dataFrame.Navigate(Global.YwOpDuanPage);
+                        PagesHelper.ExpShortWorkflowContentViewEnable();
+                        Global.MainPage.ContentFrame.Navigate(PagesHelper.ExpShortWorkflowContentView);
                         //等待聊天的新窗口加载完成
-                        await Global.YwOpDuanPage.ChangeChatAccount(this.MessageCenterList[0]);
+                        await PagesHelper.ExpShortWorkflowContentView.ChangeChatAccount(this.MessageCenterList[0]);
                     }
                 }
             }));

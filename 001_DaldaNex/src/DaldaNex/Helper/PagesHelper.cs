@@ -34,7 +34,8 @@ namespace DaldaNex.Helper
         public static ExpAwaitFinishItemsView ExpAwaitFinishItemsView = new ExpAwaitFinishItemsView();
         public static ExpAwaitFinishContentView ExpAwaitFinishContentView = new ExpAwaitFinishContentView();
 
-        public static ExpShortWorkflowItemsView ExpShortWorkflowItemsView = new ExpShortWorkflowItemsView();
+        //短流程：列表是 YwDuanlcPage
+        public static YwDuanlcPage ExpShortWorkflowItemsView = new YwDuanlcPage();
         public static ExpShortWorkflowContentView ExpShortWorkflowContentView = new ExpShortWorkflowContentView();
 
         //聊聊找专家
