@@ -11,7 +11,7 @@ namespace DaldaNex
         /// <summary>
         /// 会话列表
         /// </summary>
-        public List<MessageCenterRecord> MessageCenterList;      
+        public List<MessageCenterRecord> MessageCenterList = new List<MessageCenterRecord>();      
         /// <summary>
         ///  角色类型
         /// </summary>

@@ -692,11 +692,10 @@ namespace DaldaNex
                     {
                         if (parsdJson["count"] != null)
                         {
-                            // An empty count string is skipped, but non-numeric text makes
-                            // int.Parse throw, and the method returns null.
+                            // An empty count string is skipped.
                             if (!string.IsNullOrEmpty(parsdJson["count"].ToString()))
                             {
-                                qyResult.Count = int.Parse(parsdJson["count"].ToString());
+                                qyResult.Count = parsdJson["count"].ToString();
                             }
                         }
                     }
@@ -711,7 +710,7 @@ namespace DaldaNex
                             MessageCenterRecord record = new MessageCenterRecord();
                             record.Loadrecord("qry", null, data);
 
-                            qyResult.Records.Add(record);
+                            qyResult.MessageCenterList.Add(record);
                         }
                     }
                     return qyResult;

@@ -17,6 +17,7 @@ namespace DaldaNex
         List<YwQuestionAttachment> imglist = new List<YwQuestionAttachment>();
         List<YwQuestionAttachment> voicelist = new List<YwQuestionAttachment>();
         List<YwQuestionAttachment> scanCodeslist = new List<YwQuestionAttachment>();
+        List<YwQuestionAttachment> functionUrlTypeslist = new List<YwQuestionAttachment>();
 
         /// <summary>
         /// Only Title and Content start empty. Every other string stays null until set, including
@@ -29,61 +30,55 @@ namespace DaldaNex
         }
 
         /// <summary>
-        /// 由详情接口返回的 Row 构造；字段名与快处件详情接口相同，缺少的字段保持默认值
+        /// 从详情接口返回的 Row 填充, 字段同快处件详情接口(querySpInfo)
         /// </summary>
-        public ShortProcess(JObject row) : this()
+        public ShortProcess(JObject data) : this()
         {
-            Sid = Read(row, "sid");
-            SpName = Read(row, "sp_name");
-            SerialNo = Read(row, "serial_no");
-            State = Read(row, "sp_status");
-            SpDesc = Read(row, "sp_desc");
-            Content = Read(row, "sp_content") ?? "";
-            DoneContent = Read(row, "done_content");
-            CreateTime = Read(row, "create_time");
-            CreatorId = Read(row, "creator_id");
-            CreatorName = Read(row, "creator_name");
-            CurrentHandlerId = Read(row, "current_handler_id");
-            CurrentHandlerName = Read(row, "current_handler_name");
-            TurnFlag = Read(row, "turn_flag");
-            TurnFromId = Read(row, "turn_from_id");
-            TurnFromName = Read(row, "turn_from_name");
-            ImGroupId = Read(row, "im_group_id");
-            LastModifyTime = Read(row, "last_modify_time");
-            RetreatFlag = Read(row, "retreat_flag");
-            RetreatContent = Read(row, "retreat_content");
-            Position = Read(row, "position");
-            NeedDoneDate = Read(row, "need_done_date");
-
-            // Image and scan entries carry VALUE and TYPE; voice entries carry ATTACHMENT_URL only.
-            ImgsUrl = ReadAttachments(row, "camera_list", "VALUE", null, imglist);
-            VoicesUrl = ReadAttachments(row, "voice_list", "ATTACHMENT_URL", "voice", voicelist);
-            ScanCodesUrl = ReadAttachments(row, "scancode_list", "VALUE", null, scanCodeslist);
+            Sid = GetValue(data, "sid");
+            SpName = GetValue(data, "sp_name");
+            SerialNo = GetValue(data, "serial_no");
+            State = GetValue(data, "sp_status");
+            SpDesc = GetValue(data, "sp_desc");
+            Content = GetValue(data, "sp_content") ?? Content;
+            DoneContent = GetValue(data, "done_content");
+            CreateTime = GetValue(data, "create_time");
+            CreatorId = GetValue(data, "creator_id");
+            CreatorName = GetValue(data, "creator_name");
+            CurrentHandlerId = GetValue(data, "current_handler_id");
+            CurrentHandlerName = GetValue(data, "current_handler_name");
+            TurnFlag = GetValue(data, "turn_flag");
+            TurnFromId = GetValue(data, "turn_from_id");
+            TurnFromName = GetValue(data, "turn_from_name");
+            ImGroupId = GetValue(data, "im_group_id");
+            LastModifyTime = GetValue(data, "last_modify_time");
+            RetreatFlag = GetValue(data, "retreat_flag");
+            RetreatContent = GetValue(data, "retreat_content");
+            Position = GetValue(data, "position");
+            NeedDoneDate = GetValue(data, "need_done_date");
+            ImgsUrl = GetValue(data, "camera_list");
+            VoicesUrl = GetValue(data, "voice_list");
+            ScanCodesUrl = GetValue(data, "scancode_list");
+            // 图片和扫描件取 VALUE/TYPE, 音频取 ATTACHMENT_URL
+            foreach (JToken item in data["camera_list"] ?? new JArray())
+            {
+                if (item["VALUE"] != null)
+                    imglist.Add(new YwQuestionAttachment() { value = item["VALUE"].ToString(), type = item["TYPE"] != null ? item["TYPE"].ToString() : null });
+            }
+            foreach (JToken item in data["voice_list"] ?? new JArray())
+            {
+                if (item["ATTACHMENT_URL"] != null)
+                    voicelist.Add(new YwQuestionAttachment() { value = item["ATTACHMENT_URL"].ToString(), type = "voice" });
+            }
+            foreach (JToken item in data["scancode_list"] ?? new JArray())
+            {
+                if (item["VALUE"] != null)
+                    scanCodeslist.Add(new YwQuestionAttachment() { value = item["VALUE"].ToString(), type = item["TYPE"] != null ? item["TYPE"].ToString() : null });
+            }
         }
 
-        private static string Read(JObject row, string key)
+        private static string GetValue(JObject data, string key)
         {
-            return row[key] != null ? row[key].ToString() : null;
-        }
-
-        private static string ReadAttachments(JObject row, string key, string valueKey, string type, List<YwQuestionAttachment> list)
-        {
-            if (row[key] == null)
-            {
-                return null;
-            }
-            foreach (JToken item in row[key])
-            {
-                if (item[valueKey] != null)
-                {
-                    list.Add(new YwQuestionAttachment()
-                    {
-                        value = item[valueKey].ToString(),
-                        type = type ?? (item["TYPE"] != null ? item["TYPE"].ToString() : null)
-                    });
-                }
-            }
-            return row[key].ToString();
+            return data[key] != null ? data[key].ToString() : null;
         }
 
         /// <summary>
@@ -282,9 +277,13 @@ namespace DaldaNex
             set { scanCodeslist = value; }
         }
         /// <summary>
-        /// 功能链接，与扫描件一同保存
+        /// 功能链接
         /// </summary>
-        public List<YwQuestionAttachment> FunctionUrlTypes { get; set; } = new List<YwQuestionAttachment>();
+        public List<YwQuestionAttachment> FunctionUrlTypes
+        {
+            get { return functionUrlTypeslist; }
+            set { functionUrlTypeslist = value; }
+        }
 
 
         /// <summary>

@@ -35,10 +35,10 @@ namespace DaldaNex
                         record = new MessageCenterRecord();
                         record.ID = sqlr.GetInt32(0);
                         record.Account = sqlr.GetString(1);
-                        record.Type = sqlr.GetInt32(2);
+                        record.AccountType = sqlr.GetInt32(2);
                         record.Name = sqlr.GetString(3);
-                        record.lastMessage = sqlr.GetString(4);
-                        record.lastTime = sqlr.GetString(5);
+                        record.LastMessage = sqlr.GetString(4);
+                        record.CreateTime = sqlr.GetString(5);
                         if (!sqlr.IsDBNull(6))
                         {
                             record.EnterCode = sqlr.GetString(6);
@@ -130,10 +130,10 @@ namespace DaldaNex
                         record = new MessageCenterRecord();
                         record.ID = sqlr.GetInt32(0);
                         record.Account = sqlr.GetString(1);
-                        record.Type = sqlr.GetInt32(2);
+                        record.AccountType = sqlr.GetInt32(2);
                         record.Name = sqlr.GetString(3);
-                        record.lastMessage = sqlr.GetString(4);
-                        record.lastTime = sqlr.GetString(5);
+                        record.LastMessage = sqlr.GetString(4);
+                        record.CreateTime = sqlr.GetString(5);
                         if (!sqlr.IsDBNull(6))
                         {
                             record.EnterCode = sqlr.GetString(6);
@@ -685,11 +685,8 @@ namespace DaldaNex
                 }
 
                 SQLiteCommand command = new SQLiteCommand(YwShortProcessSQL);
-                // Only rows whose state equals one of these eight strings exactly are returned.
-                // SQLite's default text comparison is case-sensitive, so a state stored in another
-                // case is left out.
-                command.CommandText = "select * from ShortProcess where state='BACK' or state='TO_CONFIRM' or state='TO_BACK' or state='TO_TURN'" +
-                    " or state='TO_ACCEPT' or state='TO_ALLOCATE' or state='TO_REVOKE' or state='TO_ALLOTED';";
+                // Only rows still to be handled (sp_status 1, 待处理) are returned.
+                command.CommandText = "select * from ShortProcess where sp_status='1';";
 
                 SQLiteDataReader sqlr = command.ExecuteReader();
                 List<MessageCenterRecord> list = new List<MessageCenterRecord>();
@@ -697,21 +694,20 @@ namespace DaldaNex
                 {
                     MessageCenterRecord message = new MessageCenterRecord();
                     // Columns are taken by position from select *, so these indexes follow the
-                    // table's column order and shift if a column is added or moved. By the
-                    // positions YwShortProcessGet uses, Account receives im_group_id, Name
-                    // receives sp_name, QuestionNo receives serial_no and QuestionOptime receives
-                    // last_modify_time.
-                    message.sid = sqlr[1].ToString();
+                    // table's column order and shift if a column is added or moved. As
+                    // YwShortProcessAdd stores them, QuestionId comes from sid, Account from
+                    // im_group_id, Name from creator_name, QuestionNo from serial_no,
+                    // QuestionCname from creator_id and QuestionOptime from create_time.
+                    message.QuestionId = sqlr[1].ToString();
 
                     message.Account = sqlr[2].ToString();
-                    message.Name= sqlr[3].ToString();
+                    message.Name= sqlr[7].ToString();
 
                     message.QuestionNo = sqlr[4].ToString();
-                    message.QuestionId = sqlr[20].ToString();
-                    message.QuestionCname = sqlr[21].ToString();
+                    message.QuestionCname = sqlr[6].ToString();
                     message.QuestionOptime = sqlr[13].ToString();
-                    // Every row built here carries Type 3, whatever the stored data says.
-                    message.Type = 3;
+                    // Every row built here carries AccountType 3, whatever the stored data says.
+                    message.AccountType = 3;
                     list.Add(message);
                 }
                 return list;

@@ -328,10 +328,10 @@ namespace DaldaNex
                             MessageCenterRecord record = new MessageCenterRecord();
                             record.ID = sdr.GetInt32(0);
                             record.Account = sdr.GetString(1);
-                            record.Type = sdr.GetInt32(2);
+                            record.AccountType = sdr.GetInt32(2);
                             record.Name = sdr.GetString(3);
-                            record.lastMessage = sdr.GetString(4);
-                            record.lastTime = sdr.GetString(5);
+                            record.LastMessage = sdr.GetString(4);
+                            record.CreateTime = sdr.GetString(5);
                             // A NULL or non-text EnterCode becomes an empty string instead of
                             // dropping the row.
                             try

@@ -47,6 +47,21 @@ namespace DaldaNex.BaseClass
         public string voices_url { get; set; }
         public string scanCodes_url { get; set; }
 
+        // 问题单详情(QuestionDetail 表)
+        public string jgid { get; set; }
+        public string description { get; set; }
+        public string initial_enter_code { get; set; }
+        public string category_1 { get; set; }
+        public string category_2 { get; set; }
+        public string category_3 { get; set; }
+        public string project_name { get; set; }
+        public string business_system { get; set; }
+        public string receipter { get; set; }
+        public string satisfaction_survey_grant { get; set; }
+        public bool mq { get; set; }
+        public int source { get; set; }
+        public string modify_time { get; set; }
+
 
         private List<YwQuestionAttachment> img_list = new List<YwQuestionAttachment>();
         public List<YwQuestionAttachment> imgs { get { return img_list; } set { img_list = value; } }
