@@ -157,6 +157,50 @@ namespace DaldaNex
             MessageCenterAction(roomjid, status);
         }
 
+        /// <summary>
+        /// 截图热键的发送函数，没有打开会话时为 null
+        /// </summary>
+        public OnSendScreenImg get_send_img_fun()
+        {
+            if (string.IsNullOrEmpty(CurrentAccount))
+            {
+                return null;
+            }
+            return SendImg;
+        }
+
+        /// <summary>
+        /// 图片消息先保存并显示，上传和发送由图片消息控件完成
+        /// </summary>
+        private void SendImg(string fileName)
+        {
+            MessageData md = new MessageData();
+            md.Direction = MessageData.SendDirection.Outing;
+            md.ID = UtilityHelper.GenerateUUid();
+            md.MessageContent = fileName;
+            md.IsChatroom = IsChatroom;
+            md.MessageType = MessageData.ClientMessageType.Picture;
+            md.SendAccount = CurrentAccount;
+            md.MemberAccount = ConfigManager.CurrentUserName;
+            md.SenderName = ConfigManager.CurrentNickName;
+            md.ToAccount = CurrentAccount;
+            md.SenderTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            md.Status = MessageData.SendStatus.Unknown;
+            Global.SQLiteClient.AddMessageRecord(CurrentAccount, md);
+            InsertMessage(md);
+        }
+
+        /// <summary>
+        /// 退出登录时清空当前会话
+        /// </summary>
+        public async Task UnInit()
+        {
+            CurrentAccount = string.Empty;
+            MessageList.Clear();
+            QuestionMemberList.Clear();
+            Members.Clear();
+        }
+
         private void MenuClicked(object sender, EventArgs e)
         {
             var button = sender as PublicAccountMenuButton;

@@ -160,7 +160,7 @@ namespace DaldaNex
                             pamb.MenuInfo = list[i];
                             pamb.MenuClicked += MenuClicked;
                             Grid.SetColumn(pamb, i);
-                            menuGrid.AddChild(pamb);
+                            menuGrid.Children.Add(pamb);
                         }
                         // A height of NaN means auto size, so this shows the menu bar while height
                         // 0 hides the key input grid.

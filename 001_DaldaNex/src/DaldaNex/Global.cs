@@ -277,6 +277,24 @@ namespace DaldaNex
         {
             return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
+
+        /// <summary>
+        /// 专家星级图片: 星级(ICR)取自通讯录中该专家的扩展信息, 图片为 Photo/Medal/star_星级.png; 没有星级时为 null
+        /// </summary>
+        public static ImageSource GetStarLevelImgUir(string account)
+        {
+            var persons = BaseClass.AddressbookManager.Call.QueryPersonsByMobileSync(account);
+            if (persons == null || persons.Count == 0)
+            {
+                return null;
+            }
+            BaseClass.AddressbookManager.Call.RequestUpdateExpertExtraInfo(account, persons);
+            if (string.IsNullOrEmpty(persons[0].StarLevel))
+            {
+                return null;
+            }
+            return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://siteoforigin:,,,./Photo/Medal/star_" + persons[0].StarLevel + ".png"));
+        }
         public static bool PingIpOrDomainName(string strIpOrDName)
         {
             try

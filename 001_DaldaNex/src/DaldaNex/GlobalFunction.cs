@@ -58,5 +58,25 @@ namespace DaldaNex
         {
             return Encoding.UTF8.GetBytes(text ?? string.Empty);
         }
+
+        /// <summary>
+        /// 告知会话对方(或群)本人已读: 发送带已读标记 jabber:x:oncon_read 的消息, 收到方由此置 hasRead
+        /// </summary>
+        public static void ReportMessageReaded(string myAccount, string account, bool isChatroom)
+        {
+            if (string.IsNullOrEmpty(account))
+            {
+                return;
+            }
+            var msg = new agsXMPP.protocol.client.Message();
+            msg.Id = Guid.NewGuid().ToString();
+            msg.From = new agsXMPP.Jid(myAccount + "@" + Global.XMPPClient.IM_Server);
+            msg.To = account.IndexOf("@") < 0 ? new agsXMPP.Jid(account + "@" + Global.XMPPClient.IM_Server) : new agsXMPP.Jid(account);
+            msg.Type = isChatroom ? agsXMPP.protocol.client.MessageType.groupchat : agsXMPP.protocol.client.MessageType.chat;
+            var read = new agsXMPP.Xml.Dom.Element("x", "", "jabber:x:oncon_read");
+            read.SetAttribute("value", "1");
+            msg.AddChild(read);
+            Global.XMPPClient.SendMessage(msg);
+        }
     }
 }

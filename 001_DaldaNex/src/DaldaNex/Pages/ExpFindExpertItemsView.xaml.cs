@@ -102,6 +102,19 @@ namespace DaldaNex.Pages
             return true;
         }
 
+        public void set_selected_item(int index)
+        {
+            list.SelectedIndex = index;
+        }
+
+        /// <summary>
+        /// 退出登录时清空列表
+        /// </summary>
+        public async Task UnInit()
+        {
+            MessageRecords.Clear();
+        }
+
         private void list_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var record = this.list.SelectedItem as MessageCenterRecord;

@@ -45,7 +45,7 @@ namespace DaldaNex.ViewModels
         {
             switch (e.Type)
             {
-                case EventType.NewMessage:
+                case EventType.QuestionUpgrade:
                     // The handlers ignore their EventArgs, so null is passed.
                     Message_QuestionUpdateEvent(sender, null);
                     break;
