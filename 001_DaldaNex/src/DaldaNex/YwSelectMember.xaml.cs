@@ -35,6 +35,10 @@ namespace DaldaNex
         private int nuanXinMedalCount = 0;
         private int heiDaiMedalCount = 0;
         public YwOperationType OperateType { get; set; }
+        /// <summary>
+        /// 分派、转派、传阅、邀请、商机转派：确认后把选中的人员交给所在的 YwSelectMemberWindow 处理
+        /// </summary>
+        public event Action<List<ContactData>, bool> OnMembersSelected;
         public YwSelectMember()
         {
             // Self_Loaded reads OperateType only once, so it must be set before the control is
@@ -128,6 +132,18 @@ namespace DaldaNex
                         // retried every 100 ms while the wait control shows.
                         bool loadResult = LoadCities();
                         if (!loadResult)
+                        {
+                            this.loadingControl.Visibility = Visibility.Visible;
+                            this.initializeCheckTimer.Interval = TimeSpan.FromMilliseconds(100);
+                            this.initializeCheckTimer.Tick += this.initializeCheckTimer_Tick;
+                            this.initializeCheckTimer.Start();
+                        }
+                        break;
+                    }
+                default:
+                    {
+                        // Questions, members and business items may go to any branch.
+                        if (!LoadCities())
                         {
                             this.loadingControl.Visibility = Visibility.Visible;
                             this.initializeCheckTimer.Interval = TimeSpan.FromMilliseconds(100);
@@ -237,7 +253,7 @@ namespace DaldaNex
                                 return it.Name == stype;
                             });
 
-                            if (this.OperateType == YwOperationType.QTakeOver || this.OperateType == YwOperationType.QHandOver)
+                            if (this.OperateType != YwOperationType.unknow)
                             {
                                 Task.Factory.StartNew(new Action(delegate
                                 {
@@ -312,6 +328,12 @@ namespace DaldaNex
 
                 if (CheckSelectedValid() == false)
                     return;
+                if (OnMembersSelected != null && this.OperateType != YwOperationType.QHandOver
+                    && this.OperateType != YwOperationType.QTakeOver && this.OperateType != YwOperationType.AwardMedal)
+                {
+                    OnMembersSelected(selectedContacts.ToList(), IsSelectedDepartment());
+                    return;
+                }
                 if (MyMessageBox.ShowMessageBox("您确定要执行该操作?", "提示","取消","确认") != MessageBoxResult.OK)
                     return;
                 loadingControl.Visibility = Visibility.Visible;

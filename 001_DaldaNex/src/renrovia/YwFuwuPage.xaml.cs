@@ -146,7 +146,7 @@ namespace DaldaNex
         {
             YwSelectMemberWindow ctrl = new YwSelectMemberWindow(); 
             ctrl.QuestionIds = null;
-            ctrl.op_type = YwOperationType.QTakeOver;
+            ctrl.Operate_Type = YwOperationType.QTakeOver;
             ctrl.Title = "交接取单";
             ctrl.ShowDialog();
         }
@@ -161,13 +161,13 @@ namespace DaldaNex
         {
             YwSelectMemberWindow ctrl = new YwSelectMemberWindow();
             ctrl.QuestionIds = null;
-            ctrl.op_type = YwOperationType.QHandOver;
+            ctrl.Operate_Type = YwOperationType.QHandOver;
             ctrl.Title = "交接转单";
             ctrl.OnYwQuestionOpDone += new OnYwQuestionOpDoneHandle(OnYwQuestionZuanPaiDone);
             ctrl.ShowDialog();
         }
 
-        private void OnYwQuestionZuanPaiDone(MessageCenterRecord question_info, YwQuestionOpResult result, List<string> des = null, bool is_depart = false)
+        private void OnYwQuestionZuanPaiDone(MessageCenterRecord question_info, BaseClass.YwQuestionOpResult result, List<string> des = null, bool is_depart = false, bool iscircle = false)
         {
         }
 
@@ -239,6 +239,7 @@ namespace DaldaNex
         private void get_satisfation(object sender, MouseButtonEventArgs e)
         {
             get_all_satisfaction();
+            GetMonthName(ShowMonth);
         }
 
         /// <summary>
@@ -277,6 +278,29 @@ namespace DaldaNex
                 case 12:
                     break;
             }
+            ShowSatisfaction(month);
+        }
+
+        /// <summary>
+        /// 显示本人某月（0 为全年）的满意度评价统计，取本地库中 get_all_satisfaction 存下的数据
+        /// </summary>
+        private void ShowSatisfaction(int month)
+        {
+            YwSatisfaction sd;
+            if (month == 0)
+            {
+                monthText.Text = DateTime.Today.Year + "年";
+                sd = Global.SQLiteClient.YwSatisfactionGetByYear(Helper.ConfigManager.CurrentUserName,
+                    DateTime.Today.Year.ToString(), YwSatisfaction_type.user);
+            }
+            else
+            {
+                monthText.Text = month + "月";
+                sd = Global.SQLiteClient.YwSatisfactionGetByMonth(Helper.ConfigManager.CurrentUserName,
+                    DateTime.Today.Year + "-" + month.ToString("00"), YwSatisfaction_type.user);
+            }
+            satisfactionText.Text = sd == null ? "暂无评价" : string.Format("很满意 {0}  满意 {1}  一般 {2}  不满意 {3}  很不满意 {4}",
+                sd.very_satisfied, sd.satisfied, sd.general, sd.dissatisfied, sd.very_dissatisfied);
         }
 
         /// <summary>
@@ -288,7 +312,7 @@ namespace DaldaNex
             {
                 // Escaping keeps characters such as + or & inside the phone_no value; a null user
                 // name sends an empty value.
-                string strBB = "http://203.0.113.10:9090//ms/er/static/html/report_login.html?phone_no="
+                string strBB = BaseClass.ECUrl.Http + Helper.ConfigManager.HttpServerHost + ":" + Helper.ConfigManager.HttpServerPort + "//ms/er/static/html/report_login.html?phone_no="
                    + Uri.EscapeDataString(Helper.ConfigManager.CurrentUserName ?? string.Empty);
                 // Starting a URL opens it in the default browser; any failure is only logged.
                 Process.Start(strBB);
@@ -316,14 +340,14 @@ namespace DaldaNex
                     // entered in the previous one is dropped.
                     YwSelectMember select = new YwSelectMember();
                     select.Name = "ctrl_QTakeOver";
-                    select.op_type = YwOperationType.QTakeOver;
+                    select.OperateType = YwOperationType.QTakeOver;
                     this.tab_Take.Content = select;
                 }
                 else if (FuwuTab.SelectedIndex == 2)
                 {
                     YwSelectMember select = new YwSelectMember();
                     select.Name = "ctrl_QHandOver";
-                    select.op_type = YwOperationType.QHandOver;
+                    select.OperateType = YwOperationType.QHandOver;
                     this.tab_Transfer.Content = select;
                 }
                 else if (FuwuTab.SelectedIndex == 3)
@@ -333,7 +357,7 @@ namespace DaldaNex
                 {
                     YwSelectMember select = new YwSelectMember();
                     select.Name = "ctrl_AwardMedal";
-                    select.op_type = YwOperationType.AwardMedal;
+                    select.OperateType = YwOperationType.AwardMedal;
                     this.tab_XZ.Content = select;
                 }
             }

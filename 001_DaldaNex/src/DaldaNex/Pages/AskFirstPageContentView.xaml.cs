@@ -46,6 +46,7 @@ namespace DaldaNex.Pages
 
         private void SearchButton_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            WebBrowserHelper.ShowSearchDialog(true, searchText.Text);
         }
 
         private void AskBusiness_MouseLeftButtonDown(object sender, RoutedEventArgs e)

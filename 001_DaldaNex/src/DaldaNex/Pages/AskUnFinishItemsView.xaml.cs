@@ -84,6 +84,7 @@ namespace DaldaNex.Pages
             refreshButton_Timer.Interval = TimeSpan.FromMilliseconds(100);
             refreshButton_Timer.Tick += refreshButton_Timer_Callback;
             this.Loaded += Self_Loaded;
+            this.DataContext = AskQuestionUnFinishedViewModel.Call;
             // The handler is attached only if DataContext already holds this view model type when
             // the page is constructed.
             if (ViewModel != null)
@@ -98,6 +99,23 @@ namespace DaldaNex.Pages
             // used when searching.
             sDatePicker.SelectedDate = DateTime.Now.AddMonths(-1);
             eDatePicker.SelectedDate = DateTime.Now.Date;
+            // The list is fetched the first time the page is shown.
+            if (ViewModel.Items.Count == 0)
+            {
+                refresh_Clicked(null);
+            }
+        }
+
+        /// <summary>
+        /// 选中的问题在提问端主页右侧显示
+        /// </summary>
+        private void list_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MessageCenterRecord record = list.SelectedItem as MessageCenterRecord;
+            if (record == null || !IsVisible)
+                return;
+            record.UnReadCount = 0;
+            Global.MainPageTW.YwChatWithBody_Ask(record);
         }
 
         #region 启动刷新等待 async

@@ -349,7 +349,7 @@ namespace DaldaNex.Pages
                         {
                             list.SelectedItem = MessageCenterList[index];
                             PagesHelper.ExpAwaitAssignContentViewEnable();
-                            Global.MainPageTW.ContentFrame.Navigate(PagesHelper.ExpAwaitAssignContentView);
+                            Global.MainPage.ContentFrame.Navigate(PagesHelper.ExpAwaitAssignContentView);
                             await PagesHelper.ExpAwaitAssignContentView.ChangeChatAccount(MessageCenterList[index]);
                         }
                         else
@@ -378,6 +378,18 @@ namespace DaldaNex.Pages
             }
         }
         #endregion
+
+        /// <summary>
+        /// 选中的问题在主页右侧显示；列表不在显示中时（如收到消息后改了选中项）不动右侧
+        /// </summary>
+        private void list_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MessageCenterRecord record = list.SelectedItem as MessageCenterRecord;
+            if (record != null && list.IsVisible)
+            {
+                Global.MainPage.LoadContentViewDetailChat(record);
+            }
+        }
 
         #region 全选/全不选   全部完成
         /// <summary>

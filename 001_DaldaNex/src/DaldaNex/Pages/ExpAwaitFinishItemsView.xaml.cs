@@ -756,6 +756,18 @@ namespace DaldaNex.Pages
         }
 
         /// <summary>
+        /// 选中的问题在主页右侧显示；列表不在显示中时（如收到消息后改了选中项）不动右侧
+        /// </summary>
+        private void list_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MessageCenterRecord record = list.SelectedItem as MessageCenterRecord;
+            if (record != null && list.IsVisible)
+            {
+                Global.MainPage.LoadContentViewDetailChat(record);
+            }
+        }
+
+        /// <summary>
         /// 左侧记录刷新类按钮click
         /// </summary>
         /// <param name="sender"></param>

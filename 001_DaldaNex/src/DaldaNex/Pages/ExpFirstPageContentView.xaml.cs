@@ -10,6 +10,8 @@ namespace DaldaNex.Pages
         public ExpFirstPageContentView()
         {
             InitializeComponent();
+            // 服务统计（满意度、明细报表、交接取单/转单、颁发勋章）
+            fuwuFrame.Navigate(new YwFuwuPage());
         }
     }
 }
