@@ -172,8 +172,8 @@ namespace DaldaNex
         /// 托盘菜单的开启/关闭提醒
         /// </summary>
         public static bool Reminder = true;
-        public static Color Enablecolor = Colors.Black;
-        public static Color Unablecolor = Colors.Gray;
+        public static Color Enablecolor { get { return Colors.Black; } }
+        public static Color Unablecolor { get { return Colors.Gray; } }
 
         public enum CompanyVersion
         {
@@ -208,7 +208,7 @@ namespace DaldaNex
         /// the media player on their first use, the others on first use of Global. Those left null
         /// are assigned elsewhere.
         /// </summary>
-        public static MainWindow MainWindow = null;
+        public static MainWindow MainWindow;
         public static object SelectMember = null;
         public static Login LoginPage { get { return loginPage ?? (loginPage = new Login()); } }
         public static MainPage MainPage { get { return mainPage ?? (mainPage = new MainPage()); } }
@@ -224,12 +224,12 @@ namespace DaldaNex
         private static System.Windows.Media.MediaPlayer myMediaPlayer;
         public static MyMessageHandler MessageHandler = new MyMessageHandler();
         public static XMPPClinet XMPPClient = new XMPPClinet();
-        public static ConfigWindow ConfigWindow = null;
-        public static PhotoViewWindow PhotoViewWindow = null;
-        public static QueryStatusWindow QueryStatusWindow = null;
-        public static PersonInfoViewWindow PersonWin = null;
+        public static ConfigWindow ConfigWindow;
+        public static PhotoViewWindow PhotoViewWindow;
+        public static QueryStatusWindow QueryStatusWindow;
+        public static PersonInfoViewWindow PersonWin;
 
-        public static LoadingWindow LoadWin = null;
+        public static LoadingWindow LoadWin;
 
         public static List<PulicAccountInfo> PublicAccountInfoList = new List<PulicAccountInfo>();
 

@@ -22,7 +22,7 @@ namespace DaldaNex
     public partial class MyMessageHandler
     {
         //消息时间超时退出
-        private System.Windows.Threading.DispatcherTimer cleanTimer = null;
+        private System.Windows.Threading.DispatcherTimer cleanTimer;
         public EventHandler ForceUpdateEvent;
 
         public DataModel.OnReciveRequirtmentCircleSystemMessageHandle RequirementCircleSystemMessageEvent;
