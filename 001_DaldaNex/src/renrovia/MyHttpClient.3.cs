@@ -157,8 +157,9 @@ namespace DaldaNex
                 }
                 element3.Add(element4);
                 XElement element5 = new XElement("dversion");
-                ApplicationBase application = new ApplicationBase();
-                string str = application.Info.Version.ToString();
+                // The running program's version (the entry assembly's, as ApplicationBase.Info gives it).
+                Version current = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
+                string str = current.ToString();
                 element5.SetValue(str);
                 element3.Add(element5);
                 message.Add(element3);
@@ -175,7 +176,7 @@ namespace DaldaNex
                         if (subInfo != null)
                         {
                             string updateVersion = subInfo.Element("version").Value;
-                            e.isUpdate = string.Compare(updateVersion, str);
+                            e.isUpdate = new Version(updateVersion).CompareTo(current);
                             e.UpdateVersion = updateVersion;
                             e.UpdateDesc = subInfo.Element("content").Value;
                             e.url = subInfo.Element("url").Value;
