@@ -54,8 +54,16 @@ namespace DaldaNex
                 this.propertyChangedHandler(this, new PropertyChangedEventArgs(name));
                 // Makes WPF re-query CanExecute on its commands, so controls bound to them follow
                 // the new state. This runs only when something is subscribed.
-                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
+                InvalidateRequerySuggested();
             }
+        }
+
+        /// <summary>
+        /// A method of its own, so records can be filled where WPF is not loaded.
+        /// </summary>
+        private static void InvalidateRequerySuggested()
+        {
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         public int ID { get; set; }

@@ -243,7 +243,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -559,7 +559,7 @@ namespace DaldaNex
                     {
                         Global.Log.Error("请求服务:" + status + "-" + parsdJson["desc"].ToString() + "!");
                         string tempMsg = "切换专家组失败，请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                        System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                        DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                     }
                 }
             }
@@ -729,7 +729,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -799,7 +799,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -906,7 +906,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -968,7 +968,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -1043,7 +1043,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -1188,7 +1188,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -1248,7 +1248,7 @@ namespace DaldaNex
                         Global.Log.Error("请求服务:" + status + "-" + parsdJson["desc"].ToString() + "!");
                         string tempCode = status;
                         string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                        System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                        DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                     }
                 }
 
@@ -1568,7 +1568,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -1653,7 +1653,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }
@@ -1741,7 +1741,7 @@ namespace DaldaNex
                         else
                         {
                             string tempMsg = "请求服务:" + status1 + "-" + parsdJson["desc"].ToString();
-                            System.Windows.Forms.DialogResult result1 = DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
+                            DaldaNex.YWMessageBox.Show(tempMsg, "温馨提示", DaldaNex.YW.YWMessageType.singleok);
                         }
                     }
                 }

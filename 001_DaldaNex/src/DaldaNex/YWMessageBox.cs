@@ -6,16 +6,16 @@ namespace DaldaNex
     public class YWMessageBox
     {
         /// <summary>
-        /// Shows a modal message on the UI thread; OK when the OK button is pressed, otherwise
-        /// Cancel.
+        /// Shows a modal message on the UI thread. No caller reads the button pressed, so nothing
+        /// is returned (and the HTTP calls that show it name no WinForms type).
         /// </summary>
-        public static System.Windows.Forms.DialogResult Show(string msg, string title, YWMessageType type)
+        public static void Show(string msg, string title, YWMessageType type)
         {
-            return Application.Current.Dispatcher.Invoke(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 ErrorHintWindow window = new ErrorHintWindow(title, msg, "");
                 window.DisHintCancel = type != YWMessageType.singleok;
-                return window.ShowDialog() == true ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.Cancel;
+                window.ShowDialog();
             });
         }
     }
