@@ -25,8 +25,8 @@ namespace DaldaNex.ConfigControl
         }
 
         /// <summary>
-        /// HTTP requests use the new values at once; the message server ones apply at the next
-        /// connection.
+        /// Requests whose URL is built from ECUrl when they are sent use the new values at once; the
+        /// request classes that keep their URLs from start-up, and the message server, at the next start.
         /// </summary>
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
