@@ -59,8 +59,9 @@ namespace DaldaNex
         }
 
         /// <summary>
-        /// A method of its own, so records can be filled where WPF is not loaded.
+        /// Kept apart so that setting a property with nothing subscribed does not load WPF.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void InvalidateRequerySuggested()
         {
             System.Windows.Input.CommandManager.InvalidateRequerySuggested();
@@ -571,6 +572,11 @@ namespace DaldaNex
             QuestionOptime = "";
             YwQuestionName = "";
             StateDesc = "";
+            // UpdateMessageCenterRecord finds the stored row by Account and MessageType (a null
+            // type matches no row) and reads the stored CenterType and LastMessageTime back as text.
+            MessageType = "";
+            CenterType = "";
+            LastMessageTime = "";
         }
 
         // 消息中心（会话列表）记录

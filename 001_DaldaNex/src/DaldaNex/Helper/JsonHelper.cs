@@ -27,7 +27,7 @@ namespace DaldaNex.Helper
         }
 
         /// <summary>
-        /// Empty text gives null.
+        /// Empty text, or the text "null" that Serilize writes for null, gives null.
         /// </summary>
         public T Parse<T>(string json) where T : class
         {
@@ -37,8 +37,13 @@ namespace DaldaNex.Helper
             }
             if (typeof(T) == typeof(StringDictionary))
             {
+                Dictionary<string, string> pairs = JsonConvert.DeserializeObject<Dictionary<string, string>>(json);
+                if (pairs == null)
+                {
+                    return null;
+                }
                 StringDictionary dictionary = new StringDictionary();
-                foreach (KeyValuePair<string, string> pair in JsonConvert.DeserializeObject<Dictionary<string, string>>(json))
+                foreach (KeyValuePair<string, string> pair in pairs)
                 {
                     dictionary[pair.Key] = pair.Value;
                 }
