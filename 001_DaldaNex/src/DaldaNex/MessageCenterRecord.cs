@@ -582,9 +582,10 @@ namespace DaldaNex
         // 消息中心（会话列表）记录
         public string MessageType { get; set; }
         public string CenterType { get; set; }
-        public string LastMessageContent { get; set; }
+        // The message-centre store reads the last message and the unread count under these names.
+        public string LastMessageContent { get { return LastMessage; } set { LastMessage = value; } }
         public string LastMessageTime { get; set; }
-        public int UnreadMessageCount { get; set; }
+        public int UnreadMessageCount { get { return UnReadCount; } set { UnReadCount = value; } }
         public string Extra { get; set; }
 
         /// <summary>
