@@ -101,6 +101,11 @@ namespace DaldaNex
 
         private void ShortWorflowProcess(MessageEventArgs e, string account, string saveAccount, MessageCenterRecord record, MessageData data)
         {
+            if (PagesHelper.ExpShortWorkflowContentView != null)
+            {
+                PagesHelper.ExpShortWorkflowContentView.UpdateSendStatus(account, e.id, MessageData.SendStatus.HasSended, data.StatusDescribe, e.sendtime);
+            }
+
             //1. 插入（更新，忽略）快捷工单消息中心
             MessageHelper.MessageInsertToDB(account, record, data, e);
 

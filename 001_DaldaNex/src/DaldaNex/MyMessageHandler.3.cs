@@ -211,11 +211,6 @@ namespace DaldaNex
                 {
                     #region 短流程处理
 
-                    if (PagesHelper.ExpShortWorkflowContentView != null)
-                    {
-                        PagesHelper.ExpShortWorkflowContentView.UpdateSendStatus(account, e.id, MessageData.SendStatus.HasSended, data.StatusDescribe, e.sendtime);
-                    }
-
                     ShortWorflowProcess(e, account, mesAccount, record, data);
 
                     Global.Log.Info("HandlerMessage: short wokflow message finished, return.  id = " + e.id);
