@@ -58,9 +58,6 @@ namespace DaldaNex
             }
         }
 
-        /// <summary>
-        /// Kept apart so that setting a property with nothing subscribed does not load WPF.
-        /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void InvalidateRequerySuggested()
         {

@@ -6,8 +6,7 @@ namespace DaldaNex
     public class YWMessageBox
     {
         /// <summary>
-        /// Shows a modal message on the UI thread. No caller reads the button pressed, so nothing
-        /// is returned (and the HTTP calls that show it name no WinForms type).
+        /// Shows a modal message on the UI thread.
         /// </summary>
         public static void Show(string msg, string title, YWMessageType type)
         {

@@ -25,11 +25,8 @@ using DaldaNex.ViewModels;
 using Microsoft.VisualBasic;
 using System.Globalization;
 using H.NotifyIcon;
-using DaldaNex.BaseClass;
 using DaldaNex.DataModel;
-using DaldaNex.Helper;
 using DaldaNex.Properties;
-using DaldaNex.ViewModels;
 
 using System.Threading;
 using System.Threading.Tasks;

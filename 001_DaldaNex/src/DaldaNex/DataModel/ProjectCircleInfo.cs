@@ -82,7 +82,7 @@ namespace DaldaNex.DataModel
             get { return attachments; }
         }
 
-        // Created on first use, so parsing a circle list does not load the UI control type.
+        // Created on first use.
         private ObservableCollection<AttacheFileControl> attachmentCollection;
         public ObservableCollection<AttacheFileControl> AttachmentCollection
         {

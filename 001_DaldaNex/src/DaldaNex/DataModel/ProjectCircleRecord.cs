@@ -439,7 +439,7 @@ namespace DaldaNex.DataModel
 
         public List<AttachmentData> Attachments { get; set; }
 
-        // Created on first use, so building a record does not load the UI control type.
+        // Created on first use.
         private ObservableCollection<AttacheFileControl> attachmentCollection;
 
         public ObservableCollection<AttacheFileControl> AttachmentCollection

@@ -276,11 +276,6 @@ namespace DaldaNex.ViewModels
         }
     }
 
-    /// <summary>
-    /// Loads a business item's details into the business list view model; it stood in this file
-    /// among the project-circle members. AskBusinessViewModel is not written yet: this part joins
-    /// it when it is.
-    /// </summary>
     public partial class AskBusinessViewModel
     {
         /// <summary>
