@@ -48,7 +48,8 @@ namespace DaldaNex.Tests
         {
             using var http = Server();
             reply = "{\"status\":\"0\",\"querydata\":[{\"question_id\":\"q1\",\"group_id\":\"g1\",\"question_no\":\"N1\","
-                + "\"question_title\":\"No signal\",\"question_status\":\"2\",\"question_time\":\"2024-01-02 10:00:00\"}]}";
+                + "\"question_title\":\"No signal\",\"question_status\":\"2\",\"question_time\":\"2024-01-02 10:00:00\",\"handler_phone\":\"sid9\","
+                + "\"creator_id\":\"13900000002\",\"arrive_date\":\"2024-01-02 10:05:00\",\"content\":\"Line down\",\"is_urgent\":\"Y\"}]}";
 
             // AskQuestionUnFinishedViewModel.RefreshItems
             var list = await Global.HttpClient.YwSyncQuestionList(ConfigManager.CurrentUserName, "0");
@@ -58,8 +59,9 @@ namespace DaldaNex.Tests
             Assert.Equal("1", (string)body["qry_type"]);
             Assert.Equal("0", (string)body["question_status"]);
             var r = Assert.Single(list);
-            Assert.Equal(("q1", "g1", "N1", "No signal", 2), (r.QuestionId, r.Account, r.QuestionNo, r.YwQuestionName, r.QuestionState));
-            Assert.Equal("2024-01-02 10:00:00", r.CreateTime);
+            Assert.Equal(("q1", "g1" + Global.ChatRoomDomain, "N1", "No signal", 2), (r.QuestionId, r.Account, r.QuestionNo, r.YwQuestionName, r.QuestionState));
+            Assert.Equal(("2024-01-02 10:00:00", "2024-01-02 10:05:00", "sid9", "13900000002", "Line down", true),
+                (r.CreateTime, r.ArriveTime, r.QuestionSid, r.QuestionCname, r.LastMessage, r.Questionurgent));
 
             // AskFinishedItemsView: finished questions (status above "leave") are the second group; an empty reply fails the sync
             reply = "";
@@ -116,7 +118,7 @@ namespace DaldaNex.Tests
             Assert.Equal("/throwbill/CXF/rest/spservice/shortcut_flow_list", path);
             Assert.Equal("", (string)body["update_time"]);
             var r = Assert.Single(list);
-            Assert.Equal(("sp1", "g2", "Archive", "fastdone"), (r.QuestionId, r.Account, r.YwQuestionName, r.displaytype));
+            Assert.Equal(("sp1", "g2" + Global.ChatRoomDomain, "Archive", "fastdone"), (r.QuestionId, r.Account, r.YwQuestionName, r.displaytype));
 
             reply = "";
             Assert.Null(await Global.HttpClient.YwSpGetList(ConfigManager.CurrentUserName, "1700000000"));

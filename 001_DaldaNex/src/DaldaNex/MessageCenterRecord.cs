@@ -628,7 +628,7 @@ namespace DaldaNex
             if (data["question_id"] != null)
                 QuestionId = data["question_id"].ToString();
             if (data["group_id"] != null)
-                Account = data["group_id"].ToString();
+                Account = data["group_id"].ToString() + Global.ChatRoomDomain;
             if (data["question_no"] != null)
                 QuestionNo = data["question_no"].ToString();
             if (data["question_title"] != null)
@@ -647,6 +647,16 @@ namespace DaldaNex
             }
             if (data["question_sum"] != null)
                 Questionsum = data["question_sum"].ToString();
+            if (data["handler_phone"] != null)
+                QuestionSid = data["handler_phone"].ToString();
+            if (data["creator_id"] != null)
+                QuestionCname = data["creator_id"].ToString();
+            if (data["arrive_date"] != null)
+                ArriveTime = data["arrive_date"].ToString();
+            if (data["content"] != null)
+                LastMessage = data["content"].ToString();
+            if (data["is_urgent"] != null)
+                Questionurgent = data["is_urgent"].ToString() == "Y";
         }
     }
 }
