@@ -20,14 +20,25 @@ namespace DaldaNex.Pages
 
         protected override async Task<List<MessageCenterRecord>> LoadRecords()
         {
-            DateTime start = sDatePicker.SelectedDate ?? DateTime.Now.Date.AddMonths(-1);
-            DateTime end = eDatePicker.SelectedDate ?? DateTime.Now.Date;
-            if (start > end)
+            // The list also loads from pool threads, so the pickers and the search box are read on
+            // the view's dispatcher.
+            DateTime start = DateTime.MinValue, end = DateTime.MinValue;
+            string keyWords = "";
+            bool inRange = await this.Dispatcher.InvokeAsync(() =>
             {
-                MyMessageBox.Show("您选择的时间范围不正确，起始时间不能晚于结束时间!", "", "");
+                start = sDatePicker.SelectedDate ?? DateTime.Now.Date.AddMonths(-1);
+                end = eDatePicker.SelectedDate ?? DateTime.Now.Date;
+                keyWords = searchText.Text.Trim();
+                if (start > end)
+                {
+                    MyMessageBox.Show("您选择的时间范围不正确，起始时间不能晚于结束时间!", "", "");
+                    return false;
+                }
+                return true;
+            });
+            if (!inRange)
                 return null;
-            }
-            HistoryQueryResulet result = await Global.HttpClient.QueryHistory(searchText.Text.Trim(), true,
+            HistoryQueryResulet result = await Global.HttpClient.QueryHistory(keyWords, true,
                 start.ToString("yyyy-MM-dd 00:00:00"), end.ToString("yyyy-MM-dd 23:59:59"), "", "", "1", "100");
             return result != null ? result.MessageCenterList : null;
         }
