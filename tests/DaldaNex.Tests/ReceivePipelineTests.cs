@@ -72,5 +72,16 @@ namespace DaldaNex.Tests
             Global.XMPPClient.OnReceiveMessageEvent -= seen;
             Assert.Equal(new[] { "m1", "m2" }, raised.ToArray());
         }
+
+        [Fact]
+        public void The_invitation_audit_notice_gives_the_managers_name_and_phone()
+        {
+            // CheckInviteAuditMessage reads the notice's segments before it opens the audit window.
+            var msg = "m1_extend_msg@@@cymera-quadatec@@@v1.0|||type=1006|||subtype=4|||audit_id=a1|||circle_name=Plant"
+                + "|||project_manager_name=Li Lei|||project_manager_phone=13900000002|||invite_name=Han|||invite_phone=13900000003";
+            var read = typeof(MyMessageHandler).GetMethod("ReadInviteAuditInfo", BindingFlags.NonPublic | BindingFlags.Static);
+            var info = (DataModel.InviteAuditInfo)read.Invoke(null, new object[] { msg.Split(new[] { "|||" }, StringSplitOptions.None) });
+            Assert.Equal(("Li Lei", "13900000002"), (info.ProjectManagerName, info.ProjectManager));
+        }
     }
 }

@@ -231,6 +231,28 @@ namespace DaldaNex
                 return true;
             }
 
+            if (Ywstaffroles.Call.HasReviewStaffRight)
+            {
+                if (ConfigManager.InviteAuditTag == false)
+                {
+                    ConfigManager.InviteAuditTag = true;
+                }
+
+                Global.MainWindow.ShowInviteAuditWin(ReadInviteAuditInfo(messages));
+            }
+            else
+            {
+                Global.Log.Info("CheckRedbagMessage: Current role don't support redbag.");
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// 邀请入驻审核消息的各段（key=value）读入审核信息
+        /// </summary>
+        private static InviteAuditInfo ReadInviteAuditInfo(string[] messages)
+        {
             string inviteAuditId = string.Empty;
             string bizid = string.Empty;
             string groupId = string.Empty;
@@ -269,12 +291,12 @@ namespace DaldaNex
                 }
                 if (str.IndexOf("manager_name=") >= 0)
                 {
-                    projectManagerName = str.Substring(13, str.Length - 13);
+                    projectManagerName = str.Substring(str.IndexOf("=") + 1);
                     continue;
                 }
                 if (str.IndexOf("manager_phone=") >= 0)
                 {
-                    projectManager = str.Substring(14, str.Length - 14);
+                    projectManager = str.Substring(str.IndexOf("=") + 1);
                     continue;
                 }
 
@@ -290,30 +312,15 @@ namespace DaldaNex
                 }
             }
 
-            if (Ywstaffroles.Call.HasReviewStaffRight)
-            {
-                if (ConfigManager.InviteAuditTag == false)
-                {
-                    ConfigManager.InviteAuditTag = true;
-                }
-
-                InviteAuditInfo info = new InviteAuditInfo();
-                info.InviteAuditId = inviteAuditId;
-                info.ProjectId = projectIid;
-                info.ProjectName = projectName;
-                info.ProjectManagerName = projectManagerName;
-                info.ProjectManager = projectManager;
-                info.InvitorPhone = inviterPhone;
-                info.InvitorName = inviterName;
-
-                Global.MainWindow.ShowInviteAuditWin(info);
-            }
-            else
-            {
-                Global.Log.Info("CheckRedbagMessage: Current role don't support redbag.");
-            }
-
-            return true;
+            InviteAuditInfo info = new InviteAuditInfo();
+            info.InviteAuditId = inviteAuditId;
+            info.ProjectId = projectIid;
+            info.ProjectName = projectName;
+            info.ProjectManagerName = projectManagerName;
+            info.ProjectManager = projectManager;
+            info.InvitorPhone = inviterPhone;
+            info.InvitorName = inviterName;
+            return info;
         }
 
         #region CS_Extends.Notify
