@@ -119,15 +119,24 @@ namespace DaldaNex.ViewModels
                 // are loaded, the user holds a quote task and the area supports quotes; otherwise
                 // the plain project call is used.
                 var flag = this.IsLifeCircleVisiable && this.QuoteRightInfo != null && this.QuoteRightInfo.HasQuoteTask && this.IsQuoteAreaSupported;
+                List<TaskReturnParas> tasks;
                 if (flag)
                 {
-                    await HttpRequestProjectCircles.Call.CreateQuoteProjectAsync(input);
+                    tasks = await HttpRequestProjectCircles.Call.CreateQuoteProjectAsync(input);
                 }
                 else
                 {
-                    await HttpRequestProjectCircles.Call.CreateProjectAsync(input);
+                    tasks = await HttpRequestProjectCircles.Call.CreateProjectAsync(input);
                 }
 
+                // Each task in the reply's TASK_LIST joins the list at once.
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    foreach (var task in tasks)
+                    {
+                        this.UpdateProjectItemCollection(this.CreateNewTask(input, task));
+                    }
+                }));
             });
         }
 

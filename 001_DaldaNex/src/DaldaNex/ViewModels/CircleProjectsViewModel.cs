@@ -290,6 +290,14 @@ namespace DaldaNex.ViewModels
                     // SetRange replaces the whole list with the single page fetched (page 1, size
                     // 1000); tasks beyond the first 1000 are never shown.
                     ProjectItemCollection.SetRange(pages.Items);
+                    foreach (var item in ProjectItemCollection)
+                    {
+                        // The task's buttons follow its circle's manager, so TaskStatus is set
+                        // again once the circle is known.
+                        item.CircleInfo = SelectedItem;
+                        item.TaskStatus = item.TaskStatus;
+                        AttachOrDetachCallback(item, true);
+                    }
                     BuildProjectCollectionView(ProjectItemCollection);
                 }));
                 DownloadAttachmentFiles();
@@ -649,7 +657,8 @@ namespace DaldaNex.ViewModels
             get { return !BusinessViewModelBase.IsJXAreaSupported && CircleRequirementsViewModel.IsAreaSupported; }
         }
 
-        private string displayMonth;
+        // The monthly feedback opens on the current month.
+        private string displayMonth = DateTime.Now.ToString("yyyy-MM");
         public string DisplayMonth
         {
             get { return displayMonth; }
