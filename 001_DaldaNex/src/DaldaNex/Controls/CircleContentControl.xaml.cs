@@ -118,6 +118,16 @@ namespace DaldaNex.Controls
                     ProjectViewModel.LoadMarketAuditInfo();
                     ProjectViewModel.LoadInComeConfirmInfo();
                 }
+                Task.Factory.StartNew(ProjectViewModel.GetProjectScore);
+            }
+            else if (e.PropertyName == "OpenLifeCircleTab")
+            {
+                tabs.SelectedItem = lifeCircleTab;
+            }
+            else if (e.PropertyName == "ProjectInfoChanged")
+            {
+                // The submitted quote check changes the project's tasks, so the open tab is loaded again.
+                ProjectViewModel.OnTabSelectionChanged(TabOf(tabs.SelectedItem as TabItem));
             }
         }
 
