@@ -26,7 +26,7 @@ namespace DaldaNex
         public async Task<bool> HandleMucMessage(string msg, string account)
         {
             // 群消息解析
-            if (msg.IndexOf("m1_chatroom_msg@@@sitech-oncon@@@v1.0") >= 0 && msg.IndexOf("biztype=") >= 0)
+            if (msg.IndexOf(MainProtocols.M1_ChatroomMessage) >= 0 && msg.IndexOf("biztype=") >= 0)
             {
                 var md = new MessageData();
                 var mcr = new MessageCenterRecord();

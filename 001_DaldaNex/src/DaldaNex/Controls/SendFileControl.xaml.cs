@@ -236,7 +236,7 @@ namespace DaldaNex.Controls
 
                     if (string.IsNullOrEmpty(this.question_id)) // 普通群发送文件
                     {
-                        string message = "m1_extend_msg@@@sitech-oncon@@@v1.0|||type=8|||url=" + url + "|||name=" + fileName + "|||size=" + Size;
+                        string message = Helper.MainProtocols.M1_ExtendMessage + "|||type=8|||url=" + url + "|||name=" + fileName + "|||size=" + Size;
                         // The prefixes are tested in this order, and the first one found in
                         // SendAccount decides which view model sends the message. Any other
                         // account is messaged directly.
@@ -261,7 +261,7 @@ namespace DaldaNex.Controls
                     {
                         // Question threads always go through MessageHelper, whatever the account
                         // prefix, with question_id sent as bizid.
-                        string message = "m1_extend_msg@@@sitech-oncon@@@v1.0|||type=1001|||subtype=8|||bizid=" + question_id + "|||url=" + url + "|||name=" + fileName + "|||size=" + Size;
+                        string message = Helper.MainProtocols.M1_ExtendMessage + "|||type=1001|||subtype=8|||bizid=" + question_id + "|||url=" + url + "|||name=" + fileName + "|||size=" + Size;
                         Helper.MessageHelper.SendMessage(ID, message);
                     }
                 }));
