@@ -293,6 +293,10 @@ namespace DaldaNex.ViewModels
         #region 项目圈消息
         private void OnProjectCircleChatMessage(string account, string saveAccount, MessageData msgdata, MessageEventArgs e)
         {
+            if (!string.IsNullOrEmpty(msgdata.MessageContent))
+            {
+                Global.SQLiteClient.AddMessageRecord(account, msgdata);
+            }
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 var item = this.GenericItems.FirstOrDefault(it => it.GroupAccount == account);

@@ -239,6 +239,10 @@ namespace DaldaNex.ViewModels
         #region 需求圈消息
         private void OnCircleChatMessage(string account, string saveAccount, MessageData msgdata, MessageEventArgs e)
         {
+            if (!string.IsNullOrEmpty(msgdata.MessageContent))
+            {
+                Global.SQLiteClient.AddMessageRecord(account, msgdata);
+            }
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (this.SelectedItem != null && this.SelectedItem.GroupAccount == account)
