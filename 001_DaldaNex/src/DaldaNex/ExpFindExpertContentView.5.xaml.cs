@@ -108,9 +108,16 @@ namespace DaldaNex
             sms_send_mode = mode;
         }
 
+        /// <summary>
+        /// 表情面板选中的表情（text 为表情名）以表情消息发出
+        /// </summary>
         private void SendRichText(string text)
         {
-            SendTextMessage(text);
+            if (string.IsNullOrEmpty(CurrentAccount))
+                return;
+            ExpressionDetail exp = ExpressionsHelper.Expressions.FirstOrDefault(d => d.Name == text);
+            MessageData data = MessageHelper.SendExpression(text, exp != null ? exp.Desc : string.Empty, IsChatroom, CurrentAccount);
+            InsertMessage(data);
         }
 
         /// <summary>
@@ -167,6 +174,25 @@ namespace DaldaNex
                 return null;
             }
             return SendImg;
+        }
+
+        private void picBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.Filter = "图片|*.jpg;*.jpeg;*.png;*.bmp;*.gif";
+            if (dialog.ShowDialog() == true)
+            {
+                SendImg(dialog.FileName);
+            }
+        }
+
+        private void sectionPicBtn_Click(object sender, RoutedEventArgs e)
+        {
+            OnSendScreenImg send_img_fun = get_send_img_fun();
+            if (send_img_fun != null)
+            {
+                Global.MainWindow.NewCutScreen(send_img_fun);
+            }
         }
 
         /// <summary>
