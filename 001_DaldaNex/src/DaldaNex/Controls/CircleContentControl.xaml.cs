@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,6 +21,11 @@ namespace DaldaNex.Controls
             InitializeComponent();
             CircleProjectsViewModel.Call.PropertyChanged += ViewModel_PropertyChanged;
             CircleRequirementsViewModel.Call.PropertyChanged += ViewModel_PropertyChanged;
+            Loaded += (s, e) =>
+            {
+                CircleProjectsViewModel.Call.OnContentViewLoaded();
+                CircleRequirementsViewModel.Call.OnContentViewLoaded();
+            };
         }
 
         private CircleProjectsViewModel ProjectViewModel
@@ -30,6 +36,26 @@ namespace DaldaNex.Controls
         private CircleRequirementsViewModel RequirementViewModel
         {
             get { return DataContext as CircleRequirementsViewModel; }
+        }
+
+        private CircleViewModelBase ViewModel
+        {
+            get { return DataContext as CircleViewModelBase; }
+        }
+
+        /// <summary>
+        /// 选中圈子的群组账号，没有选中时为 null
+        /// </summary>
+        private string GroupAccount
+        {
+            get
+            {
+                if (ProjectViewModel != null && ProjectViewModel.SelectedItem != null)
+                    return ProjectViewModel.SelectedItem.GroupAccount;
+                if (RequirementViewModel != null && RequirementViewModel.SelectedItem != null)
+                    return RequirementViewModel.SelectedItem.GroupAccount;
+                return null;
+            }
         }
 
         /// <summary>
@@ -149,6 +175,62 @@ namespace DaldaNex.Controls
                 await ProjectViewModel.SendRichText(text);
             else if (RequirementViewModel != null)
                 await RequirementViewModel.SendRichText(text);
+        }
+
+        private void expression_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var box = (ComboBox)sender;
+            var expression = box.SelectedItem as ExpressionDetail;
+            if (expression == null || ViewModel == null)
+                return;
+            box.SelectedItem = null;
+            ViewModel.InsertExpression(expression.Name, expression.Desc, GroupAccount);
+        }
+
+        private void picBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.Filter = "图片|*.jpg;*.jpeg;*.png;*.bmp;*.gif";
+            if (ViewModel != null && dialog.ShowDialog() == true)
+                ViewModel.SendImg(dialog.FileName, GroupAccount);
+        }
+
+        private void fileBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog();
+            if (ViewModel != null && dialog.ShowDialog() == true)
+                ViewModel.SendFile(dialog.FileName, GroupAccount);
+        }
+
+        /// <summary>
+        /// 选中的规范用语放进输入框
+        /// </summary>
+        private void standardMessage_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var box = (ComboBox)sender;
+            var standard = box.SelectedItem as StandardMessageDetail;
+            if (standard == null)
+                return;
+            box.SelectedItem = null;
+            input.Text += standard.AfficheContent;
+        }
+
+        /// <summary>
+        /// 输入框的内容作为通知留在群聊里，并发给成员列表中选中的人员
+        /// </summary>
+        private async void smsBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var text = input.Text.Trim();
+            if (ViewModel == null || string.IsNullOrEmpty(text))
+                return;
+            var sendee = ViewModel.QuestionMemberList.Where(it => it.QuestionChecked).Select(it => it.Mobile).ToList();
+            if (sendee.Count == 0)
+            {
+                MyMessageBox.Show("请先选择成员");
+                return;
+            }
+            input.Text = string.Empty;
+            await ViewModel.SendSystemMessage(text, text, sendee, GroupAccount);
         }
 
         private void taskList_SelectionChanged(object sender, SelectionChangedEventArgs e)

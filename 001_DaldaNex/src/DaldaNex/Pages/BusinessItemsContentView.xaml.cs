@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using DaldaNex.Controls;
@@ -18,6 +19,7 @@ namespace DaldaNex.Pages
             this.InitializeComponent();
             this.DataContext = BusinessContentViewModel.Call;
             BusinessContentViewModel.Call.PropertyChanged += ViewModel_PropertyChanged;
+            this.Loaded += (s, e) => BusinessContentViewModel.Call.OnContentViewLoaded();
         }
 
         /// <summary>
@@ -91,6 +93,61 @@ namespace DaldaNex.Pages
             if (string.IsNullOrWhiteSpace(this.input.Text))
                 return;
             BusinessContentViewModel.Call.SendRichText(this.input.Text);
+            this.input.Clear();
+        }
+
+        private void expression_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var box = (ComboBox)sender;
+            var expression = box.SelectedItem as ExpressionDetail;
+            if (expression == null)
+                return;
+            box.SelectedItem = null;
+            BusinessContentViewModel.Call.InsertExpression(expression.Name, expression.Desc);
+        }
+
+        private void picBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.Filter = "图片|*.jpg;*.jpeg;*.png;*.bmp;*.gif";
+            if (dialog.ShowDialog() == true)
+                BusinessContentViewModel.Call.SendImg(dialog.FileName);
+        }
+
+        private void fileBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog();
+            if (dialog.ShowDialog() == true)
+                BusinessContentViewModel.Call.SendFile(dialog.FileName);
+        }
+
+        /// <summary>
+        /// 选中的规范用语放进输入框
+        /// </summary>
+        private void standardMessage_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var box = (ComboBox)sender;
+            var standard = box.SelectedItem as StandardMessageDetail;
+            if (standard == null)
+                return;
+            box.SelectedItem = null;
+            this.input.Text += standard.AfficheContent;
+        }
+
+        /// <summary>
+        /// 输入框的内容作为通知留在群聊里，并发给成员列表中选中的人员
+        /// </summary>
+        private async void smsBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (string.IsNullOrWhiteSpace(this.input.Text))
+                return;
+            var sendee = BusinessContentViewModel.Call.QuestionMemberList.Where(it => it.QuestionChecked).Select(it => it.Mobile).ToList();
+            if (sendee.Count == 0)
+            {
+                MyMessageBox.Show("请先选择成员");
+                return;
+            }
+            await BusinessContentViewModel.Call.SendSystemMessage(this.input.Text, this.input.Text, sendee);
             this.input.Clear();
         }
     }
