@@ -294,6 +294,7 @@ namespace DaldaNex
                             Global.Log.Info(tip.Text);
 
                             Global.XMPPClient.Init(e.Province);
+                            await Global.MessageHandler.Init();
                             // The handler is attached and IsConnected reset before Connect, and
                             // the 20 s timer restarted, so the XMPP stage gets its own timeout.
                             Global.XMPPClient.XMPPLoginEvent += OnXMPPLoginEvent;

@@ -23,6 +23,7 @@ namespace DaldaNex
     {
         //消息时间超时退出
         private System.Windows.Threading.DispatcherTimer cleanTimer;
+        private bool isInited = false;
         public EventHandler ForceUpdateEvent;
 
         public DataModel.OnReciveRequirtmentCircleSystemMessageHandle RequirementCircleSystemMessageEvent;
@@ -46,6 +47,10 @@ namespace DaldaNex
         
         public async Task<bool> Init()
         {
+            //窗口加载和登录时都会调用，Uninit 之后才再次启动
+            if (isInited)
+                return true;
+            isInited = true;
             //添加事件绑定
             Global.XMPPClient.OnReceiveMessageEvent += OnReceiveMessage;
 
@@ -78,6 +83,7 @@ namespace DaldaNex
             // Unsubscribing first stops new messages from being queued while the queue is drained
             // below.
             Global.XMPPClient.OnReceiveMessageEvent -= OnReceiveMessage;
+            isInited = false;
 
             //停止清理
             cleanTimer?.Stop();
