@@ -58,6 +58,15 @@ namespace DaldaNex
             // started below.
             autoEventHandle = new AutoResetEvent(false);
 
+            Global.Log.Info("***获取角色专家、热线、公司、用户等人员信息***");
+            // The address books are loaded before the monitor starts, because the handlers resolve
+            // names and sids through AddressbookManager.
+            AddressbookManager.Call.InitializeHotlineAddressBook();
+            AddressbookManager.Call.InitializeExpertAddressBook();
+            AddressbookManager.Call.InitializeYwstaffrolesAddressBook();
+            AddressbookManager.Call.InitializeOrganizationsAddressBook();
+            AddressbookManager.Call.InitializeUserAddressBook();
+
             //启动信令清理任务
             Global.Log.Info("***启动信令清理任务***");
             // Cleanup runs once straight away, so ids left from before Init are aged out without

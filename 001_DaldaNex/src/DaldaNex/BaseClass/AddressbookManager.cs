@@ -120,6 +120,50 @@ namespace DaldaNex.BaseClass
         }
 
         /// <summary>
+        /// 用户通讯录：登录用户的企业通讯录库（人员、部门、群组），处理消息时按号码查姓名、部门都查这个库。
+        /// 库按登录用户存放，登录前（窗口加载时）还没有用户，这时不打开；已打开时 InitAddressbook 不再重建。
+        /// </summary>
+        public void InitializeUserAddressBook()
+        {
+            if (!string.IsNullOrEmpty(ConfigManager.CurrentUserName))
+            {
+                InitAddressbook();
+            }
+        }
+
+        /// <summary>
+        /// 专家：用户通讯录中 IsExpert 为 'Y' 的人员（星级等扩展信息在显示时由 RequestUpdateExpertExtraInfo 取）
+        /// </summary>
+        public void InitializeExpertAddressBook()
+        {
+            InitializeUserAddressBook();
+        }
+
+        /// <summary>
+        /// 热线人员：与其他人员一样按号码从用户通讯录中查
+        /// </summary>
+        public void InitializeHotlineAddressBook()
+        {
+            InitializeUserAddressBook();
+        }
+
+        /// <summary>
+        /// 角色人员：按号码查的人员在用户通讯录中；登录用户自己的角色由 HttpWebRequestStaffRoles.GetStaffRole 在登录时取得
+        /// </summary>
+        public void InitializeYwstaffrolesAddressBook()
+        {
+            InitializeUserAddressBook();
+        }
+
+        /// <summary>
+        /// 组织机构：部门及人员所属部门（Department、PersonDepartment）在用户通讯录中
+        /// </summary>
+        public void InitializeOrganizationsAddressBook()
+        {
+            InitializeUserAddressBook();
+        }
+
+        /// <summary>
         /// The enterCode passed here names the file only when no connection exists yet. Once a
         /// connection is open it is returned for any code.
         /// </summary>
