@@ -31,6 +31,11 @@ namespace DaldaNex
 
         public bool IsForce { get; set; }
 
+        /// <summary>
+        /// 版本过低：只能更新（不显示取消），但不是强制更新，update.exe 只带下载地址启动
+        /// </summary>
+        public new bool IsFocused { get; set; }
+
         public bool IsRollback { get; set; }
 
         /// <summary>
@@ -181,7 +186,7 @@ namespace DaldaNex
             title.Text = "检测到新版本" + this.Version;
             content.Text = this.Desc;
 
-            if (this.IsForce)
+            if (this.IsForce || this.IsFocused)
             {
                 this.ResizeMode = System.Windows.ResizeMode.NoResize;
                 notifyText.Text = "您当前的版本过低已经无法使用,请更新软件";

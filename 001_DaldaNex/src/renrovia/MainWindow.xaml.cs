@@ -248,7 +248,7 @@ namespace DaldaNex
         }
 
         /// <summary>
-        /// isforce is true only for the startup check. It marks the dialog IsForce, and when no
+        /// isforce is true only for the startup check. It marks the dialog IsFocused, and when no
         /// update is found it starts the 10-minute timer. A startup check that finds an update
         /// leaves the timer stopped. Errors are logged and dropped.
         /// </summary>
@@ -269,7 +269,7 @@ namespace DaldaNex
                                     Url = arg.url,
                                     Version = arg.UpdateVersion,
                                     Desc = arg.UpdateDesc,
-                                    IsForce = isforce,
+                                    IsFocused = isforce,
                                 };
                             dlg.ShowDialog();
                         }, DispatcherPriority.Send);
