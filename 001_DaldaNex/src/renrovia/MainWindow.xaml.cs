@@ -477,6 +477,7 @@ namespace DaldaNex
             this.btnClose.Style = this.Resources["btnCloseButton_Login"] as Style;
             //设置：服务开启--图片与文字颜色
             MenuHelper.SetMenuItemVisible(true);
+            tbServer.Text = Global.IsSignin ? "停止服务" : "开启服务";
             //设置：和易问断开链接----图片与文字颜色
           ((MenuItem)Global.MainWindow.FindName("MIReConnect")).IsEnabled = false;
             ((System.Windows.Controls.TextBlock)Global.MainWindow.trayIcon.FindName("tbMIRConnect")).Foreground = new SolidColorBrush(Global.Unablecolor);
