@@ -486,12 +486,14 @@ namespace DaldaNex.ViewModels
         private void DownloadAttachmentFiles() {
 			//循环加载每个圈子的附件
 			var attachedItems = ProjectItemCollection.Where(it => it.CircleInfo.Attachments != null && it.CircleInfo.Attachments.Any());
+            // The tasks share their circle, so each circle is visited once.
+            attachedItems = attachedItems.GroupBy(it => it.CircleInfo).Select(g => g.First()).ToList();
             if(!attachedItems.Any())
                 return;
             Task.Factory.StartNew(() =>
             {
 				foreach (var item in attachedItems) {
-                    item.CircleInfo.AttachmentCollection.Clear();
+                    Dispatcher.Invoke(new Action(() => item.CircleInfo.AttachmentCollection.Clear()));
 					foreach (var file in item.CircleInfo.Attachments) {
                         var fileName = file.Url.Substring(file.Url.LastIndexOf("/") + 1);
                         string filePath = DownloadManager.DownloadFilePath + fileName;
