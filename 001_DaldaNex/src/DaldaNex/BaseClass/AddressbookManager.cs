@@ -1022,8 +1022,13 @@ namespace DaldaNex.BaseClass
                     catch (Exception ex)
                     {
                         Global.Log.Error("解压通讯录压缩包异常： " + ex.Message);
+                        result = false;
                     }
                     DownloadTask.Instance.Abort();
+                    if (!result || string.IsNullOrEmpty(content))
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
