@@ -265,9 +265,10 @@ namespace DaldaNex.BaseClass
                     JArray attachArray = new JArray();
                     foreach (string s in input.FileUrls.Keys)
                     {
-                        // The file type is judged from the value, so an attachment entry (index to
-                        // path) is sent as "upfile" and an image entry as thumbnail and original.
-                        if (FilesHelper.IsImage(input.FileUrls[s]))
+                        // An entry keyed by an index is an attachment and is sent as "upfile";
+                        // any other entry with an image value is sent as thumbnail and original.
+                        int attachIndex;
+                        if (FilesHelper.IsImage(input.FileUrls[s]) && !int.TryParse(s, out attachIndex))
                         {
                             JObject urlItem = new JObject();
                             // Keys and values are relative paths; each gets the download location
