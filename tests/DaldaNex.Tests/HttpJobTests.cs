@@ -142,6 +142,10 @@ namespace DaldaNex.Tests
             Assert.Equal(("B-1", "101", "g101" + Global.ChatRoomDomain, "Plant", "2"), (b.BusinessId, b.BusinessNo, b.Account, b.BusinessName, b.BusinessBaseType));
             Assert.Equal(("0", "1", "2024-01-02 10:00:00"), (b.IsFinished, b.IsHandled, b.CreateTime));
 
+            // BusinessContentViewModel.LoadBusinessDetails: a detail with CURRENT_DEPT but no CURRENT_ID
+            reply = "{\"STATUS\":\"0\",\"SHEET_ID\":\"s1\",\"CURRENT_DEPT\":\"Sales\"}";
+            Assert.Equal("s1", HttpRequestBusiness.Call.GetBusinessDetailsInfo("0", "s1").BusinessId);
+
             // BusinessContentViewModel.BusinessBanjie (申请办结)
             reply = "{\"STATUS\":\"0\",\"DESC\":\"ok\"}";
             var op = HttpRequestBusiness.Call.BusinessBanJieOrFinish(new BusinessOpArgs { BusinessNo = b.BusinessNo, OperType = "17", Reason = "done", BusinessBaseType = b.BusinessBaseType });

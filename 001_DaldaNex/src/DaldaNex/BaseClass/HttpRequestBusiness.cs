@@ -616,10 +616,9 @@ namespace DaldaNex.BaseClass
                     {
                         businessInfo.BusinessHandlerName = jEleObj["CUR_NAME"].ToString();
                     }
-                    if (jEleObj["CURRENT_DEPT"] != null)
+                    if (jEleObj["CURRENT_ID"] != null)
                     {
-                        // The presence check and the value read here use different reply keys, so
-                        // DepartmentID is only set when the reply carries CURRENT_DEPT.
+                        // DepartmentID is only set when the reply carries CURRENT_ID.
                         businessInfo.DepartmentID = jEleObj["CURRENT_ID"].ToString();
                     }
                     if (jEleObj["CUR_DEPT"] != null)
