@@ -95,8 +95,8 @@ namespace DaldaNex.BaseClass
         /// <returns></returns>
         public async Task<GroupMsgInfoArgs> DownLoadGroupMessageList(string GroupID)
         {
-            // Returned even on failure; callers see status 0 with null fields if the response is
-            // empty or parsing throws, since this method never sets -1 itself.
+            // Returned even on failure; callers see status -1 if the response is
+            // empty or parsing throws.
             GroupMsgInfoArgs tmpGMI = new GroupMsgInfoArgs();
             try
             {
@@ -170,6 +170,11 @@ namespace DaldaNex.BaseClass
                         tmpGMI.file_url = Jobj["file_url"].ToString();
                     }
                 }
+                else
+                {
+                    tmpGMI.status = -1;
+                    tmpGMI.desc = "下载群组消息接口返回空。";
+                }
 
                 
             }
@@ -177,6 +182,7 @@ namespace DaldaNex.BaseClass
             {
                 // Exceptions are logged and swallowed, so callers must inspect the returned fields
                 // rather than expect a throw.
+                tmpGMI.status = -1;
                 Global.Log.Error("下载群组消息失败，原因:" + ex.Message.ToString());
             }
             return tmpGMI;           
@@ -191,8 +197,8 @@ namespace DaldaNex.BaseClass
         /// <returns></returns>
         public async Task<GroupMsgInfoArgs> DownLoadGroupMessages(string GroupID)
         {
-            // Unlike the first download method, this one sets status -1 when the response is
-            // empty, and it fills the message list.
+            // Like the first download method, this one sets status -1 when the response is
+            // empty; unlike it, it fills the message list.
             GroupMsgInfoArgs tmpGMI = new GroupMsgInfoArgs();
             try
             {
