@@ -92,7 +92,9 @@ namespace DaldaNex.ConfigControl
                 {
                     filename = sourceFile.Substring(sourceFile.LastIndexOf("\\") + 1);
                 }
-                string fileName = FolderHelper.GetAvaterImageFolder + filename;
+                // The stored copy's name starts with the time it was picked, so a new picture
+                // never meets an older one of the same name (which may still be shown and locked).
+                string fileName = FolderHelper.GetAvaterImageFolder + DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + filename;
                 bool flag = BeginToUpLoad((sourceFile), (fileName));
                 if (flag)
                 {
@@ -129,7 +131,7 @@ namespace DaldaNex.ConfigControl
                     exeName = exeName.ToLower();
 
                     //压缩图片
-                    if (!System.IO.File.Exists(targetFile))
+                    if (!string.Equals(Path.GetFullPath(sourceFile), Path.GetFullPath(targetFile), StringComparison.OrdinalIgnoreCase))
                     {
                         double height = 0;
                         double width = 0;
