@@ -192,7 +192,7 @@ namespace DaldaNex.Controls
                     else if (itemmsg.IndexOf("newslist=") >= 0)
                     {
                          string[] arraypv = new string[] { "**" };
-                        string[] arrayContent = itemmsg.Split(arraypv, StringSplitOptions.RemoveEmptyEntries);
+                        string[] arrayContent = itemmsg.Substring(9, itemmsg.Length - 9).Split(arraypv, StringSplitOptions.RemoveEmptyEntries);
 
                         foreach (string item in arrayContent)
 			            {
