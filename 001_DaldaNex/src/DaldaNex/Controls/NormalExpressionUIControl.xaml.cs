@@ -47,7 +47,17 @@ namespace DaldaNex.Controls
             // 10000 ms, so GetResponse gives up after 10 seconds.
             httpWebRequest.Timeout = 10000;
 
-            HttpWebResponse httpResponse = httpWebRequest.GetResponse() as HttpWebResponse;
+            HttpWebResponse httpResponse;
+            try
+            {
+                httpResponse = httpWebRequest.GetResponse() as HttpWebResponse;
+            }
+            catch (Exception exception)
+            {
+                Global.Log.Error("load message pic failed,the reason is:" + exception.Message.ToString());
+                this.Dispatcher.BeginInvoke(new ThreadDelegate(OnDownloadFailed), DispatcherPriority.Send);
+                return;
+            }
 
             if (httpResponse == null)
             {
@@ -66,6 +76,7 @@ namespace DaldaNex.Controls
                 return;
             }
 
+            FileStream fileStream = null;
             try
             {
                 var path = string.Empty;
@@ -81,7 +92,7 @@ namespace DaldaNex.Controls
 
                 // FileMode.Create truncates any earlier partial file. FileShare.Read lets others
                 // read it while it is written.
-                FileStream fileStream = new FileStream(this.Filename, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
+                fileStream = new FileStream(this.Filename, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
 
                 int length = 0;
                 byte[] array = new byte[1024];
@@ -109,6 +120,7 @@ namespace DaldaNex.Controls
                 {
                     fileStream.Flush();
                     fileStream.Close();
+                    fileStream = null;
                 }
 
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(OnDownloadCompleted), DispatcherPriority.Input, new object[0]);
@@ -116,6 +128,18 @@ namespace DaldaNex.Controls
             catch (Exception exception)
             {
                 Global.Log.Error("load message pic failed,the reason is:" + exception.Message.ToString());
+                // A partly written picture is removed so a later load downloads it again.
+                if (fileStream != null)
+                {
+                    try
+                    {
+                        fileStream.Close();
+                        File.Delete(this.Filename);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
 
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(OnDownloadFailed), DispatcherPriority.Send);
             }
