@@ -185,7 +185,7 @@ namespace DaldaNex.Controls
                     {
                         Filename = Filename.Substring(Filename.LastIndexOf("\\") + 1);
                     }
-                    smallFilename = resourcePath + "small\\" + Filename;
+                    smallFilename = resourcePath + "small\\" + ID + "_" + Filename;
                     bigFilename = resourcePath + "big\\" + Filename;
 
                     // Overwrites any cached original with the same bare name. Compression reads
@@ -344,7 +344,8 @@ namespace DaldaNex.Controls
                     type = "JPEG";
                 }
 
-                // An existing thumbnail is never regenerated, even if the source has changed.
+                // The thumbnail name carries the message ID, so an existing one was built from
+                // this message's picture.
                 if (!File.Exists(smallFilename))
                 {
                     centResult = NormalImageUIControl.CompressImage(bigFilename,
@@ -433,6 +434,7 @@ namespace DaldaNex.Controls
                 {
                     fileStream.Flush();
                     fileStream.Close();
+                    fileStream = null;
                 }
 
                 // Posted only after the file is flushed and closed, so the image loads from the
@@ -442,6 +444,18 @@ namespace DaldaNex.Controls
             catch (Exception ex)
             {
                 Global.Log.Error("load message pic failed,the reason is:" + ex.Message.ToString());
+                // A partly written thumbnail is removed so a later load downloads it again.
+                if (fileStream != null)
+                {
+                    try
+                    {
+                        fileStream.Close();
+                        File.Delete(smallFilename);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 // Any network, read or write failure ends here and shows the failure image.
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(crb), DispatcherPriority.Send);
             }
@@ -466,6 +480,11 @@ namespace DaldaNex.Controls
 
         private void cqz()
         {
+            // Without a content length (-1) no percentage is shown.
+            if (totalSize <= 0)
+            {
+                return;
+            }
             double d = (totalRead / totalSize) * 100;
             percent.Text = ((long)d).ToString() + "%";
         }
@@ -631,7 +650,13 @@ namespace DaldaNex.Controls
             }
             catch (Exception ex)
             {
-
+                Global.Log.Error("upload message pic failed,the reason is:" + ex.Message.ToString());
+                this.Dispatcher.BeginInvoke(new ThreadDelegate(() =>
+                {
+                    wait.Stop();
+                    waitGrid.Visibility = Visibility.Collapsed;
+                    img.Source = new BitmapImage(new Uri("pack://siteoforigin:,,,./Photo/message/Loadfail.png"));
+                }));
             }
         }
 
@@ -749,7 +774,7 @@ namespace DaldaNex.Controls
                 {
                     Filename = Filename.Substring(Filename.LastIndexOf("\\") + 1);
                 }
-                smallFilename = resourcePath + "small\\" + Filename;
+                smallFilename = resourcePath + "small\\" + ID + "_" + Filename;
                 bigFilename = resourcePath + "big\\" + Filename;
 
                 File.Copy(sendFilename, bigFilename, true);
