@@ -59,6 +59,7 @@ namespace DaldaNex.Controls
         /// of the local copy.
         /// </summary>
         string fileName = string.Empty;//文件名称
+        bool uploadStarted = false; //上传是否已开始
 
         #endregion
 
@@ -78,8 +79,8 @@ namespace DaldaNex.Controls
         {
             try
             {
-                // Loaded is raised each time the control enters the visual tree, and each time
-                // this branch starts another upload.
+                // Loaded is raised each time the control enters the visual tree, but this branch
+                // starts the upload only once, unless the previous upload failed.
                 if (IsMySelf == true) //发送文件时
                 {
                     try
@@ -106,7 +107,11 @@ namespace DaldaNex.Controls
                         Size = 0;
                     }
                     this.SetSize(this.Size);
-                    Task.Factory.StartNew(async () => await BeginToUpLoad());
+                    if (!uploadStarted)
+                    {
+                        uploadStarted = true;
+                        Task.Factory.StartNew(async () => await BeginToUpLoad());
+                    }
                 }
                 else  //接收文件时
                 {
@@ -231,6 +236,7 @@ namespace DaldaNex.Controls
                     // sent.
                     if (!Global.XMPPClient.IsConnected) // 若网络不可用
                     {
+                        uploadStarted = false;
                         return;
                     }
 
@@ -268,6 +274,7 @@ namespace DaldaNex.Controls
             }
             catch (Exception ex)
             {
+                uploadStarted = false;
                 Global.Log.Error("上传文件异常：" + ex.Message);
             }
         }
@@ -325,9 +332,8 @@ namespace DaldaNex.Controls
                     return;
                 }
 
-                // ContentLength is -1 when the server sends no length. Progress then shows
-                // negative percentages, and the final check always reports failure because
-                // totalRead is never negative.
+                // ContentLength is -1 when the server sends no length. Progress is then not
+                // shown as a percentage, and the final length check is skipped.
                 totalSize = response.ContentLength;
                 stream = response.GetResponseStream();
 
@@ -352,7 +358,10 @@ namespace DaldaNex.Controls
                     // Example: 51,200 of 204,800 bytes shows "25%".
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        state.Text = ((int)((totalRead / totalSize) * 100)).ToString() + "%";
+                        if (totalSize > 0)
+                        {
+                            state.Text = ((int)((totalRead / totalSize) * 100)).ToString() + "%";
+                        }
                     }));
                     fs.Write(bytes, 0, readLength);
                 }
@@ -371,7 +380,7 @@ namespace DaldaNex.Controls
 
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(() =>
                 {
-                    if (totalRead != totalSize) // 下载不完整
+                    if (totalSize >= 0 && totalRead != totalSize) // 下载不完整
                     {
                         state.Text = "下载失败";
                         reload.Visibility = Visibility.Visible;
