@@ -41,8 +41,8 @@ namespace DaldaNex.Controls
         }
 
         /// <summary>
-        /// An empty id clears only the text fields of the panel IsTask selects and leaves itemId
-        /// unchanged.
+        /// An empty id clears only the text fields of the panel IsTask selects and resets itemId,
+        /// so the next id loads again.
         /// </summary>
         public void InitControl(string id)
         {
@@ -60,6 +60,7 @@ namespace DaldaNex.Controls
                     projectName.Text = "";
                     projectDesc.Text = "";
                 }
+                this.itemId = string.Empty;
                 return;
             }
             if (id == this.itemId)
