@@ -269,6 +269,18 @@ namespace DaldaNex.Controls
             catch (Exception e)
             {
                 Global.Log.Error("load message pic failed,the reason is:"+e.Message.ToString());
+                if (fos != null)
+                {
+                    try
+                    {
+                        fos.Close();
+                        File.Delete(filePath);
+                    }
+                    catch (Exception ex)
+                    {
+                        Global.Log.Error("remove incomplete file failed: " + ex.Message);
+                    }
+                }
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(delegate
                 {
                     this.img.Source = new BitmapImage(new Uri("pack://siteoforigin:,,,./Photo/message/Loadfail.png"));
