@@ -57,6 +57,7 @@ namespace DaldaNex.Controls
 
         private async Task BeginToLoad()
         {
+            FileStream fileToSave = null;
             try
             {
                 //下载这个URI对应的文件
@@ -100,7 +101,7 @@ namespace DaldaNex.Controls
 
                 //在本机创建文件，创建文件流
 
-                FileStream fileToSave = new FileStream(this.bigFilename, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
+                fileToSave = new FileStream(this.bigFilename, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
                 //下载大小
                 int length = 0;
                 byte[] buff = new byte[1024];
@@ -126,6 +127,7 @@ namespace DaldaNex.Controls
                 {
                     fileToSave.Flush();
                     fileToSave.Close();
+                    fileToSave = null;
                 }
                 // The picture is read only after the file is flushed and closed, so it loads the
                 // complete download.
@@ -137,6 +139,11 @@ namespace DaldaNex.Controls
             catch (Exception ex)
             {
                 Global.Log.Error("load message pic failed,the reason is:" + ex.Message.ToString());
+                if (fileToSave != null)
+                {
+                    try { fileToSave.Close(); } catch { }
+                    try { File.Delete(this.bigFilename); } catch { }
+                }
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(delegate()
                 {
                     this.img.Source = new BitmapImage(new Uri("pack://siteoforigin:,,,./Photo/message/Loadfail.png"));
