@@ -266,7 +266,8 @@ namespace DaldaNex.Database
                     return null;
                 }
 
-                SQLiteCommand cmd = new SQLiteCommand(conn);
+                using (SQLiteCommand cmd = new SQLiteCommand(conn))
+                {
 
                 string sub_type = isProfession ? "1001" : "1002";
 
@@ -274,7 +275,8 @@ namespace DaldaNex.Database
                 // only because it is always one of two fixed numeric literals chosen above.
                 cmd.CommandText = "select * from VirtualGroup where GroupId=@GroupId and SubType=" + sub_type;
                 cmd.Parameters.Add(new SQLiteParameter("@GroupId", groupId));
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using (SQLiteDataReader reader = cmd.ExecuteReader())
+                {
 
                 // Only the first matching row is read; if none matches, the caller gets an empty
                 // VirtualGroup, not null. Null is returned only when no connection is available.
@@ -290,6 +292,8 @@ namespace DaldaNex.Database
                     group.Sequence = reader.GetString(4);
                     group.ParentID = reader.GetString(5);
                     group.SubType = reader.GetString(6);
+                }
+                }
                 }
             }
             catch (Exception e)
