@@ -68,6 +68,7 @@ namespace DaldaNex.Dialogs
             this.Unloaded += new RoutedEventHandler(Self_Unloaded);
 
             Global.LoginPage.CloseEvent += new CloseEventHandler(LoginPage_CloseEvent);
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= new CloseEventHandler(LoginPage_CloseEvent);
         }
 
         void LoginPage_CloseEvent()
