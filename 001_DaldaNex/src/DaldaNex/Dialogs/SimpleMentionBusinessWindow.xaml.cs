@@ -64,12 +64,43 @@ namespace DaldaNex.Dialogs
             // An owner is needed for WindowStartupLocation CenterOwner to take effect.
             this.Owner = Application.Current.MainWindow;
             this.Loaded += new RoutedEventHandler(Self_Loaded);
+            this.Closed += new EventHandler(Self_Closed);
         }
 
         #region 事件处理
         private void LoginPage_CloseEvent()
         {
             this.Close();
+        }
+
+        private BusinessInfo choiceItem;
+        private String[] savedChoices;
+
+        /// <summary>
+        /// Keeps the radio-backed values of the selected record so they can be put back on close.
+        /// </summary>
+        private void KeepChoices()
+        {
+            choiceItem = AskBusinessViewModel.Call.SelectedItem;
+            if (choiceItem != null)
+            {
+                savedChoices = new String[] { choiceItem.IsRecruitBid, choiceItem.IsBrace, choiceItem.BusinessAction,
+                    choiceItem.IsRevitalizeOld, choiceItem.IsEmployeeConstruction, choiceItem.IsBusinessTrue };
+            }
+        }
+
+        private void Self_Closed(object sender, EventArgs e)
+        {
+            Global.LoginPage.CloseEvent -= new CloseEventHandler(LoginPage_CloseEvent);
+            if (choiceItem != null && savedChoices != null)
+            {
+                choiceItem.IsRecruitBid = savedChoices[0];
+                choiceItem.IsBrace = savedChoices[1];
+                choiceItem.BusinessAction = savedChoices[2];
+                choiceItem.IsRevitalizeOld = savedChoices[3];
+                choiceItem.IsEmployeeConstruction = savedChoices[4];
+                choiceItem.IsBusinessTrue = savedChoices[5];
+            }
         }
 
         /// <summary>
@@ -79,6 +110,7 @@ namespace DaldaNex.Dialogs
         /// </summary>
         private void Self_Loaded(object sender, RoutedEventArgs e)
         {
+            KeepChoices();
             LoadPageStyle();
             LoadPageElementVisibility();
             if (CurrentOpType == "0")
@@ -1124,7 +1156,8 @@ namespace DaldaNex.Dialogs
                             // Each choice is written straight into
                             // AskBusinessViewModel.Call.SelectedItem as well as the local field.
                             // The shared record therefore changes as soon as a button is checked,
-                            // before OK and even if the dialog is then cancelled. This requires
+                            // before OK; Self_Closed puts back the values the record had when the
+                            // window loaded (a saved edit is shown from the reload). This requires
                             // SelectedItem to be non-null for every group except BusinessBaseType.
                             // In mode "0" those groups sit in collapsed grids, and collapsed
                             // elements take no input.
