@@ -88,9 +88,12 @@ namespace DaldaNex
                     {
                         this.contentList.UpdateLayout();
                         // Scrolls to the item just after the inserted one. With index -1 this is
-                        // Items[0], the top. The index + 1 item must exist, or Items throws inside
-                        // the dispatcher callback.
-                        this.contentList.ScrollIntoView(this.contentList.Items[index + 1]);
+                        // Items[0], the top. When no item follows the inserted one, no scroll is
+                        // made.
+                        if (index + 1 < this.contentList.Items.Count)
+                        {
+                            this.contentList.ScrollIntoView(this.contentList.Items[index + 1]);
+                        }
                     }
 
                     // Once the list holds at least TotalCount messages, no more history can be
