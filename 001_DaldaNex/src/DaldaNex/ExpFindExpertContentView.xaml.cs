@@ -139,6 +139,8 @@ namespace DaldaNex
                     // report have finished.
                     Task.Factory.StartNew(async () =>
                     {
+                        try
+                        {
                         string groupID = string.Empty;
                         // The group ID is the text before "@"; an account starting with "@" or
                         // lacking it gives an empty ID and skips the expert detail load.
@@ -165,7 +167,15 @@ namespace DaldaNex
 
                         // 上报第一次点击专家事件
                         await report_first_click_event(account, ConfigManager.CurrentUserName);
-                        LoadingWindViewModel.Call.CloseLoading();
+                        }
+                        catch (Exception ex)
+                        {
+                            Global.Log.Error("切换用户：" + ex.Message);
+                        }
+                        finally
+                        {
+                            LoadingWindViewModel.Call.CloseLoading();
+                        }
                     });
                 }
                 return true;
