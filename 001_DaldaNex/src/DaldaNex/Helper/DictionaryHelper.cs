@@ -138,8 +138,8 @@ namespace DaldaNex.Helper
 
         #region 商机常用数据加载
         /// <summary>
-        /// Set before any list is filled, so the body runs at most once per process, even if this
-        /// first run throws partway.
+        /// Set before any list is filled, so the body runs at most once per process unless a run
+        /// throws partway, in which case it is cleared and the next call tries again.
         /// </summary>
         private static bool isTypeLoaded = false;
         /// <summary>
@@ -287,7 +287,8 @@ namespace DaldaNex.Helper
             catch (Exception ex)
             {
                 // Failures are only logged. The caller gets no error, and lists filled before the
-                // failure keep their items while the rest stay empty.
+                // failure keep their items while the rest stay empty until the next call fills them.
+                isTypeLoaded = false;
                 Global.Log.Error(ex.Message.ToString());
             }
         }
