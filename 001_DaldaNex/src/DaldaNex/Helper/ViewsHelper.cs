@@ -110,14 +110,14 @@ namespace DaldaNex.Helper
             List<MessageCenterRecord> listRecords = collection.ToList();
 
             Int32 comcount = 0;//缓急记录的数量
-            IOrderedEnumerable<MessageCenterRecord> oeComTemp = (from it in listRecords where it.Questionurgent == true select it).OrderBy(it => it.CreateDateTime);
+            IOrderedEnumerable<MessageCenterRecord> oeComTemp = (from it in listRecords where it.Questionurgent == true select it).OrderByDescending(it => it.CreateDateTime);
             comcount += oeComTemp.Count();
 
             Int32 quehutcount = 0;//置顶记录的数量
-            IOrderedEnumerable<MessageCenterRecord> oeQueHurTemp = (from it in listRecords where it.QuestionHurry == true select it).OrderBy(it => it.CreateDateTime);
+            IOrderedEnumerable<MessageCenterRecord> oeQueHurTemp = (from it in listRecords where it.QuestionHurry == true select it).OrderByDescending(it => it.CreateDateTime);
             quehutcount += oeQueHurTemp.Count();
 
-            IOrderedEnumerable<MessageCenterRecord> oeNumTemp = (from it in listRecords where it.QuestionHurry == false && it.Questionurgent == false select it).OrderBy(it => it.CreateDateTime);
+            IOrderedEnumerable<MessageCenterRecord> oeNumTemp = (from it in listRecords where it.QuestionHurry == false && it.Questionurgent == false select it).OrderByDescending(it => it.CreateDateTime);
 
             //  设置当前记录的显示时间
             record.DisplayTime = record.CreateTime;
@@ -256,14 +256,14 @@ namespace DaldaNex.Helper
             List<MessageCenterRecord> listRecords = collection.ToList();
 
             Int32 comcount = 0;//缓急记录的数量
-            IOrderedEnumerable<MessageCenterRecord> oeComTemp = (from it in listRecords where it.Questionurgent == true select it).OrderBy(it => it.ArriveTime);
+            IOrderedEnumerable<MessageCenterRecord> oeComTemp = (from it in listRecords where it.Questionurgent == true select it).OrderByDescending(it => it.ArriveTime);
             comcount += oeComTemp.Count();
 
             Int32 quehutcount = 0;//置顶记录的数量
-            IOrderedEnumerable<MessageCenterRecord> oeQueHurTemp = (from it in listRecords where it.QuestionHurry == true select it).OrderBy(it => it.ArriveTime);
+            IOrderedEnumerable<MessageCenterRecord> oeQueHurTemp = (from it in listRecords where it.QuestionHurry == true select it).OrderByDescending(it => it.ArriveTime);
             quehutcount += oeQueHurTemp.Count();
 
-            IOrderedEnumerable<MessageCenterRecord> oeNumTemp = (from it in listRecords where it.QuestionHurry == false && it.Questionurgent == false select it).OrderBy(it => it.ArriveTime);
+            IOrderedEnumerable<MessageCenterRecord> oeNumTemp = (from it in listRecords where it.QuestionHurry == false && it.Questionurgent == false select it).OrderByDescending(it => it.ArriveTime);
 
             //  启动时很多记录是同个时间
             if (string.IsNullOrEmpty(record.ArriveTime))
