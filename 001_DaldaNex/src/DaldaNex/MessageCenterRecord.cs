@@ -535,7 +535,9 @@ namespace DaldaNex
                 StateDesc = record.StateDesc,
                 IsValid = record.IsValid,
                 RecordType = record.RecordType,
-                YwQuestionName = record.YwQuestionName
+                YwQuestionName = record.YwQuestionName,
+                IsBusinessRecord = record.IsBusinessRecord,
+                IsRobQuestion = record.isRobQuestion
             };
             return newrecord;
         }
