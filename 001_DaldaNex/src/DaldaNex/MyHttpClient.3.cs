@@ -713,8 +713,8 @@ namespace DaldaNex
         public async Task<DownloadPhotoEventArgs> RequestPhoto(string account, int flag)
         {
             // Status is not preset in this class, so it stays 0 when the reply has no "status"
-            // property or the request throws. The caller then sees the same Status value a reply
-            // reporting 0 would give.
+            // property. The caller then sees the same Status value a reply reporting 0 would
+            // give. A request or parse that throws sets it to 1.
             DownloadPhotoEventArgs e = new DownloadPhotoEventArgs();
             try
             {
@@ -778,6 +778,7 @@ namespace DaldaNex
             }
             catch (Exception ex)
             {
+                e.Status = 1;
                 Global.Log.Error(ex.Message.ToString());
             }
            
