@@ -87,9 +87,8 @@ namespace DaldaNex
 
                 string token = Global.Ywtoken;
 
-                // The key is "result:" with a trailing colon, so result.data is set only when the
-                // response uses that exact spelling. A response with a plain "result" key leaves
-                // data null while status and desc are still filled.
+                // result.data is taken from STATUS inside the "result" object. A response without
+                // that object leaves data null while status and desc are still filled.
                 JObject jobject = new JObject();
                 jobject.Add("token", token);
                 jobject.Add("phone_no", account);
@@ -124,9 +123,9 @@ namespace DaldaNex
                     result.desc = jo["desc"].ToString();
                 }
 
-                if (jo["result:"] != null)
+                if (jo["result"] != null)
                 {
-                    JToken resultJ = jo["result:"];
+                    JToken resultJ = jo["result"];
                     if (resultJ["STATUS"] != null)
                     {
                         data = resultJ["STATUS"].ToString();
