@@ -55,6 +55,7 @@ namespace DaldaNex {
         }
 
         private void LoginPage_CloseEvent() {
+            timer.Stop();
             this.Close();
         }
 
@@ -199,6 +200,7 @@ namespace DaldaNex {
         /// Closing without DialogResult makes ShowDialog return false, so × counts as Cancel.
         /// </summary>
         private void Image_MouseLeftButtonDown(object sender, RoutedEventArgs e) {
+            timer.Stop();
             this.Close();
         }
 
