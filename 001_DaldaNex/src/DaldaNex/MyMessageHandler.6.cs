@@ -284,7 +284,7 @@ namespace DaldaNex
                             string business_id = Helper.MessageHelper.ParserParas(messageArray, "business_id=");
                             string dept_id = Helper.MessageHelper.ParserParas(messageArray, "dept_id=");
                             string sj_type = Helper.MessageHelper.ParserParas(messageArray, "sj_type=");
-                            string from_phone_no = Helper.MessageHelper.ParserParas(messageArray, "from_pnone_no=");
+                            string from_phone_no = Helper.MessageHelper.ParserParas(messageArray, "from_phone_no=");
                             string reason = Helper.MessageHelper.ParserParas(messageArray, "reason=");
                             string classtask = Helper.MessageHelper.ParserParas(messageArray, "class_task=");
                             string subBusinessId = Helper.MessageHelper.ParserParas(messageArray, "businessid=");
