@@ -35,7 +35,9 @@ namespace DaldaNex
                 cmd.CommandText = "select * from MessageCenterRecord where Account=@Account;";
                 cmd.Parameters.Add(new SQLiteParameter("@Account", record.Account));
                 reader = cmd.ExecuteReader();
-                if (reader.Read())
+                bool exists = reader.Read();
+                reader.Close();
+                if (exists)
                 {
                     SQLiteCommand cmd1;
                     cmd1 = new SQLiteCommand(HistoryMessageCenterSQL);
@@ -267,7 +269,9 @@ namespace DaldaNex
                 cmd.Parameters.Add(new SQLiteParameter("@QuestionId", record.QuestionId));
                 cmd.Parameters.Add(new SQLiteParameter("@QuestionOptime", record.QuestionOptime));
                 reader = cmd.ExecuteReader();
-                if (reader.Read())
+                bool found = reader.Read();
+                reader.Close();
+                if (found)
                 {
                     SQLiteCommand cmd1;
                     string slctque = "QuestionState";
@@ -442,6 +446,7 @@ namespace DaldaNex
                         continue;
                     }
                 }
+                reader.Close();
 
             }
             catch (Exception e)
