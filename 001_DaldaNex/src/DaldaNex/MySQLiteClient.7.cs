@@ -83,12 +83,13 @@ namespace DaldaNex
 
 
                     }
-                    catch (Exception e) { Global.Log.Error("YwGetQuestionDetail failed,the reason is:" + e.Message); return null; }
+                    catch (Exception e) { Global.Log.Error("YwGetQuestionDetail failed,the reason is:" + e.Message); reader.Close(); return null; }
                 }
                 else
                 {
                     // No row for this id returns null, the same result as a read or query failure,
                     // so callers cannot tell "not cached" from "error".
+                    reader.Close();
                     return null;
                 }
 
@@ -132,8 +133,10 @@ namespace DaldaNex
                             }
                         }
                     }
-                    catch (Exception e) { Global.Log.Error("get YwQuestionAttachments failed,the reason is:" + e.Message); return null; }
+                    catch (Exception e) { Global.Log.Error("get YwQuestionAttachments failed,the reason is:" + e.Message); reader.Close(); cmd.Dispose(); return null; }
                 }
+                reader.Close();
+                cmd.Dispose();
             }
             catch (Exception e)
             {
@@ -314,6 +317,7 @@ namespace DaldaNex
 
                     mm.Add(shortProcess.Convert());
                 }
+                reader.Close();
                 return mm;
 
             }
@@ -401,10 +405,11 @@ namespace DaldaNex
                         if (!reader.IsDBNull(23))
                             question.ScanCodesUrl = reader[23].ToString();
                     }
-                    catch (Exception e) { Global.Log.Error("YwShortProcessGetDetail failed,the reason is:" + e.Message); return null; }
+                    catch (Exception e) { Global.Log.Error("YwShortProcessGetDetail failed,the reason is:" + e.Message); reader.Close(); return null; }
                 }
                 else
                 {
+                    reader.Close();
                     return null;
 
                 }
@@ -444,8 +449,9 @@ namespace DaldaNex
                             }
                         }
                     }
-                    catch (Exception e) { Global.Log.Error("get YwShortProcessGetDetailAttach failed,the reason is:" + e.Message); return null; }
+                    catch (Exception e) { Global.Log.Error("get YwShortProcessGetDetailAttach failed,the reason is:" + e.Message); reader.Close(); return null; }
                 }
+                reader.Close();
             }
             catch (Exception e)
             {
