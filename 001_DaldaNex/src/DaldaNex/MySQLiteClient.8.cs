@@ -226,6 +226,7 @@ namespace DaldaNex
                     {
                     }
                 }
+                reader.Close();
             }
             catch (Exception exception)
             {
@@ -252,6 +253,7 @@ namespace DaldaNex
                     // MessageCenterGetRecord reads. Example: a stored count of 3 with unread true
                     // becomes 4.
                     int count = reader.GetInt32(7);
+                    reader.Close();
                     if (unread)
                     {
                         record.UnReadCount = count + 1;
@@ -272,6 +274,7 @@ namespace DaldaNex
                 }
                 else
                 {
+                    reader.Close();
                     SQLiteCommand updateCmd = new SQLiteCommand(this.MessageCenterSQL);
                     updateCmd.CommandText = "Insert into MessageCenterRecord(Account,Type,Name,lastMessage,lastTime,EnterCode,UnReadCount,HongDan,ChuanYue,GroupState)Values(@Account,@Type,@Name,@lastMessage,@lastTime,@EnterCode,@UnReadCount,@HongDan,@ChuanYue,@GroupState);";
                     updateCmd.Parameters.Add(new SQLiteParameter("@Account", record.Account));
