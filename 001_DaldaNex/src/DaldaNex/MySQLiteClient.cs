@@ -666,11 +666,16 @@ namespace DaldaNex
                 cmdQuery.CommandText = "select * from  MessageCenterRecord where QuestionId=@QuestionId ;";
                 cmdQuery.Parameters.Add(new SQLiteParameter("@QuestionId", questionid));
 
-                SQLiteDataReader reader = cmdQuery.ExecuteReader();
+                bool found;
+                using (cmdQuery)
+                using (SQLiteDataReader reader = cmdQuery.ExecuteReader())
+                {
+                    found = reader.Read();
+                }
                 // The row is looked up first so that a missing QuestionId returns false. Without
                 // this check the UPDATE would touch zero rows and the method would still report
                 // true.
-                if (reader.Read())
+                if (found)
                 {
                     SQLiteCommand cmd = new SQLiteCommand(sql);
                     String ss = "QuestionState";
@@ -714,6 +719,7 @@ namespace DaldaNex
                     cmd.Parameters.Add(new SQLiteParameter("@QuestionId", questionid));
 
                     cmd.ExecuteNonQuery();
+                    cmd.Dispose();
                 }
                 else
                 {
@@ -754,8 +760,13 @@ namespace DaldaNex
                 cmdQuery.CommandText = "select * from  MessageCenterRecord where QuestionId=@QuestionId ;";
                 cmdQuery.Parameters.Add(new SQLiteParameter("@QuestionId", questionid));
 
-                SQLiteDataReader reader = cmdQuery.ExecuteReader();
-                if (reader.Read())
+                bool found;
+                using (cmdQuery)
+                using (SQLiteDataReader reader = cmdQuery.ExecuteReader())
+                {
+                    found = reader.Read();
+                }
+                if (found)
                 {
                     SQLiteCommand cmd = new SQLiteCommand(sql);
                     String ss = "QuestionSid";
@@ -766,6 +777,7 @@ namespace DaldaNex
                     cmd.Parameters.Add(new SQLiteParameter("@QuestionId", questionid));
 
                     cmd.ExecuteNonQuery();
+                    cmd.Dispose();
                 }
                 else
                 {
