@@ -40,8 +40,8 @@ namespace DaldaNex
                     // thread while it runs.
                     List<Person> personsList = AddressbookManager.Call.QueryPersonsByMobileSync(account);
                     Person person = personsList.FirstOrDefault();
-                    // A phone account with no match or no department displays as empty, not as the
-                    // number.
+                    accountName = account;
+                    // A phone account with no match or no department displays as the number.
                     if (person != null && !string.IsNullOrEmpty(person.DepartName))
                     {
                         // Shown as "Department_Name"; e.g. department "Sales" and name "Li" give
