@@ -113,6 +113,7 @@ namespace DaldaNex
                 {
                     fstream.Flush();
                     fstream.Close();
+                    fstream = null;
                 }
                 // Completion is queued at Input priority, while the failure callbacks use Send.
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(OnLoadCompleted), System.Windows.Threading.DispatcherPriority.Input);
@@ -123,6 +124,18 @@ namespace DaldaNex
                 // Any failure, including opening the cache file, ends here and shows the failure
                 // picture.
                 Global.Log.Error("load message pic failed,the reason is:" + ex.Message.ToString());
+                if (fstream != null)
+                {
+                    // A partly written cache file is removed so a later open downloads it again.
+                    try
+                    {
+                        fstream.Dispose();
+                        File.Delete(fstream.Name);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 this.Dispatcher.BeginInvoke(new ThreadDelegate(OnLoadFailed), System.Windows.Threading.DispatcherPriority.Send);
             }
         }
