@@ -130,8 +130,10 @@ namespace DaldaNex
                 {
                     Global.Log.Info("Start insall exception: " + ex.Message);
                     // A non-forced failure stops after one attempt, leaving upPid at 0. A forced
-                    // one retries with no limit.
-                    isTry = this.IsForce; //强制更新时直接重试
+                    // one retries once with update.exe from the install folder, unless that one was
+                    // just tried.
+                    isTry = this.IsForce && desFile != srcFile; //强制更新时直接重试
+                    desFile = srcFile;
                 }
             }
 
