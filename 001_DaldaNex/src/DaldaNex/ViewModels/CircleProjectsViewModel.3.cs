@@ -33,9 +33,9 @@ namespace DaldaNex.ViewModels
 
         public void LoadInComeConfirmInfo()
         {
-            // Throws when ProjectContactNo is null because Trim runs first. A blank or
+            // A missing, blank or
             // whitespace-only number stops the load here.
-            this.IsContactNoNullOrEmpty = string.IsNullOrEmpty(this.SelectedItem.ProjectContactNo.Trim());
+            this.IsContactNoNullOrEmpty = string.IsNullOrWhiteSpace(this.SelectedItem.ProjectContactNo);
             if (this.IsContactNoNullOrEmpty) return;
             Task.Factory.StartNew(async () =>
            {
