@@ -253,9 +253,8 @@ namespace DaldaNex.ViewModels
                 {
                    
                     item.AuditStatus = statue;
-                    // The open detail is updated whenever the id is in the list, even if the
-                    // detail shows a different invitation.
-                    if (this.InviteAuditDetail != null)
+                    // The open detail is updated only when it shows the same invitation.
+                    if (this.InviteAuditDetail != null && this.InviteAuditDetail.InviteAuditId == inviteAuditId)
                     {
                         this.InviteAuditDetail.AuditStatus = statue;
                     }
