@@ -55,6 +55,8 @@ namespace DaldaNex
 
         public void Init(int curIndex, List<UserControl> uiList)
         {
+            currentIndex = curIndex;
+            allCount = uiList.Count;
             COUNT_PAGE = uiList.Count;
             foreach (UserControl ui in uiList)
             {
