@@ -344,12 +344,15 @@ namespace DaldaNex
                 // inserting the new control at slot index - 1. With the five placeholder frames
                 // from CreateDemoIcons, attachment 1 goes to slot 0 and a trailing placeholder is
                 // dropped, attachment 2 goes to slot 1, and so on. If the container is empty,
-                // RemoveAt(-1) throws, the empty catch swallows it, and nothing is added.
+                // RemoveAt(-1) throws, the catch logs it, and nothing is added.
                 this.attchedFilesContainer.Children.RemoveAt(num - 1);
 
                 this.attchedFilesContainer.Children.Insert(index - 1, imagecontrol);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Global.Log.Info("加载图片控件异常：" + ex.Message);
+            }
         }
         /// <summary>
         /// 加载语音控件
@@ -373,7 +376,10 @@ namespace DaldaNex
 
                 this.attchedFilesContainer.Children.Insert(index - 1, voicecontrol);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Global.Log.Info("加载语音控件异常：" + ex.Message);
+            }
         }
         /// <summary>
         /// 加载视频控件
@@ -395,7 +401,10 @@ namespace DaldaNex
 
                 this.attchedFilesContainer.Children.Insert(index - 1, videocontrol);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Global.Log.Info("加载视频控件异常：" + ex.Message);
+            }
         }
 
         private void load_Textcontrol(int index, string url, List<YwQuestionAttachment> attachments)
@@ -416,7 +425,10 @@ namespace DaldaNex
 
                 this.attchedFilesContainer.Children.Insert(index - 1, textcontrol);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Global.Log.Info("加载文本控件异常：" + ex.Message);
+            }
         }
 
         private void voicecontrol_ini(NormalVoiceUIControl voicecontrol, string url)
@@ -600,7 +612,8 @@ namespace DaldaNex
                 || Global.YwPageType == Global.ExpPageType.FirstPage || Global.YwPageType == Global.ExpPageType.FindExpert
                 ||!isEnableOperate)
             {
-                this.questionUpgrade.Visibility = Visibility.Collapsed;
+                this.questionUpgradeContainer.Visibility = Visibility.Collapsed;
+                this.spliter.Visibility = Visibility.Collapsed;
                 return;
             }
             else
