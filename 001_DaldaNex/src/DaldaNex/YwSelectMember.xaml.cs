@@ -350,11 +350,12 @@ namespace DaldaNex
                 }
 
                 int citycombox = branchCompanyCombox.SelectedIndex;
+                bool isdepartment = IsSelectedDepartment();
 
                 //发送报文
                 Task.Factory.StartNew(new Action(delegate ()
                 {
-                    this.YwQuestionOperate(list, IsSelectedDepartment(), citycombox);
+                    this.YwQuestionOperate(list, isdepartment, citycombox);
                 }));
 
                 // The selection is cleared as soon as the request is queued. The task works on its
@@ -413,7 +414,11 @@ namespace DaldaNex
                     result = Global.HttpClient.YwPubMedalOp(list,citycombox);
                     if(result.status != 0)
                     {
-                        MyMessageBox.Show(strTitle + "失败，" +result.desc, "", "");
+                        this.Dispatcher.BeginInvoke(new Action(delegate()
+                        {
+                            loadingControl.Visibility = Visibility.Collapsed;
+                            MyMessageBox.Show(strTitle + "失败，" +result.desc, "", "");
+                        }));
 
                         return;
                     }
