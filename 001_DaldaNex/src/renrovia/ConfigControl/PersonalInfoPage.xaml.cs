@@ -308,8 +308,10 @@ namespace DaldaNex.ConfigControl
                     MyMessageBox.Show ("修改密码失败，请联系系统管理员解决。", "", "");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Global.Log.Error("modify password of " + Helper.ConfigManager.CurrentUserName + " failed,the reason is:" + ex.Message.ToString());
+                MyMessageBox.Show ("修改密码失败，请联系系统管理员解决。", "", "");
             }
         }
     }
