@@ -140,6 +140,7 @@ namespace DaldaNex
             Global.CallManager.Stop1();
             Global.ConfigWindow = null;
             list.Items.Clear();
+            frame.Content = null;
             Global.MainWindow.Show();
             Global.MainWindow.Activate();
         }
