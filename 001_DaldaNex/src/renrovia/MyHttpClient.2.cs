@@ -58,7 +58,7 @@ namespace DaldaNex
                 if (jobj["isadmin"] != null)
                 {
                     string val = jobj["isadmin"].ToString();
-                    if (val == "true")
+                    if (string.Equals(val, "true", StringComparison.OrdinalIgnoreCase))
                     {
                         args.isAdmin = true;
                     }
