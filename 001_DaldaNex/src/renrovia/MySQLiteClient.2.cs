@@ -273,12 +273,29 @@ namespace DaldaNex
                                 {
                                     // Only a plain file name is joined to the folder, so a code
                                     // holding separators or other invalid characters cannot point
-                                    // the delete outside CompanyContactPath. An exception from
-                                    // File.Delete is not caught per line. It reaches the outer
-                                    // handler, which returns false and discards the uncommitted
-                                    // transaction.
+                                    // the delete outside CompanyContactPath. The company's cached
+                                    // connection, unless it is the one holding this transaction,
+                                    // is closed and dropped first. A failed delete is logged and
+                                    // the remaining lines are still processed.
+                                    lock (CompanyContactSQL.SyncRoot)
+                                    {
+                                        SQLiteConnection cached = CompanyContactSQL[info.EnterCode] as SQLiteConnection;
+                                        if (cached != null && !Object.ReferenceEquals(cached, sql))
+                                        {
+                                            CompanyContactSQL.Remove(info.EnterCode);
+                                            cached.Close();
+                                            cached.Dispose();
+                                        }
+                                    }
                                     string path = CompanyContactPath + "\\" + info.EnterCode + ".db3";
-                                    if (File.Exists(path)) File.Delete(path);
+                                    try
+                                    {
+                                        if (File.Exists(path)) File.Delete(path);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        Global.Log.Error("delete company file " + info.EnterCode + " failed,the reason is:" + ex.Message.ToString());
+                                    }
                                 }
                             }
                             //企业修改
