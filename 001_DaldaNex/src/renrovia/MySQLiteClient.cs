@@ -770,6 +770,10 @@ namespace DaldaNex
             CompanyContactPath = path1;
             try
             {
+                if (CompanyInfoSQL != null)
+                {
+                    CompanyInfoSQL.Close();
+                }
                 if (System.IO.Directory.Exists(path1))
                 {
                     System.IO.Directory.Delete(path1, true);
