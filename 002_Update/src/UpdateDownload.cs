@@ -169,6 +169,10 @@ namespace Update
             }
             catch (Exception ex)
             {
+                if (this.filestream != null)
+                {
+                    this.filestream.Close();
+                }
                 this.OnDownloadFinished(1, ex.Message.ToString());
             }
         }

@@ -87,6 +87,8 @@ namespace DaldaNex.Tests
 
             Assert.Equal(1, status);
             Assert.False(string.IsNullOrEmpty(msg));
+            // The failed download has closed its file, so nothing else holds it.
+            new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             File.Delete(file);
         }
 
