@@ -892,9 +892,8 @@ namespace DaldaNex.ViewModels
 
         public void LoadMarketAuditInfo()
         {
-            // Trim is applied before the empty test, so a contact number of spaces counts as empty
-            // and no lookup is made.
-            this.IsContactNoNullOrEmpty = string.IsNullOrEmpty(this.SelectedItem.ProjectContactNo.Trim());
+            // A missing, blank or whitespace-only contact number counts as empty and no lookup is made.
+            this.IsContactNoNullOrEmpty = string.IsNullOrWhiteSpace(this.SelectedItem.ProjectContactNo);
             if (this.IsContactNoNullOrEmpty)
                 return;
             Task.Factory.StartNew(async () =>
