@@ -1352,25 +1352,28 @@ namespace DaldaNex.Helper
         private static async Task DownloadGroupMessageZipData(string fileUrl, string filePath)
         {
             // FileMode.Create truncates any earlier download of the same name.
-            var fs = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
-            fs.Seek(0, SeekOrigin.Begin);
-            HttpWebRequest Myrq = WebRequest.Create(fileUrl) as HttpWebRequest;
-            Myrq.Method = "GET";
-            // The request and response are synchronous; only the body reads are awaited.
-            HttpWebResponse myrp = Myrq.GetResponse() as HttpWebResponse;
-            Stream st = myrp.GetResponseStream();
-            int byteRead = 0;
-            byte[] bytes = new byte[2048];
-            do
+            // The file is closed also when the request or a read throws.
+            using (var fs = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
             {
-                byteRead = await st.ReadAsync(bytes, 0, 2048);
-                if (byteRead > 0)
+                fs.Seek(0, SeekOrigin.Begin);
+                HttpWebRequest Myrq = WebRequest.Create(fileUrl) as HttpWebRequest;
+                Myrq.Method = "GET";
+                // The request and response are synchronous; only the body reads are awaited.
+                HttpWebResponse myrp = Myrq.GetResponse() as HttpWebResponse;
+                Stream st = myrp.GetResponseStream();
+                int byteRead = 0;
+                byte[] bytes = new byte[2048];
+                do
                 {
-                    fs.Write(bytes, 0, byteRead);
-                }
-            } while (byteRead > 0);
-            fs.Flush();
-            fs.Close();
+                    byteRead = await st.ReadAsync(bytes, 0, 2048);
+                    if (byteRead > 0)
+                    {
+                        fs.Write(bytes, 0, byteRead);
+                    }
+                } while (byteRead > 0);
+                fs.Flush();
+                fs.Close();
+            }
         }
 
         private static void ExtractGroupMessageZip(string zipPath, string extractPath)
