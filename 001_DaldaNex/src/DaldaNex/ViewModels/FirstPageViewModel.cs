@@ -323,11 +323,20 @@ namespace DaldaNex.ViewModels
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(localPath));
                 HttpWebRequest request = HttpWebRequestBase.CreateRequest(url, "GET");
-                using (WebResponse response = request.GetResponse())
-                using (Stream stream = response.GetResponseStream())
-                using (FileStream fs = new FileStream(localPath, FileMode.Create, FileAccess.Write))
+                try
                 {
-                    stream.CopyTo(fs);
+                    using (WebResponse response = request.GetResponse())
+                    using (Stream stream = response.GetResponseStream())
+                    using (FileStream fs = new FileStream(localPath, FileMode.Create, FileAccess.Write))
+                    {
+                        stream.CopyTo(fs);
+                    }
+                }
+                catch
+                {
+                    // A partly written file is removed so a later call downloads it again.
+                    File.Delete(localPath);
+                    throw;
                 }
             }
             return localPath;
