@@ -275,7 +275,7 @@ namespace DaldaNex.ViewModels
                 if (result.IsSuccess)
                 {
                     await this.LoadCircleDetailsContact(this.SelectedItem.CircleId);
-                    MyMessageBox.Show("办公电话修改成功！", "提示：", "");
+                    this.Dispatcher.BeginInvoke(new Action(() => MyMessageBox.Show("办公电话修改成功！", "提示：", "")));
                 }
             });
         }

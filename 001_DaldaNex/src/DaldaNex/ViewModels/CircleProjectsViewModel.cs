@@ -637,7 +637,7 @@ namespace DaldaNex.ViewModels
                     }
                     else
                     {
-                        MyMessageBox.Show(result.message, "", "");
+                        this.Dispatcher.BeginInvoke(new Action(() => MyMessageBox.Show(result.message, "", "")));
                         return;
                     }
                 }
