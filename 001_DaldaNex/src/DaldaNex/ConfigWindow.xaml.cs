@@ -48,6 +48,7 @@ namespace DaldaNex
                 this.Owner = Application.Current.MainWindow;
                 // Closing the login page also closes this window.
                 Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+                this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
             }
             catch (Exception ex)
             {

@@ -23,6 +23,7 @@ namespace DaldaNex {
 
             // Whenever Global.LoginPage raises CloseEvent, this dialog closes too.
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
 
             // If SysVersion matches neither edition, the XAML defaults stay: no border background,
             // no icon and unstyled buttons.

@@ -50,6 +50,7 @@ namespace DaldaNex
             InitializeComponent();
             Owner = System.Windows.Application.Current.MainWindow;
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         void LoginPage_CloseEvent()

@@ -18,6 +18,7 @@ namespace DaldaNex
         {
             InitializeComponent();
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         void LoginPage_CloseEvent()

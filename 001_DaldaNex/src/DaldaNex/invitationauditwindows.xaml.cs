@@ -76,11 +76,13 @@ namespace DaldaNex
             MouseLeave += InvitationAuditWindows_MouseLeave;
 
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         void InvitationAuditWindows_Loaded(object sender, RoutedEventArgs e)
         {
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         void LoginPage_CloseEvent()

@@ -63,6 +63,7 @@ namespace DaldaNex
             }
             // Closes this dialog whenever the login page raises its close event.
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         /// <summary>

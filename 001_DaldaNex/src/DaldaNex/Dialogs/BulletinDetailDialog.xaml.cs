@@ -33,6 +33,7 @@ namespace DaldaNex.Dialogs
             this.Unloaded += Self_Unloaded;
             // Subscribes to the login page's close event so this dialog closes with it.
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         void LoginPage_CloseEvent()

@@ -31,6 +31,7 @@ namespace DaldaNex.Dialogs
             this.Loaded += new RoutedEventHandler(BulletinPublishDialog_Loaded);
             //LOGIN页面关闭事件
             Global.LoginPage.CloseEvent += new CloseEventHandler(LoginPage_CloseEvent);
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= new CloseEventHandler(LoginPage_CloseEvent);
         }
 
         void BulletinPublishDialog_Loaded(object sender, RoutedEventArgs e)

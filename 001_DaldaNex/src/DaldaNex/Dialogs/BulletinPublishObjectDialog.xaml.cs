@@ -16,6 +16,7 @@ namespace DaldaNex.Dialogs
             this.Loaded += new RoutedEventHandler(Self_Loaded);
             //LOGIN页面关闭事件
             Global.LoginPage.CloseEvent += new CloseEventHandler(LoginPage_CloseEvent);
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= new CloseEventHandler(LoginPage_CloseEvent);
         }
 
         /// <summary>

@@ -77,6 +77,7 @@ namespace DaldaNex.Dialogs
 
             // The popup closes whenever the login page raises CloseEvent.
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         private void LoginPage_CloseEvent()

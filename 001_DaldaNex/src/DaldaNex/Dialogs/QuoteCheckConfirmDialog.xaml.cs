@@ -24,6 +24,7 @@ namespace DaldaNex.Dialogs
             InitializeComponent();
             this.Loaded += new RoutedEventHandler(Self_Loaded);
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         void LoginPage_CloseEvent()

@@ -14,6 +14,7 @@ namespace DaldaNex.Dialogs
 
             // The shade closes whenever the login page raises CloseEvent.
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         void LoginPage_CloseEvent()

@@ -28,6 +28,7 @@ namespace DaldaNex.Dialogs
             Unloaded += Self_Unloaded;
 
             Global.LoginPage.CloseEvent += LoginPage_CloseEvent;
+            this.Closed += (s, args) => Global.LoginPage.CloseEvent -= LoginPage_CloseEvent;
         }
 
         void LoginPage_CloseEvent()
