@@ -17,7 +17,7 @@ namespace DaldaNex
     // (csproj LeftOut). They read an IM client's message fields (from, sid, msgtype, subject,
     // chatsession, Body, chat, ...) that the XMPPClinet messages do not carry, or types that exist
     // nowhere in the program. The built receive path is Init -> OnReceiveMessage -> StartMonitor ->
-    // ChatMessageCallback (MyMessageHandler.3.cs).
+    // ChatMessageCallback (MyMessageHandler.ChatCallback.cs).
     public partial class MyMessageHandler
     {
         private async Task<bool> HandlerMessage(MessageEventArgs e)
