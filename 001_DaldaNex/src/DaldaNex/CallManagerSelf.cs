@@ -78,10 +78,10 @@ namespace DaldaNex {
         /// <summary>
         /// 停止播放
         /// </summary> 
-        public void Stop1()
+        public void StopPlayback()
         {
-            // Stop1 and Start1 only pause and resume playback. Recording keeps running and both
-            // devices stay open.
+            // StopPlayback and StartPlayback only pause and resume playback. Recording keeps running
+            // and both devices stay open.
             if (_playSound != null && _playSound.IsAlive)
             {
                 _playSound.Abort();
@@ -90,7 +90,7 @@ namespace DaldaNex {
         /// <summary>
         /// 播放
         /// </summary>
-        public void Start1()
+        public void StartPlayback()
         {
             _playSound = new Thread(new ThreadStart(PlaySound));
             _playSound.IsBackground = true;

@@ -146,7 +146,7 @@ namespace DaldaNex
         private void Window_Closing_1(object sender, System.ComponentModel.CancelEventArgs e)
         {
             Global.MyMediaPlayer.Stop();
-            Global.CallManager.Stop1();
+            Global.CallManager.StopPlayback();
             Global.ConfigWindow = null;
             // Clearing the items raises SelectionChanged with index -1, which only greys items and
             // navigates nowhere.

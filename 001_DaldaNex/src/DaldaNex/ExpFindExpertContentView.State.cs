@@ -35,7 +35,7 @@ namespace DaldaNex
         private bool isQuiting = false;
         private bool sms_send_mode = false;
         //表情双击计数
-        private int i = 0;
+        private int doubleClickCount = 0;
 
         private long totalCount = 0;
         public long TotalCount

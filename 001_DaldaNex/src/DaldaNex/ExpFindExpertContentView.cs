@@ -23,21 +23,21 @@ namespace DaldaNex
             // Each double-click event bumps the shared counter. Only every second event within 300
             // ms sends, so one emoticon is not sent twice by the paired events of a single
             // double-click.
-            ++ i;
+            ++ doubleClickCount;
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = new TimeSpan(0, 0, 0, 0, 300);
             // When the 300 ms tick fires before a second event arrives, the counter resets and the
             // next double-click starts counting from zero again.
             timer.Tick += (s, e1) => {
                 timer.IsEnabled = false;
-                i = 0;
+                doubleClickCount = 0;
             };
             timer.IsEnabled = true;
             // An even count means this is the second event inside the window. Disabling the timer
             // stops its tick from resetting the counter after the send.
-            if (i % 2 == 0) {
+            if (doubleClickCount % 2 == 0) {
                 timer.IsEnabled = false;
-                i = 0;
+                doubleClickCount = 0;
                 // Only a TextBlock source carries the emoticon text. A double-click anywhere else
                 // in the popup is ignored.
                 if (e.Source is TextBlock) {

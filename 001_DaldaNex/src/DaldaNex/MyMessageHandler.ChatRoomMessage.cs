@@ -165,14 +165,14 @@ namespace DaldaNex
                         string qid = messageArray.FirstOrDefault(it => it.Contains("qid=")) is string Firstqid && !string.IsNullOrEmpty(Firstqid) ? Firstqid.Trim().Substring(4, Firstqid.Trim().Length - 4) : "";
                         string sjd_id = messageArray.FirstOrDefault(it => it.Contains("sjd_id=")) is string Firstsjdid && !string.IsNullOrEmpty(Firstsjdid) ? Firstsjdid.Trim().Substring(7, Firstsjdid.Trim().Length - 7) : "";
                         string sjd_cr_user = messageArray.FirstOrDefault(it => it.Contains("sjd_cr_user=")) is string Firstuser && !string.IsNullOrEmpty(Firstuser) ? Firstuser.Trim().Substring(12, Firstuser.Trim().Length - 12) : "";
-                        string sjd_time = messageArray.FirstOrDefault(it => it.Contains("sjd_curr_status=")) is string sjd_curr_status && !string.IsNullOrEmpty(sjd_curr_status) ? sjd_curr_status.Trim().Substring(16, sjd_curr_status.Trim().Length - 16) : "";
+                        string sjd_status = messageArray.FirstOrDefault(it => it.Contains("sjd_curr_status=")) is string sjd_curr_status && !string.IsNullOrEmpty(sjd_curr_status) ? sjd_curr_status.Trim().Substring(16, sjd_curr_status.Trim().Length - 16) : "";
                         // The project record is built only when a subscriber exists, and its
                         // circle info takes the current status from "sjd_curr_status=".
                         if (this.ProjectMessageNotifyEvent != null)
                         {
                             DataModel.ProjectCircleRecord pr = new DataModel.ProjectCircleRecord();
                             pr.Description = text;
-                            pr.CircleInfo.Bus_Status = sjd_time;
+                            pr.CircleInfo.Bus_Status = sjd_status;
                             pr.CircleInfo.QuestionId = qid;
                             pr.CircleInfo.BusinessCreator = sjd_cr_user;
                             pr.CircleInfo.CircleName = circleName;

@@ -137,7 +137,7 @@ namespace DaldaNex
             // Setting Global.ConfigWindow to null makes the next open create a new window.
             // Clearing the list detaches the entries, and the main window is brought back.
             Global.MyMediaPlayer.Stop();
-            Global.CallManager.Stop1();
+            Global.CallManager.StopPlayback();
             Global.ConfigWindow = null;
             list.Items.Clear();
             frame.Content = null;

@@ -195,7 +195,7 @@ namespace DaldaNex
         /// <summary>
         /// 以 JSON POST args 到 path，返回接口的 status/message；失败时返回 null
         /// </summary>
-        public async Task<RequestResult> LifeCirclePostRequest2(string path, object args)
+        public async Task<RequestResult> LifeCirclePostRequest(string path, object args)
         {
             HTTPRequest request = CreateRequest(path, "POST");
             if (request == null)
@@ -210,7 +210,7 @@ namespace DaldaNex
             }
             catch (Exception ex)
             {
-                Global.Log.Error("LifeCirclePostRequest2 " + path + " reply is not json: " + ex.Message);
+                Global.Log.Error("LifeCirclePostRequest " + path + " reply is not json: " + ex.Message);
                 return null;
             }
         }

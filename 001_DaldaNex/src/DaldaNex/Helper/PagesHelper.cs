@@ -430,72 +430,72 @@ namespace DaldaNex.Helper
         public static void UpdateRecordUnreadCount(string account_name, MessageData data, XMPPClinet.MessageEventArgs e)
         {
 
-            string string1 = account_name;
+            string recordAccount = account_name;
             if (e.account == ConfigManager.CurrentUserName &&
                 !e.isChatroom)
             {
-                string1 = e.to;
+                recordAccount = e.to;
             }
 
             if (e.hasRead)
                 return;
 
-            PagesHelper.ExpAwaitHandleItemsView.UpdateMessageRecordUnRead(string1, 1);
-            PagesHelper.ExpAwaitFinishItemsView.UpdateMessageRecordUnRead(string1, 1);
-            PagesHelper.AskFinishedItemsView.UpdateMessageRecordUnRead(string1, 1);
-            if (string1 != PagesHelper.ExpShortWorkflowContentView.CurrentAccount)
-                PagesHelper.ExpShortWorkflowItemsView.UpdateMessageRecordUnRead(string1, 1);
+            PagesHelper.ExpAwaitHandleItemsView.UpdateMessageRecordUnRead(recordAccount, 1);
+            PagesHelper.ExpAwaitFinishItemsView.UpdateMessageRecordUnRead(recordAccount, 1);
+            PagesHelper.AskFinishedItemsView.UpdateMessageRecordUnRead(recordAccount, 1);
+            if (recordAccount != PagesHelper.ExpShortWorkflowContentView.CurrentAccount)
+                PagesHelper.ExpShortWorkflowItemsView.UpdateMessageRecordUnRead(recordAccount, 1);
 
 
-            DaldaNex.ViewModels.AskQuestionUnFinishedViewModel.Call.UpdateMessageRecordUnRead(string1, 1);
+            DaldaNex.ViewModels.AskQuestionUnFinishedViewModel.Call.UpdateMessageRecordUnRead(recordAccount, 1);
         }
 
         public static void UpdateShortProcessRecordUnreadCount(string account_name, MessageData data, XMPPClinet.MessageEventArgs e)
         {
-            string string1 = account_name;
+            string recordAccount = account_name;
             if (e.account == ConfigManager.CurrentUserName &&
                 !e.isChatroom)
             {
-                string1 = e.to;
+                recordAccount = e.to;
             }
 
             if (e.hasRead)
                 return;
 
-            PagesHelper.ExpShortWorkflowItemsView.UpdateMessageRecordUnRead(string1, 1);
+            PagesHelper.ExpShortWorkflowItemsView.UpdateMessageRecordUnRead(recordAccount, 1);
         }
 
         public static void UpdateFindExpertRecordUnreadCount(string account_name, MessageData data, XMPPClinet.MessageEventArgs e)
         {
-            string string1 = account_name;
+            string recordAccount = account_name;
             if (e.account == ConfigManager.CurrentUserName
                 && !e.isChatroom)
             {
-                string1 = e.to;
+                recordAccount = e.to;
             }
 
             if (e.hasRead)
                 return;
 
-            PagesHelper.ExpFindExpertItemsView.UpdateMessageRecordUnRead(string1, 1);
+            PagesHelper.ExpFindExpertItemsView.UpdateMessageRecordUnRead(recordAccount, 1);
         }
 
         public static void InsertMessageToChatBox(string account_name, MessageData data, XMPPClinet.MessageEventArgs e)
         {
-            string string1 = account_name;
+            string recordAccount = account_name;
             if (e.account == ConfigManager.CurrentUserName
                 && !e.isChatroom)
             {
-                string1 = e.to;
+                recordAccount = e.to;
             }
 
             if (PagesHelper.ExpAwaitHandleContentView != null)
             {
-                string string2 = PagesHelper.ExpAwaitHandleContentView.CurrentAccount;
+                string viewAccount = PagesHelper.ExpAwaitHandleContentView.CurrentAccount;
 
                 if (
-                    string2 == string1 ||
-                    (e.to == string2 && string1 == ConfigManager.CurrentUserName)
+                    viewAccount == recordAccount ||
+                    (e.to == viewAccount && recordAccount == ConfigManager.CurrentUserName)
                    )
                 {
                     if (PagesHelper.ExpAwaitHandleContentView != null &&
@@ -509,10 +509,10 @@ namespace DaldaNex.Helper
 
             if (PagesHelper.ExpAwaitAssignContentView != null)
             {
-                string string1_1 = PagesHelper.ExpAwaitAssignContentView.CurrentAccount;
+                string viewAccount = PagesHelper.ExpAwaitAssignContentView.CurrentAccount;
                 if (
-                    string1_1 == string1 ||
-                    (e.to == string1_1 && string1 == ConfigManager.CurrentUserName)
+                    viewAccount == recordAccount ||
+                    (e.to == viewAccount && recordAccount == ConfigManager.CurrentUserName)
                     )
                 {
                     if (PagesHelper.ExpAwaitAssignContentView.Questionid == data.QuestionId)
@@ -524,10 +524,10 @@ namespace DaldaNex.Helper
 
             if (PagesHelper.ExpAwaitFinishContentView != null)
             {
-                string string3 = PagesHelper.ExpAwaitFinishContentView.CurrentAccount;
+                string viewAccount = PagesHelper.ExpAwaitFinishContentView.CurrentAccount;
                 if (
-                    string3 == string1 ||
-                    (e.to == string3 && string1 == ConfigManager.CurrentUserName)
+                    viewAccount == recordAccount ||
+                    (e.to == viewAccount && recordAccount == ConfigManager.CurrentUserName)
                     )
                 {
                     if (PagesHelper.ExpAwaitFinishContentView.Questionid == data.QuestionId)
@@ -538,15 +538,15 @@ namespace DaldaNex.Helper
             }
 
 
-            DaldaNex.ViewModels.AskQuestionUnFinishedViewModel.Call.InsertChatMessage(string1, e.to, data);
+            DaldaNex.ViewModels.AskQuestionUnFinishedViewModel.Call.InsertChatMessage(recordAccount, e.to, data);
 
 
             if (PagesHelper.AskFinishedContentView != null)
             {
-                string string3 = PagesHelper.AskFinishedContentView.CurrentAccount;
+                string viewAccount = PagesHelper.AskFinishedContentView.CurrentAccount;
                 if (
-                     string3 == string1 ||
-                    (e.to == string3 && string1 == ConfigManager.CurrentUserName)
+                     viewAccount == recordAccount ||
+                    (e.to == viewAccount && recordAccount == ConfigManager.CurrentUserName)
                     )
                 {
                     if (PagesHelper.AskFinishedContentView.Questionid == data.QuestionId)
@@ -565,19 +565,19 @@ namespace DaldaNex.Helper
             {
                 return;
             }
-            string string1 = account_name;
+            string recordAccount = account_name;
             if (e.account == ConfigManager.CurrentUserName &&
                 !e.isChatroom)
             {
-                string1 = e.to;
+                recordAccount = e.to;
             }
 
             if (PagesHelper.ExpShortWorkflowContentView != null)
             {
-                string string4 = PagesHelper.ExpShortWorkflowContentView.CurrentAccount;
+                string viewAccount = PagesHelper.ExpShortWorkflowContentView.CurrentAccount;
                 if (
-                    string4 == string1 ||
-                    (e.to == string4 && string1 == ConfigManager.CurrentUserName)
+                    viewAccount == recordAccount ||
+                    (e.to == viewAccount && recordAccount == ConfigManager.CurrentUserName)
                     )
                 {
                     if (PagesHelper.ExpShortWorkflowContentView.Questionid == data.QuestionId)
@@ -593,20 +593,20 @@ namespace DaldaNex.Helper
 
         public static void InsertFindExpertMessageToChatBox(string account_name, MessageData data, XMPPClinet.MessageEventArgs e)
         {
-            string string1 = account_name;
+            string recordAccount = account_name;
             if (e.account == ConfigManager.CurrentUserName
                 && !e.isChatroom)
             {
-                string1 = e.to;
+                recordAccount = e.to;
             }
 
             if (PagesHelper.ExpFindExpertContentView != null)
             {
-                string string2 = PagesHelper.ExpFindExpertContentView.CurrentAccount;
+                string viewAccount = PagesHelper.ExpFindExpertContentView.CurrentAccount;
 
                 if (
-                    string2 == string1 ||
-                    (e.to == string2 && string1 == ConfigManager.CurrentUserName)
+                    viewAccount == recordAccount ||
+                    (e.to == viewAccount && recordAccount == ConfigManager.CurrentUserName)
                    )
                 {
                     PagesHelper.ExpFindExpertContentView.InsertMessage(data, false);

@@ -91,7 +91,7 @@ namespace DaldaNex.ViewModels
         public void LoadMyCheckedProjects(bool isChecked)
         {
             this.IsMyCheckedProjects = isChecked;
-            QueryProjectCircles2();
+            QueryProjectCircles();
         }
         public string IsApplyMaterial
         {

@@ -137,13 +137,13 @@ namespace DaldaNex.ViewModels
             Global.MessageHandler.ProjectCircleAddMemberEvent += OnProjectCircleMemberChanged;
             Global.MessageHandler.ProjectMessageNotifyEvent -= OnProjectCircleCreated;
             Global.MessageHandler.ProjectMessageNotifyEvent += OnProjectCircleCreated;
-            QueryProjectCircles2();
+            QueryProjectCircles();
         }
 
         /// <summary>
         /// 查询项目圈（IsMyCheckedProjects 时为我审核的项目），未读数取本地记录
         /// </summary>
-        public void QueryProjectCircles2()
+        public void QueryProjectCircles()
         {
             Task.Factory.StartNew(() =>
             {
@@ -271,7 +271,7 @@ namespace DaldaNex.ViewModels
         /// </summary>
         private void ReUploadCircleProjectFile()
         {
-            QueryProjectCircles2();
+            QueryProjectCircles();
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace DaldaNex.ViewModels
                 if (item == null)
                 {
                     // A circle not in the list is a newly created project circle.
-                    QueryProjectCircles2();
+                    QueryProjectCircles();
                     return;
                 }
                 if (record.ProjectStatus == "3" || record.ProjectStatus == "4")
@@ -352,7 +352,7 @@ namespace DaldaNex.ViewModels
 
         private void OnProjectCircleCreated(ProjectCircleRecord record)
         {
-            QueryProjectCircles2();
+            QueryProjectCircles();
         }
         #endregion
     }

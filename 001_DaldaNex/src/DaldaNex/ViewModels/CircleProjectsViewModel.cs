@@ -620,7 +620,7 @@ namespace DaldaNex.ViewModels
             {
                 //设置提交审核
                 var regParam = new { ProjectId = SelectedItem.CircleId };
-                RequestResult result = await HttpRequestHelper.Call.LifeCirclePostRequest2("/api/Bussiness/ReadyApprove", regParam);
+                RequestResult result = await HttpRequestHelper.Call.LifeCirclePostRequest("/api/Bussiness/ReadyApprove", regParam);
                 // A null result is dropped silently and the submit button is not reset.
                 if (result == null)
                     return;

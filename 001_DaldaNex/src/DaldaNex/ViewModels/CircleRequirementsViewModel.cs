@@ -231,7 +231,7 @@ namespace DaldaNex.ViewModels
                     MyMessageBox.Show(created ? "项目创建成功" : "项目创建失败");
                 }));
                 if (created)
-                    CircleProjectsViewModel.Call.QueryProjectCircles2();
+                    CircleProjectsViewModel.Call.QueryProjectCircles();
             });
         }
         #endregion
