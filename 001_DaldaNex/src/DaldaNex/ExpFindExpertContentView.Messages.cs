@@ -163,8 +163,7 @@ namespace DaldaNex
 
                             // HasRead is final. A later status report never downgrades a message
                             // that has already been read.
-                            bool flag2 = messageData.Status != MessageData.SendStatus.HasRead;
-                            if (flag2)
+                            if (messageData.Status != MessageData.SendStatus.HasRead)
                             {
                                 messageData.Status = Status;
                                 messageData.StatusDescribe = desc;
@@ -402,8 +401,7 @@ namespace DaldaNex
                 this.input.Focus();
                 // Input that is empty or only whitespace is not sent. A brief popup is shown
                 // instead.
-                bool flag2 = string.IsNullOrEmpty(_InputText.Trim());
-                if (flag2)
+                if (string.IsNullOrEmpty(_InputText.Trim()))
                 {
                     this.popup.IsOpen = true;
                     this.PopupClose();
@@ -458,8 +456,7 @@ namespace DaldaNex
                         sMessageCenterRecord.AccountType = 1;
                     }
                     Global.SQLiteClient.UpdateMessageCenterRecord(sMessageCenterRecord, false);
-                    bool flag3 = PagesHelper.ExpFindExpertItemsView != null;
-                    if (flag3)
+                    if (PagesHelper.ExpFindExpertItemsView != null)
                     {
                         await PagesHelper.ExpFindExpertItemsView.AddNewMessageRecord(sMessageCenterRecord);
                     }

@@ -80,12 +80,12 @@ namespace DaldaNex.BaseClass
                 Global.Log.Error("创建通讯录目录失败 1:" + ex.Message.ToString());
                 return;
             }
-            string text = resourceDir + "CompanyContact\\";
+            string contactFolder = resourceDir + "CompanyContact\\";
             try
             {
-                if (!Directory.Exists(text))
+                if (!Directory.Exists(contactFolder))
                 {
-                    Directory.CreateDirectory(text);
+                    Directory.CreateDirectory(contactFolder);
                 }
             }
             catch (Exception ex)
@@ -94,12 +94,12 @@ namespace DaldaNex.BaseClass
                 Global.Log.Error("创建通讯录目录失败 2:" + ex.Message.ToString());
                 return;
             }
-            string text2 = text + ConfigManager.CurrentUserName;
+            string userFolder = contactFolder + ConfigManager.CurrentUserName;
             try
             {
-                if (!Directory.Exists(text2))
+                if (!Directory.Exists(userFolder))
                 {
-                    Directory.CreateDirectory(text2);
+                    Directory.CreateDirectory(userFolder);
                 }
             }
             catch (Exception ex)
@@ -108,7 +108,7 @@ namespace DaldaNex.BaseClass
                 Global.Log.Error("创建通讯录目录失败 3:" + ex.Message.ToString());
                 return;
             }
-            dbFolderPath = text2;
+            dbFolderPath = userFolder;
             try
             {
                 CreateDatabase(dbFolderPath, enterpriseCode);
@@ -330,9 +330,8 @@ namespace DaldaNex.BaseClass
             {
                 Global.Log.Error("query the contact with mobile " + mobile + " in person failed,the reason is:" + ex.Message.ToString());
             }
-            Person result2 = result;
             connect = null;
-            return result2;
+            return result;
         }
 
         public async Task<string> QueryPersonsName(string mobile)
@@ -1096,14 +1095,14 @@ namespace DaldaNex.BaseClass
             HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
             Stream responseStream = httpWebResponse.GetResponseStream();
             long contentLength = httpWebResponse.ContentLength;
-            long num = 0L;
+            long reportedPercent = 0L;
             // For example, 1,000,000 bytes with totalPercent 5 gives one progress step every
             // 200,000 bytes, reported as values 1 through 5.
-            long num2 = contentLength / totalPercent;
+            long bytesPerPercent = contentLength / totalPercent;
             byte[] buffer = new byte[10485760];
             MemoryStream memoryStream = new MemoryStream();
             int count = 0;
-            long num3 = 0L;
+            long readBytes = 0L;
             while (true)
             {
                 count = responseStream.Read(buffer, 0, buffer.Length);
@@ -1111,17 +1110,17 @@ namespace DaldaNex.BaseClass
                 {
                     break;
                 }
-                num3 += count;
+                readBytes += count;
                 memoryStream.Write(buffer, 0, count);
-                if (num2 <= 0)
+                if (bytesPerPercent <= 0)
                 {
                     continue;
                 }
-                long num4 = num3 / num2;
-                if (num4 > 0 && num4 != num)
+                long percent = readBytes / bytesPerPercent;
+                if (percent > 0 && percent != reportedPercent)
                 {
-                    num = num4;
-                    DownloadTask_DownLoadProgressEvent(null, (int)num4);
+                    reportedPercent = percent;
+                    DownloadTask_DownLoadProgressEvent(null, (int)percent);
                 }
             }
             byte[] bytes = memoryStream.ToArray();
@@ -1198,8 +1197,8 @@ namespace DaldaNex.BaseClass
                             }
                             if (data["type"] != null)
                             {
-                                int num2 = int.Parse(data["type"].ToString());
-                                switch (num2)
+                                int type = int.Parse(data["type"].ToString());
+                                switch (type)
                                 {
                                     case 1:
                                         DepartmentHelper.HandleDepartmentInfo(data, operateList, operate);
@@ -1296,48 +1295,47 @@ namespace DaldaNex.BaseClass
         /// </summary>
         public void RequestUpdateExpertExtraInfo(string mobile, List<Person> persons)
         {
-            _ = string.Empty;
-            string text = string.Empty;
-            string ywEnterCode = Global.Ywtoken;
+            string status = string.Empty;
+            string token = Global.Ywtoken;
             try
             {
                 string urlQueryGlobalOrigization = ECUrl.Invoke.UrlQueryGlobalOrigization;
-                JObject jObject = new JObject();
-                jObject.Add("token", ywEnterCode);
-                jObject.Add("phone_no", ConfigManager.CurrentUserName);
-                jObject.Add("user_id", mobile);
-                string s = jObject.ToString();
-                string text2 = YwGetHttpResponse(urlQueryGlobalOrigization, s, false);
-                JObject jObject2 = JObject.Parse(text2);
-                if (jObject2["status"] != null)
+                JObject request = new JObject();
+                request.Add("token", token);
+                request.Add("phone_no", ConfigManager.CurrentUserName);
+                request.Add("user_id", mobile);
+                string requestText = request.ToString();
+                string replyText = YwGetHttpResponse(urlQueryGlobalOrigization, requestText, false);
+                JObject reply = JObject.Parse(replyText);
+                if (reply["status"] != null)
                 {
-                    text = jObject2["status"].ToString();
+                    status = reply["status"].ToString();
                 }
-                if (int.Parse(text) != 0)
+                if (int.Parse(status) != 0)
                 {
                     return;
                 }
-                if (jObject2["experts"] != null)
+                if (reply["experts"] != null)
                 {
-                    JArray jArray = JArray.Parse(jObject2["experts"].ToString());
+                    JArray jArray = JArray.Parse(reply["experts"].ToString());
                     for (int i = 0; i < jArray.Count; i++)
                     {
-                        JObject jObject3 = JObject.Parse(jArray[i].ToString());
+                        JObject expert = JObject.Parse(jArray[i].ToString());
                         Person person = null;
-                        if (jObject3["PHONE_NO"] != null)
+                        if (expert["PHONE_NO"] != null)
                         {
-                            string phone = jObject3["PHONE_NO"].ToString();
+                            string phone = expert["PHONE_NO"].ToString();
                             person = persons.FirstOrDefault((Person it) => it.Mobile == phone);
                         }
                         if (person != null)
                         {
-                            if (jObject3["ICR"] != null)
+                            if (expert["ICR"] != null)
                             {
-                                person.StarLevel = jObject3["ICR"].ToString();
+                                person.StarLevel = expert["ICR"].ToString();
                             }
-                            if (jObject3["IS_DEPT_INTERFACE"] != null)
+                            if (expert["IS_DEPT_INTERFACE"] != null)
                             {
-                                person.IsInterface = jObject3["IS_DEPT_INTERFACE"].ToString();
+                                person.IsInterface = expert["IS_DEPT_INTERFACE"].ToString();
                             }
                         }
                     }

@@ -284,7 +284,7 @@ namespace DaldaNex.ViewModels
         /// <returns></returns>
         public async Task LoadProjectDetails()
         {
-            var task = Task.Factory.StartNew(() =>
+            await Task.Factory.StartNew(() =>
             {
                 // SelectedItem is read on the worker thread, so changing the selection during the
                 // call can load details for a different item than the one the user chose.
@@ -295,8 +295,6 @@ namespace DaldaNex.ViewModels
                     AskBusinessViewModel.Call.BusinessDetail = detail;
                 }));
             });
-
-            await task;
         }
     }
 }
