@@ -12,14 +12,6 @@ using Newtonsoft.Json;
 namespace DaldaNex
 {
     /// <summary>
-    /// 应答状态，数值同 HTTP 状态码
-    /// </summary>
-    public enum HTTPStatusCode
-    {
-        OK = 200,
-    }
-
-    /// <summary>
     /// 项目圈接口（ConfigManager.PnRoot）的一个请求
     /// </summary>
     public class HTTPRequest
@@ -52,7 +44,7 @@ namespace DaldaNex
 
     public class HTTPResponse
     {
-        public HTTPStatusCode HttpStatusCode { get; set; }
+        public HttpStatusCode HttpStatusCode { get; set; }
         public string Content { get; set; }
     }
 
@@ -140,7 +132,7 @@ namespace DaldaNex
 
         private static void ReadResponse(HttpWebResponse webResponse, HTTPResponse response)
         {
-            response.HttpStatusCode = (HTTPStatusCode)(int)webResponse.StatusCode;
+            response.HttpStatusCode = webResponse.StatusCode;
             using (StreamReader reader = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8))
             {
                 response.Content = reader.ReadToEnd();
@@ -177,7 +169,7 @@ namespace DaldaNex
             if (request == null)
                 return default(T);
             var response = await SendRequestAsync(request, null).ConfigureAwait(false);
-            if (response.HttpStatusCode != HTTPStatusCode.OK || string.IsNullOrEmpty(response.Content))
+            if (response.HttpStatusCode != HttpStatusCode.OK || string.IsNullOrEmpty(response.Content))
                 return default(T);
             try
             {
@@ -202,7 +194,7 @@ namespace DaldaNex
                 return null;
             request.Body = JsonConvert.SerializeObject(args);
             var response = await SendRequestAsync(request, null).ConfigureAwait(false);
-            if (response.HttpStatusCode != HTTPStatusCode.OK || string.IsNullOrEmpty(response.Content))
+            if (response.HttpStatusCode != HttpStatusCode.OK || string.IsNullOrEmpty(response.Content))
                 return null;
             try
             {

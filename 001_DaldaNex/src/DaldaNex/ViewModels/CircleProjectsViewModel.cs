@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
@@ -273,7 +274,7 @@ namespace DaldaNex.ViewModels
                 request.UserInfo = urlString;
 
                 var httpResp = await httpRequest.SendRequestAsync(request, CallBackNone);
-                if (httpResp.HttpStatusCode != HTTPStatusCode.OK)
+                if (httpResp.HttpStatusCode != HttpStatusCode.OK)
                 {
                     return;
                 }
