@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using ActionCallback = System.Action;
 
 namespace Update
 {
@@ -81,7 +80,7 @@ namespace Update
             {
                 if (status == 0)
                 {
-                    Dispatcher.BeginInvoke(new ActionCallback(() => { Hide(); }));
+                    Dispatcher.BeginInvoke(new Action(() => { Hide(); }));
                     if (isForceUpdate)
                     {
                         UnInstalleAsk();
@@ -93,9 +92,9 @@ namespace Update
                 {
                     if (status != 2)
                     {
-                        Dispatcher.BeginInvoke(new ActionCallback(() => { MessageBox.Show(err + "\n系统自动升级失败。请联系系统管理员，或右键点击托盘图标（右下角易问图标），在“关于”菜单中打开安装网址，重新下载并安装易问系统。", "错误", MessageBoxButton.OK); }));
+                        Dispatcher.BeginInvoke(new Action(() => { MessageBox.Show(err + "\n系统自动升级失败。请联系系统管理员，或右键点击托盘图标（右下角易问图标），在“关于”菜单中打开安装网址，重新下载并安装易问系统。", "错误", MessageBoxButton.OK); }));
                     }
-                    Dispatcher.BeginInvoke(new ActionCallback(() => { this.Close(); }));
+                    Dispatcher.BeginInvoke(new Action(() => { this.Close(); }));
                 }
             }
             catch (Exception exception)
@@ -108,7 +107,7 @@ namespace Update
         {
             try
             {
-                Dispatcher.BeginInvoke(new ActionCallback(() =>
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
                     this.progress.Value = value;
                     var percentStr = (value * 100).ToString();
@@ -146,7 +145,7 @@ namespace Update
                 {
                     installPath = installPath.Substring(0, index);
                 }
-                Dispatcher.BeginInvoke(new ActionCallback(() =>
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
                     tip.Text = "正在卸载程序，请稍后";
                 }));
@@ -195,7 +194,7 @@ namespace Update
                 }
             }
 
-            Dispatcher.BeginInvoke(new ActionCallback(() => { Close(); }));
+            Dispatcher.BeginInvoke(new Action(() => { Close(); }));
         }
 
         public static void DeleteTempFolder(string path)
