@@ -349,11 +349,11 @@ namespace DaldaNex.Controls
                     try
                     {
                         LinkTextUIControl linkText = new LinkTextUIControl();
-                        // A bare "&" makes XDocument.Parse throw, so it is replaced with a space
-                        // first. This also rewrites the stored MessageContent, which the text box
-                        // below is bound to.
-                        Message.MessageContent = Message.MessageContent.Replace("&", " ");
-                        XDocument doc = XDocument.Parse(Message.MessageContent);
+                        // A bare "&" makes XDocument.Parse throw, so it is escaped first, while
+                        // entities already escaped stay as they are. The stored MessageContent is
+                        // left unchanged.
+                        string xml = System.Text.RegularExpressions.Regex.Replace(Message.MessageContent, "&(?!(amp|lt|gt|quot|apos|#[0-9]+|#x[0-9a-fA-F]+);)", "&amp;");
+                        XDocument doc = XDocument.Parse(xml);
                         XElement rot = doc.Root;
 
                         // The root must carry an href attribute. Otherwise the exception is
@@ -688,8 +688,9 @@ namespace DaldaNex.Controls
                     return;
                 }
                 // Unknown makes the next CheckSendStatus keep polling until a fresh status
-                // arrives. Through OnSendStatusChanged it also clears the retry icon.
-                data.Status = MessageData.SendStatus.Unknown;
+                // arrives. Through OnSendStatusChanged it also clears the retry icon, so it is set
+                // on the UI thread.
+                this.Dispatcher.Invoke(new Action(() => data.Status = MessageData.SendStatus.Unknown));
                 // A picture whose content has at most one non-empty part has no fileid list yet.
                 // Its image control re-uploads it itself instead of going through RetrySend. The
                 // control is expected to be the first child of contentGrid. Any other child type
@@ -700,11 +701,14 @@ namespace DaldaNex.Controls
                     string[] attribute = data.MessageContent.Split(rFlag, StringSplitOptions.RemoveEmptyEntries);
                     if (attribute.Length <= 1)
                     {
-                        NormalImageUIControl imageControl = this.contentGrid.Children[0] as NormalImageUIControl;
-                        if (imageControl != null)
+                        this.Dispatcher.Invoke(new Action(() =>
                         {
-                            imageControl.ReUpload();
-                        }
+                            NormalImageUIControl imageControl = this.contentGrid.Children[0] as NormalImageUIControl;
+                            if (imageControl != null)
+                            {
+                                imageControl.ReUpload();
+                            }
+                        }));
                         Task.Factory.StartNew(new Action(() =>
                             {
                                 CheckSendStatus(data);
