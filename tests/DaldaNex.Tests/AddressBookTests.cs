@@ -19,10 +19,12 @@ namespace DaldaNex.Tests
         static string Person(string op, string emp, string name, string mobile) =>
             Line(2, op, $"\"empid\":\"{emp}\",\"name\":\"{name}\",\"sex\":1,\"mobile\":\"{mobile}\",\"empseq\":\"1\",\"isexpert\":\"N\"");
         static string Link(string op, string emp, string dept) => Line(4, op, $"\"empid\":\"{emp}\",\"deptid\":\"{dept}\"");
+        static string Group(string op, string id, string name) =>
+            Line(3, op, $"\"vgroudid\":\"{id}\",\"name\":\"{name}\",\"vgroudseq\":\"1\",\"parentid\":\"0\",\"sub_type\":\"1001\"");
 
         static readonly string Full = Dept("a", "d1", "Sales") + Dept("a", "d2", "Support")
             + Person("a", "e1", "Li", "13900000001") + Person("a", "e2", "Wang", "13900000002")
-            + Link("a", "e1", "d1") + Link("a", "e2", "d2");
+            + Link("a", "e1", "d1") + Link("a", "e2", "d2") + Group("a", "g1", "Team");
 
         static string Reply(string nowtime, string filedir, string filezipdir) =>
             $"{{\"status\":0,\"version\":\"20\",\"nowtime\":\"{nowtime}\",\"sendnum\":6,\"filedir\":\"{filedir}\",\"filezipdir\":\"{filezipdir}\",\"filesize\":512}}";
@@ -65,7 +67,7 @@ namespace DaldaNex.Tests
             string zip = Zip();
             string delta = Person("m", "e1", "Li Lei", "13900000001") + Dept("m", "d2", "Service")
                 + Person("a", "e3", "Zhao", "13900000003") + Link("a", "e3", "d1")
-                + Person("d", "e2", "", "") + Link("d", "e2", "d2");
+                + Person("d", "e2", "", "") + Link("d", "e2", "d2") + Group("a", "g1", "Team B");
             using (var http = Serve((h, path) => path.Contains("lasttime=0&")
                 ? Reply("t1", "", h.Url + zip + "|") : Reply("t2", h.Url + "/f/delta.txt", ""), delta))
             {
@@ -85,6 +87,8 @@ namespace DaldaNex.Tests
             Assert.Equal(new[] { "Sales", "Service" }, AddressbookManager.Call.QueryDepartmentsInfoByParentID("0").Select(d => d.Name).OrderBy(n => n));
             Assert.Equal(new[] { "Li Lei", "Zhao" }, (await AddressbookManager.Call.QueryPersonsInfoByParentID(Global.YwEnterCode, "0")).Select(p => p.Name).OrderBy(n => n));
             Assert.Equal("t2", ConfigManager.LastCompanyContactUpdateTime);
+            // A second add of a group replaces its row.
+            Assert.Equal(new[] { "Team B" }, AddressbookManager.Call.QueryAllVirtualGroups(true).Select(g => g.GroupName));
         }
 
         [Fact]

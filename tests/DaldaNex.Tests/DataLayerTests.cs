@@ -195,6 +195,21 @@ namespace DaldaNex.Tests
         }
 
         [Fact]
+        public async Task Organisation_list_is_read_back_with_every_group_and_the_default()
+        {
+            var c = await Open();
+            var orgs = new YwContactOrgList { defaultgrpid = "g2" };
+            foreach (var g in new[] { "g1", "g2" })
+                orgs.org_list.Add(new YwContactOrgListDetail { local_group = g, experts = { new Expert { PHONE_NO = "139" + g } } });
+            Assert.True(await c.YwUpdateOrgList("13800000001", orgs));
+
+            var got = c.YwGetOrgList("13800000001");
+            Assert.Equal(new[] { "g1", "g2" }, got.org_list.Select(o => o.local_group));
+            Assert.Equal("g2", got.defaultgrpid);
+            Assert.Equal(new[] { "139g1" }, got.org_list[0].experts.Select(e => e.PHONE_NO));
+        }
+
+        [Fact]
         public async Task Question_detail_is_cached_once_with_its_attachments_in_order()
         {
             var c = await Open();

@@ -332,7 +332,7 @@ namespace DaldaNex
         }
 
         /// <summary>
-        /// This rebuilds the organisation list from defaultinfo, one entry per row with a non-empty
+        /// This rebuilds the organisation list from OrgList, one entry per row with a non-empty
         /// localcode, each carrying that code's experts, departments and subjects. An empty table
         /// gives an empty list, and a failure gives null.
         /// </summary>
@@ -356,7 +356,7 @@ namespace DaldaNex
                 // Both values live outside the loop, so a NULL in either column keeps the previous
                 // row's value instead of resetting it.
                 bool defaultgrp = false;
-                command.CommandText = "select localcode, isdefault from defaultinfo;";
+                command.CommandText = "select localcode, defaultgrp from OrgList;";
                 SQLiteDataReader sqlr = command.ExecuteReader();
                 while (sqlr.Read())
                 {

@@ -20,7 +20,7 @@ namespace DaldaNex.Database
                 SQLiteCommand command = new SQLiteCommand(conn);
                 // All columns except the key are text, so GroupSeq sorts as a string, e.g. "10"
                 // before "9".
-                command.CommandText = "Create Table IF NOT EXISTS VirtualGroup(ID INTEGER PRIMARY KEY AUTOINCREMENT,EnterCode varchar(256) NOT NULL,GroupId varchar(512),GroupName varchar(256),GroupSeq varchar(256),ParentId varchar(256),SubType varchar(256));";
+                command.CommandText = "Create Table IF NOT EXISTS VirtualGroup(ID INTEGER PRIMARY KEY AUTOINCREMENT,EnterCode varchar(256) NOT NULL,GroupId varchar(512),GroupName varchar(256),GroupSeq varchar(256),ParentId varchar(256),SubType varchar(256),UNIQUE(EnterCode,GroupId));";
                 command.ExecuteNonQuery();
             }
             catch (Exception e)
@@ -162,9 +162,8 @@ namespace DaldaNex.Database
 
             try
             {
-                // "replace into" keys on the AUTOINCREMENT ID only, so without a unique index on
-                // EnterCode and GroupId an add of an existing group inserts a second row instead
-                // of overwriting it.
+                // "replace into" meets the table's UNIQUE(EnterCode,GroupId), so an add of an
+                // existing group overwrites its row.
                 cmd.CommandText = "replace into VirtualGroup (EnterCode,GroupId,GroupName,GroupSeq,ParentId,SubType) Values(@EnterCode,@GroupId,@GroupName,@GroupSeq,@ParentId,@SubType)";
 
                 // Parameters are added to the caller's command without clearing it first, so a
