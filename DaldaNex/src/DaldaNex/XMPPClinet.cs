@@ -393,6 +393,7 @@ namespace DaldaNex
             }
             catch(Exception ex)
             {
+                IsOperating = false;
                 Global.Log.Error("连接IM服务器异常：" + ex.Message.ToString());
             }
         }

@@ -553,7 +553,7 @@ namespace DaldaNex
 
         /// <summary>
         /// Connects only when offline and no open or close is in progress. _isOperating is cleared
-        /// by the login, error, auth error and close callbacks.
+        /// by the login, error, auth error and close callbacks, or here when opening throws.
         /// </summary>
         public void Connect(string username, string password, string resource)
         {
@@ -604,6 +604,7 @@ namespace DaldaNex
             }
             catch (Exception ex)
             {
+                _isOperating = false;
                 Global.Log.Error("连接IM服务器异常：" + ex.Message.ToString());
             }
         }
