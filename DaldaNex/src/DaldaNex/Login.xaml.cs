@@ -308,6 +308,8 @@ namespace DaldaNex
                     catch (Exception ex)
                     {
                         Global.Log.Error("RequestLogin failed,the reason is:" + ex.Message.ToString());
+                        CancelLogin();
+                        tip.Text = "登录异常，请联系管理员解决！";
                     }
                 }
                 else

@@ -475,7 +475,7 @@ namespace DaldaNex
                     PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;
                     break;
                 case Global.ExpPageType.AwaitTaken:
-                    PagesHelper.ExpAwaitTakenItemsView.list.SelectedIndex = -1;
+                    PagesHelper.ExpAwaitFinishItemsView.list.SelectedIndex = -1;
                     PagesHelper.ExpAwaitAssignItemsView.list.SelectedIndex = -1;
                     PagesHelper.ExpAwaitHandleItemsView.list.SelectedIndex = -1;
                     PagesHelper.ExpShortWorkflowItemsView.list.SelectedIndex = -1;
@@ -486,7 +486,7 @@ namespace DaldaNex
                     PagesHelper.ExpAwaitFinishContentView.CurrentAccount = String.Empty;
                     PagesHelper.ExpShortWorkflowContentView.CurrentAccount = String.Empty;
                     PagesHelper.ExpFindExpertContentView.CurrentAccount = String.Empty;
-                    PagesHelper.ExpAwaitTakenContentView.Questionid = String.Empty;
+                    PagesHelper.ExpAwaitFinishContentView.Questionid = String.Empty;
                     PagesHelper.ExpAwaitAssignContentView.Questionid = String.Empty;
                     PagesHelper.ExpAwaitHandleContentView.Questionid = String.Empty;
                     PagesHelper.ExpShortWorkflowContentView.Questionid = String.Empty;

@@ -1099,7 +1099,8 @@ namespace DaldaNex
         public void TaskBarFlash()
         {
             // Whether to flash depends on the alert source and the user's shutdown settings.
-            // "yiwen_1" and "yiwen_0" accounts treat "state=1" messages apart from the rest.
+            // "yiwen_1" and "yiwen_0" accounts tell "state=1" messages (new orders), other
+            // messages with a state (system messages) and messages without one (chat) apart.
             // "yw_2" chatroom alerts and invite or kick messages have their own switches. Alerts
             // that are not suppressed pass 3 to WindowExtensions.FlashWindow on the UI thread.
             if (Global.AlertAccount.StartsWith("yiwen_1"))
@@ -1109,7 +1110,7 @@ namespace DaldaNex
                     if (ConfigManager.IsQuestion_ShutdownNewOrderMessage)
                         return;
                 }
-                else if (!Global.AlertMessage.Contains("state=1"))
+                else if (Global.AlertMessage.Contains("state"))
                 {
                     if (ConfigManager.IsQuestion_ShutdownSystemMessage)
                         return;
@@ -1127,7 +1128,7 @@ namespace DaldaNex
                     if (ConfigManager.IsShortProcess_ShutdownNewOrderMessage)
                         return;
                 }
-                else if (!Global.AlertMessage.Contains("state=1"))
+                else if (Global.AlertMessage.Contains("state"))
                 {
                     if (ConfigManager.IsShortProcess_ShutdownSystemMessage)
                         return;

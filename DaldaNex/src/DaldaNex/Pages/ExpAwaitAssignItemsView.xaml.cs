@@ -844,7 +844,7 @@ namespace DaldaNex.Pages
                         {
                             // After a search the refresh icon gives way to the cancel button,
                             // which reloads the full list.
-                            refresh.Visibility = Visibility.Hidden;
+                            refresh.Visibility = Visibility.Collapsed;
                             IB_Cancle.Visibility = Visibility.Visible;
                         }));
                     });
