@@ -42,11 +42,11 @@ namespace DaldaNex
                     }
                     if (!string.IsNullOrEmpty(value[1].ToString())) //已接单
                     {
-                        state = "待处理";
+                        state = "处理中";
                     }
                     else //已分配未接单
                     {
-                        state = "处理中";
+                        state = "待处理";
                     }
                 }
                 else if (realState == 2) //待结案

@@ -166,9 +166,9 @@ namespace DaldaNex
                     {
                         unameToDismis = unameToDismis + "@" + Global.XMPPClient.IM_Server;
                     }
-                    // Sends the current conversation as the room, not roomjid; the two are the
-                    // same only while the room is still open.
-                    await Global.HttpClient.RemoveMemberFromChatroom(CurrentAccount, ConfigManager.CurrentUserName, unameToDismis);
+                    // Sends roomjid, the room the local cleanup below is for, even when another
+                    // conversation is open by now.
+                    await Global.HttpClient.RemoveMemberFromChatroom(roomjid, ConfigManager.CurrentUserName, unameToDismis);
 
 
                     // Cleared once the quit request completes, before the local cleanup is queued

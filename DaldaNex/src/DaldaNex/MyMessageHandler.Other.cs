@@ -998,7 +998,7 @@ namespace DaldaNex
                         {
                             // A false result from the operation check means the change does not
                             // concern this user or is older than login, and nothing is shown.
-                            if (CheckHandlerYwMessageOpType(sendTime, record, state, operateType, copyto, fromid) == false)
+                            if (CheckHandlerYwMessageOpType(sendTime, msgItem, state, operateType, copyto, fromid) == false)
                                 return false;
                             if (string.IsNullOrEmpty(data.MessageContent))
                             {

@@ -37,13 +37,12 @@ namespace DaldaNex.ViewModels
                 return;
             }
            
-            // Only the digits are kept, so input such as "85 分" yields "85"; a value that fails to
-            // parse stays 0 and passes the range check.
+            // Only the digits are kept, so input such as "85 分" yields "85"; input with no digits
+            // fails to parse and is rejected with the out-of-range scores.
             string strScore = UtilityHelper.GetNumberFromStr(item.FeedbackScore);
 
             int scoreInt = 0;
-            int.TryParse(strScore, out scoreInt);
-            if (scoreInt < 0 || scoreInt > 100)
+            if (!int.TryParse(strScore, out scoreInt) || scoreInt < 0 || scoreInt > 100)
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {

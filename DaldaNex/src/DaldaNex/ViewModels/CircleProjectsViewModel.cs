@@ -429,11 +429,11 @@ namespace DaldaNex.ViewModels
         {
             if (record == null || record.Attachments == null)
                 return;
-            // The collection is cleared on the worker thread before cached files are added back
-            // through the dispatcher.
+            // The bound collection is cleared through the dispatcher, as the cached files are
+            // added back.
             Task.Factory.StartNew(() =>
             {
-                record.AttachmentCollection.Clear();
+                Dispatcher.Invoke(new Action(() => record.AttachmentCollection.Clear()));
                 foreach (var file in record.Attachments)
                 {
                     // The local file name is the part of the URL after its last "/"; two URLs
