@@ -23,6 +23,14 @@ namespace DaldaNex.Tests
             return Global.SQLiteClient;
         }
 
+        // The next session: a new client on the same files.
+        static async Task<MySQLiteClient> Reopen()
+        {
+            Global.SQLiteClient = new MySQLiteClient();
+            Assert.True(await Global.SQLiteClient.InitDB());
+            return Global.SQLiteClient;
+        }
+
         static MessageData Msg(string id, string text, string time, string sender = "13800000002", string name = "Li")
         {
             return new MessageData
@@ -195,7 +203,7 @@ namespace DaldaNex.Tests
         }
 
         [Fact]
-        public async Task Organisation_list_is_read_back_with_every_group_and_the_default()
+        public async Task Organisation_list_is_read_back_in_the_next_session_with_every_group_and_the_default()
         {
             var c = await Open();
             var orgs = new YwContactOrgList { defaultgrpid = "g2" };
@@ -203,7 +211,7 @@ namespace DaldaNex.Tests
                 orgs.org_list.Add(new YwContactOrgListDetail { local_group = g, experts = { new Expert { PHONE_NO = "139" + g } } });
             Assert.True(await c.YwUpdateOrgList("13800000001", orgs));
 
-            var got = c.YwGetOrgList("13800000001");
+            var got = (await Reopen()).YwGetOrgList("13800000001");
             Assert.Equal(new[] { "g1", "g2" }, got.org_list.Select(o => o.local_group));
             Assert.Equal("g2", got.defaultgrpid);
             Assert.Equal(new[] { "139g1" }, got.org_list[0].experts.Select(e => e.PHONE_NO));

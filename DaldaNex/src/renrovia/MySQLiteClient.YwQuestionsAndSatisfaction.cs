@@ -341,9 +341,8 @@ namespace DaldaNex
 
             YwContactOrgList list = new YwContactOrgList();
 
-            // This path is used only when no org-list connection exists yet. Once one exists,
-            // account has no effect on which file is read.
-            string orgListPath = YwQuestionDetailPath + @"\" + account;
+            // The same file as YwUpdateOrgList and YwGetContactName open; account does not choose it.
+            string orgListPath = YwQuestionDetailPath;
             try
             {
                 if (YwOrgListSQL == null)
@@ -820,11 +819,9 @@ namespace DaldaNex
             {
                 if (YwShortProcessSQL == null)
                 {
-                    // This method and YwShortProcessAddAttachment create the connection under
-                    // YwQuestionDetailPath, while the other short-process methods use HistoryPath.
-                    // The field is only assigned while it is null, so whichever method runs first
-                    // decides the file for all of them.
-                    YwShortProcessSQL = YwInitSQL(YwQuestionDetailPath, "shortprocess_records", SQLType.YwShortProcess);
+                    // Like the other short-process methods, this opens the file under HistoryPath,
+                    // so whichever of them runs first, they all share one file.
+                    YwShortProcessSQL = YwInitSQL(HistoryPath, "shortprocess_records", SQLType.YwShortProcess);
                 }
 
                 SQLiteCommand command = new SQLiteCommand(YwShortProcessSQL);
