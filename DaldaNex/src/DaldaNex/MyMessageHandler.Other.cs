@@ -1034,10 +1034,11 @@ namespace DaldaNex
                             Global.Log.Info("HandlerYwMessage: 解析出来数据为空,contents.Count < 11");
                             return false;
                         }
-                        string msgSid = contents[3].Split('@')[0];
+                        string msgSid = contents[3];
                         // Field 3 holds a comma-separated mention list, possibly quoted. The
-                        // quotes are stripped before matching the current user exactly.
-                        if (msgSid.Replace("\"", "").Split(',').Contains(DaldaNex.Helper.ConfigManager.CurrentUserName))
+                        // quotes and each entry's domain part are stripped before matching the
+                        // current user exactly.
+                        if (msgSid.Replace("\"", "").Split(',').Select(s => s.Split('@')[0]).Contains(DaldaNex.Helper.ConfigManager.CurrentUserName))
                         {
                            at_me = true;
                         }

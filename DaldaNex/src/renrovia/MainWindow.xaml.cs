@@ -730,11 +730,12 @@ namespace DaldaNex
                         if (!IsMaxWin)
                         {
                             // WM_NCHITTEST packs the cursor's screen X in the low 16 bits of
-                            // lParam and Y in the high 16 bits. Hit-testing runs only while
-                            // IsMaxWin is false, so the window cannot be resized from its edges
-                            // while it fills the work area.
-                            mousePoint.X = lParam.ToInt32() & 0xffff;
-                            mousePoint.Y = lParam.ToInt32() >> 16;
+                            // lParam and Y in the next 16 bits, each signed, as screens left of or
+                            // above the primary one have negative coordinates. Hit-testing runs
+                            // only while IsMaxWin is false, so the window cannot be resized from
+                            // its edges while it fills the work area.
+                            mousePoint.X = (short)(lParam.ToInt64() & 0xffff);
+                            mousePoint.Y = (short)((lParam.ToInt64() >> 16) & 0xffff);
                             return GetMousePosition(ref handled);
                         }
                     }; break;
