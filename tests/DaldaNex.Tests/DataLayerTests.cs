@@ -18,9 +18,7 @@ namespace DaldaNex.Tests
             TestEnv.NewResourceDir();
             AddressbookManager.Call.UnInitAddressbook();
             AddressbookManager.Call.InitAddressbook();
-            Global.SQLiteClient = new MySQLiteClient();
-            Assert.True(await Global.SQLiteClient.InitDB());
-            return Global.SQLiteClient;
+            return await Reopen();
         }
 
         // The next session: a new client on the same files.
